@@ -1,0 +1,9 @@
+namespace MeterFramework.Core.Core
+{
+    /// <summary>
+    /// Empty type with no members.
+    /// </summary>
+    class MultiTransport
+    {
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Net;
+using System.Runtime.InteropServices;
+using ValreNor.Transport;
+using MeterFramework.Core;
+using MeterFramework.Core.Exceptions;
+using MeterFramework.Core.Helpers;
+
+
+namespace MeterFramework.SellaLio
+{
+    [Guid("D93366DE-D9B7-4185-8355-F5714D6E97C7")]
+    public class CoreB363ADCS : CoreB360ADCS
+    {
+        /// <summary>
+        /// Only UDP and HTTP are passed to the base, so this module never gets other protocols from
+        /// a caller.
+        /// </summary>
+        public CoreB363ADCS(CoreScheme scheme) :
+            base(scheme, TypeProtocol.Udp, TypeProtocol.Http)
+        {
+            // Overrides the base default address after the base constructor has run.
+            transportTcpIp.IPAddress = IPAddress.Parse("10.128.11.205");
+        }
+
+
+        /// <summary>
+        /// Both fields point at the same object so the generic and specific views stay in sync.
+        /// </summary>
+        protected override void CreateSpecDevice()
+        {
+            this._SpecDevice = new B363ADCS(_Transport);
+            this._Device = this._SpecDevice;
+        }
+
+        protected override void InitDescription()
+        {
+            base.InitDescription();
+            this._Description.SetType("АЦП B363", "B363", EnumDeviceInterface.Ethernet, EnumSupportedModes.TimeStamp | EnumSupportedModes.PCCycle);
+        }
+    }
+}

@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using static Altalia.Generator.Common.ApplicationLog;
+
+namespace Altalia.Generator.Device
+{
+	/// <summary>
+	/// Runs queued view updates one at a time on a single pool thread, merging duplicate types so
+	/// that only the newest task of each type runs.
+	/// </summary>
+	public class TaskManager
+	{		
+		private Queue<ViewChangeTask> _task;
+		private bool _isNull;
+		
+		public TaskManager()
+		{
+			_task = new Queue<ViewChangeTask>();
+			_isNull = true;
+		}
+		
+		public void AddTask(ViewChangeTask task)
+		{
+			lock(_task)
+			{								
+				Console.WriteLine($"Add: {task.Type}");
+				_task.Enqueue(task);
+			}
+			// Only the first task after the queue drains starts a worker; later tasks join the
+			// running loop.
+			if(_isNull)
+			{
+				_isNull = false;
+				ThreadPool.QueueUserWorkItem(Work);
+			}
+		}
+		private void Work(object state)
+		{		
+			while(true)
+			{
+				bool isNotNull = false;
+				lock(_task)
+				{
+					isNotNull = _task != null;
+				}
+				if(!isNotNull)
+					break;
+					
+				ViewChangeTask viewTask = null;
+				
+				lock(_task)
+				{
+					List<ViewChangeTask> tasks = _task.ToArray().ToList();
+					// When a type appears again later in the queue, the earlier entry is dropped,
+					// keeping the last one.
+					for(int i = 0; i < tasks.Count; i++)
+					{
+						for(int j = i+1; j < tasks.Count; j++)
+						{
+							if(tasks[i].Type == tasks[j].Type)
+							{
+								tasks.RemoveAt(i);
+								i--;
+								break;
+							}
+						}						
+					}
+					// Moves update and graph-update tasks toward the end so other commands run
+					// first.
+					for(int i = 0; i < tasks.Count-1; i++)
+					{
+						if(tasks[i].Type == CommandType.UpdCommand || tasks[i].Type == CommandType.GraphUpdCommand)
+						{
+							ViewChangeTask t = tasks[i];
+							tasks.RemoveAt(i);
+							tasks.Add(t);
+						}
+					}
+					_task.Clear();
+					foreach(ViewChangeTask t in tasks)
+						_task.Enqueue(t);
+					viewTask = _task.Dequeue();
+				}
+				
+				if(viewTask!= null)
+				{
+					// Each task is started here and waited on, so a worker must be created
+					// unstarted.
+					viewTask.Worker.Start();
+					try
+					{
+						viewTask.Worker.Wait();
+					}
+					catch(Exception e)
+					{
+						Console.WriteLine(e.Message);
+					}
+					Console.WriteLine(viewTask.Type);
+				}
+				
+				// The idle flag is set under the lock so that a task added just now is not
+				// stranded.
+				lock(_task)
+				{
+					_isNull = _task.Count == 0;
+					if(_isNull)
+						return;
+				}
+			}			
+			_isNull = true;
+		}
+	}
+}

@@ -1,0 +1,5 @@
+using Altalia.Serialization;
+
+namespace Altalia.Themes
+{
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace ValreNor
+	{
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = false)]
+    public class BenchmarkAttribute : Attribute
+        {
+
+        }
+    }
