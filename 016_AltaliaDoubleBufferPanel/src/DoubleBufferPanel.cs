@@ -46,8 +46,9 @@ public class DoubleBufferPanel : System.Windows.Forms.Panel {
 	public DrawBuffer? DrawBuffer {
 		get {
 			if(_drawBuffer == null) {
-				// An unknown enum value leaves the buffer null.
-				if(_drawType == DrawBufferType.GDIPlus) {
+				// An unknown enum value leaves the buffer null. Mono has no gdi32, so it always
+				// takes the GDI+ buffer.
+				if(_drawType == DrawBufferType.GDIPlus || Type.GetType("Mono.Runtime") != null) {
 					_drawBuffer = new DrawBufferGdiPlus(this.ClientSize);
 				} else if(_drawType == DrawBufferType.WinApi) {
 					_drawBuffer = new DrawBufferWinApi(this.ClientSize);

@@ -1,9 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Libraries.Cryptography;
+using Altalia.Cryptography;
 
-namespace Libraries
+namespace Altalia.Common
 {
     /// <summary>
     /// Elements are kept sorted by CompareTo with no duplicates, so lookups use binary search and
