@@ -108,6 +108,7 @@ namespace Altalia.Signals
 			// One worker thread per instance; Dispose stops it.
 			_UpdateThread = new Thread(_UpdateThreadRoutine);
 			_UpdateThread.Name = "GraphControl.PointsRasterizerThread";
+			_UpdateThread.IsBackground = true;	//never keeps the program running after its windows closed
 			_UpdateThread.Start();
 		}
 

@@ -48,7 +48,7 @@ namespace ValreNor
                 // same. Example: Count 10, HeadLinear 100 and new size 4 keep items 106..109 and
                 // set HeadLinear to 106.
                 T[] buf = new T[value];
-                int cnt = Math.Min(value, Count);
+                int cnt = System.Math.Min(value, Count);
                 for (int i = 0; i < cnt; i++)
                     buf[cnt - i - 1] = this[Count - i - 1];
                 long nextTailLinear = NextTailLinear;

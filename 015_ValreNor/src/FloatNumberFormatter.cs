@@ -29,14 +29,14 @@ namespace ValreNor
             {
                 return 0;
             }
-            int orderValue = (int)Math.Floor(Math.Log(Math.Abs(fValue), nBase));
+            int orderValue = (int)System.Math.Floor(System.Math.Log(System.Math.Abs(fValue), nBase));
             return MathLib.Bound(orderValue, MinSupportedOrder, MaxSupportedOrder);
         }
 
         private static double GetNormalizedValue(double fValue, uint nBase)
         {
             int nOrder = GetNormalizedOrder(fValue, nBase);
-            return fValue / Math.Pow(nBase, nOrder);
+            return fValue / System.Math.Pow(nBase, nOrder);
         }
 
         private static string GetUnitsPrefix(double fValue, uint nBase)
@@ -75,7 +75,7 @@ namespace ValreNor
                         // Example: "4.7 kOhm" with "Ohm" matches index 5, giving 4.7 * 10^3.
                         iOrder = (i - NullPrefixIndex) * 3;
                         text = text.Remove(text.Length - strPrefix.Length).Trim();
-                        return Convert.ToDouble(text) * Math.Pow(10, iOrder);
+                        return Convert.ToDouble(text) * System.Math.Pow(10, iOrder);
                     }
                 }
             }
@@ -90,9 +90,9 @@ namespace ValreNor
         public static void ToString(double value, string baseUnits, string format, double minValue, out string str, out string units)
         {
             // Magnitudes below |minValue| print as zero, hiding noise near zero.
-            minValue = Math.Abs(minValue);
+            minValue = System.Math.Abs(minValue);
 
-            if (Math.Abs(value) < minValue)
+            if (System.Math.Abs(value) < minValue)
             {
                 value = 0;
             }
@@ -136,7 +136,7 @@ namespace ValreNor
                 mul = -1;
             }
 
-            string str = ToStringForPositive(Math.Abs(value), digits);
+            string str = ToStringForPositive(System.Math.Abs(value), digits);
             if (mul < 0)
             {
                 str = NumberFormatInfo.CurrentInfo.NegativeSign + str;
@@ -187,8 +187,8 @@ namespace ValreNor
 
         public static string ToString(double value, string baseUnits, byte digits, double minValue)
         {
-            minValue = Math.Abs(minValue);
-            if (Math.Abs(value) < minValue)
+            minValue = System.Math.Abs(minValue);
+            if (System.Math.Abs(value) < minValue)
             {
                 value = 0;
             }

@@ -69,7 +69,7 @@ namespace ValreNor
 
 
         public static DialogResult ShowMessageBox(string strCaption, string strIntroduction, string strMessage, string strAction,
-            MessageBoxButtons enButtons, MessageBoxIcon enIcon, IWin32Window window = null)
+            MessageBoxButtons enButtons = MessageBoxButtons.OK, MessageBoxIcon enIcon = MessageBoxIcon.Warning, IWin32Window window = null)
         {
             var msg = MakeMessage(strIntroduction, strMessage, strAction);
             return MessageBox.Show(window, msg, strCaption, enButtons, enIcon);
@@ -85,7 +85,7 @@ namespace ValreNor
             }
             return ShowMessageBox(strCaption, strIntroduction, strMessage, strAction, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
-        public static DialogResult ShowError(string strCaption, string strIntroduction, Exception ex, string strAction)
+        public static DialogResult ShowError(string strCaption, string strIntroduction, Exception ex, string strAction = null)
         {
             if (null == ex)
             {
@@ -144,7 +144,7 @@ namespace ValreNor
             form.Controls.AddRange(new Control[] { label, textBox, buttonOk, buttonCancel });
             // This runs after the controls are added so the auto-sized label width is known. The
             // form gets a 10-pixel margin past the label and is never narrower than 300.
-            form.ClientSize = new System.Drawing.Size(Math.Max(300, label.Right + 10), form.ClientSize.Height);
+            form.ClientSize = new System.Drawing.Size(System.Math.Max(300, label.Right + 10), form.ClientSize.Height);
             form.FormBorderStyle = FormBorderStyle.FixedDialog;
             form.StartPosition = FormStartPosition.CenterScreen;
             form.MinimizeBox = false;

@@ -90,11 +90,11 @@ namespace ValreNor
             var bw = new BinaryWriter(wavStream);
             double dPeriod = 1.0 / iSampleRate;
             // Here dArg is 2*pi*t rather than a phase, and SinSet multiplies it by each frequency.
-            double dArgStepCoef = 2 * Math.PI * dPeriod;
+            double dArgStepCoef = 2 * System.Math.PI * dPeriod;
             double dArg = 0.0;
             if (iBytsPerSample == 2)
             {
-                var iAmplitude = (short)(Int16.MaxValue * Math.Pow(10, 0.05 * dVolumeIndB));
+                var iAmplitude = (short)(Int16.MaxValue * System.Math.Pow(10, 0.05 * dVolumeIndB));
 
                 for (int i = 0; i < iSampleCount; ++i)
                 {
@@ -104,7 +104,7 @@ namespace ValreNor
             }
             else
             {
-                var iAmplitude = (byte)(SByte.MaxValue * Math.Pow(10, 0.05 * dVolumeIndB));
+                var iAmplitude = (byte)(SByte.MaxValue * System.Math.Pow(10, 0.05 * dVolumeIndB));
 
                 for (int i = 0; i < iSampleCount; ++i)
                 {
@@ -120,7 +120,7 @@ namespace ValreNor
             double dY = 0;
             for (int i = 0; i < dFreq.Length; i++)
             {
-                dY += Math.Sin(dFreq[i] * dX);
+                dY += System.Math.Sin(dFreq[i] * dX);
             }
             // Averaging gives every frequency equal weight and keeps the mix within -1..1, so the
             // amplitude scaling still holds.

@@ -19,7 +19,7 @@ namespace ValreNor
         /// Picks a point for a window of dockingSize next to dockRect, kept inside the screen's
         /// working area.
         /// </summary>
-        public static Point LocateDocking(Rectangle dockRect, Size dockingSize, Orientation orientation, EnumCorner mainCorner)
+        public static Point LocateDocking(Rectangle dockRect, Size dockingSize, Orientation orientation, EnumCorner mainCorner = EnumCorner.RightTop)
         {
             return LocateDocking(dockRect, dockingSize, orientation, mainCorner, true);
         }
@@ -196,8 +196,8 @@ namespace ValreNor
             int screenCenterX = screenRect.X + screenRect.Width / 2;
             int dockCenterLeftX = dockPoint.X - shownForm.Width - margin;
             int dockCenterRightX = dockPoint.X + source.Width + margin;
-            bool bLeft = Math.Abs(dockCenterLeftX + shownForm.Width / 2 - screenCenterX)
-                            < Math.Abs(dockCenterRightX + shownForm.Width / 2 - screenCenterX);
+            bool bLeft = System.Math.Abs(dockCenterLeftX + shownForm.Width / 2 - screenCenterX)
+                            < System.Math.Abs(dockCenterRightX + shownForm.Width / 2 - screenCenterX);
             Point destPoint = new Point();
             if (bLeft)
                 destPoint.X = dockCenterLeftX.Bound(screenRect.Left, screenRect.Right);

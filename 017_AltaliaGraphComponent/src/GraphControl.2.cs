@@ -737,7 +737,7 @@ namespace Altalia.GraphComponent
                     // Only PlotterY_t and PlotterXY sources can be exported. For any other plotter
                     // signalData stays null and "Could not export" is written under the graph
                     // name.
-                    var signalData = (VisibleGraphs[ig].Plotter as PlotterY_t)?.DataSource;
+                    IDataSourceTable signalData = (VisibleGraphs[ig].Plotter as PlotterY_t)?.DataSource;
                     if (signalData == null)
                         signalData = (VisibleGraphs[ig].Plotter as PlotterXY)?.DataSource;
 
@@ -823,12 +823,13 @@ namespace Altalia.GraphComponent
         }
         public List<GraphWrapper> AddGraphs(List<SimpleGraph> graphs)
         {
-            return AddGraphs(graphs, null);
+            return AddGraphs(graphs, (Axis)null);
         }
 #pragma warning restore 108
 #pragma warning restore 114
 
         #endregion
+#if false // duplicates of the nested types in GraphControl.7.cs, which is the copy that builds
         #region Private types
 
         enum EnmToolstripState
@@ -885,5 +886,6 @@ namespace Altalia.GraphComponent
         }
 
         #endregion
+#endif
     }
 }

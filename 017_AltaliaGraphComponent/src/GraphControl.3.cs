@@ -15,13 +15,10 @@ using Altalia.GraphComponent.Graph;
 using Altalia.GraphComponent.Graph.Axes;
 using Altalia.GraphComponent.Graph.Axes.MeasTools;
 using Altalia.GraphComponent.Graph.Headers;
-using Altalia.GraphComponent.Graph.Plotters;
 using Altalia.GraphComponent.ValueTypes;
-using Altalia.GraphComponent.ToolsUI;
 using Altalia.DoubleBufferPanel;
 using Altalia.Signals;
 using Altalia.GraphComponent.Graph.Axes.XLabels;
-using Altalia.GraphComponent.Graph.Nodes;
 
 namespace Altalia.GraphComponent
 {
@@ -458,13 +455,13 @@ namespace Altalia.GraphComponent
 
         public void FitToWindowX()
         {
-            _impl.FitToWindowX();
+            _impl.FitToWindowX(null);
             _UpdateDataOnViewAreaChange();
         }
 
         public void FitToWindowY()
         {
-            _impl.FitToWindowY();
+            _impl.FitToWindowY(null);
             RedrawWithoutDataUpdate();
         }
 
@@ -857,7 +854,7 @@ namespace Altalia.GraphComponent
             int yAxisWidth = _impl.GetYAxisWidth(_yAxesPanel.DrawBuffer, _yAxesPanel.Width);
             // Each visible axis has a column of equal width, placed by its visible index.
             var rectImage = new Rectangle(yAxisWidth * yAxis.IndexVisible, 0, yAxisWidth, _yHeadPanel.Height);
-            var headersImagePos = _impl.GetGraphImageRect(yAxis, rectImage, AnchorXY.Top | AnchorXY.Left);
+            var headersImagePos = _impl.GetGraphImageRect(yAxis, rectImage, AnchorXY.LeftTop);
             if (!headersImagePos.Contains(e.Location)) return;
 
             _impl.Graphs.ActiveItem = yAxis.VisibleGraphs[0];
@@ -936,7 +933,7 @@ namespace Altalia.GraphComponent
                 _graphPanel.Height, yAxisWidth, _yAxesPanel.Height - _yHeadPanel.Height);
             // The column is shifted by the scroll offset, so clicks match what is drawn.
             rectImage.Offset(-_yAxesScroll.Value, 0);
-            var graphImagePos = _impl.GetGraphImageRect(yAxis, rectImage, AnchorXY.Top | AnchorXY.Left);
+            var graphImagePos = _impl.GetGraphImageRect(yAxis, rectImage, AnchorXY.LeftTop);
             if (graphImagePos.Contains(e.Location))
             {
                 _impl.Graphs.ActiveItem = yAxis.VisibleGraphs[0];

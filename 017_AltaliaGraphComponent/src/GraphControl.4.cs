@@ -3,11 +3,8 @@ using Altalia.DoubleBufferPanel;
 using Altalia.GraphComponent.Graph;
 using Altalia.GraphComponent.Graph.Axes;
 using Altalia.GraphComponent.Graph.Axes.MeasTools;
-using Altalia.GraphComponent.Graph.Axes.Ticks;
 using Altalia.GraphComponent.Graph.Axes.XLabels;
-using Altalia.GraphComponent.Graph.Intervals;
 using Altalia.GraphComponent.Graph.Marker;
-using Altalia.GraphComponent.Icons;
 using Altalia.Menu;
 using Altalia.Signals;
 using Altalia.Themes;
@@ -117,7 +114,7 @@ public partial class GraphControl : UserControl {
     List<GraphWrapper> graphs = axis.VisibleGraphs;
     // With one graph there is no choice to make, so the picker opens directly instead of the menu.
     if (graphs.Count == 1) { _ShowColorPicker(graphs[0]); return; }
-    MenuBuilder.DestroyMenu(_contextMenu);
+    MenuBuilder.DestroyMenu(_contextMenu, false);
     List<MenuBuilder.ItemInfo> menuItems = new List<MenuBuilder.ItemInfo>(graphs.Count);
     foreach(GraphWrapper graph in graphs) {
       MenuBuilder.ItemInfo itemInfo = new MenuBuilder.ItemInfo(graph, graph.Graph.ToString(),
@@ -398,11 +395,11 @@ public partial class GraphControl : UserControl {
        && _markerPos!=null)
       {
         _impl.Graphs.ActiveItem = _markerPos.ConnectedGraph;
-        MarkerLinkDecision link = MarkerLinkDecision.AttachNone;
+        int link = 0; // marker group: 0, Shift 1, Ctrl 2
         if ((ModifierKeys & Keys.Shift) == Keys.Shift)
-          link = MarkerLinkDecision.AttachX;
+          link = 1;
         else if ((ModifierKeys & Keys.Control) == Keys.Control)
-          link = MarkerLinkDecision.AttachY;
+          link = 2;
         // A marker is only created where none exists yet; a handler may replace the new marker or
         // set it to null to cancel it.
         if (_impl.FindMarker(_markerPos)==null

@@ -212,7 +212,7 @@ namespace Altalia.GraphComponent
         _impl.ShowSightPoint = value;
         // The header shows either sight-point values or selection values, and the two are
         // exclusive. The view type switches even when the sight point is unavailable.
-        _impl.Header.ViewType = value ? HeaderTool.ViewTypes.SightPoint : HeaderTool.ViewTypes.Selection;
+        _impl.Header.ViewType = value ? HeaderTool.ViewTypes.CaptionAndValue : HeaderTool.ViewTypes.Caption;
         if (_impl.SightPointAvailable)
         {
           // A visible header changes size with the view type, so it needs a full layout. Otherwise

@@ -3,8 +3,6 @@
 using Altalia.DoubleBufferPanel;
 using Altalia.GraphComponent.Graph;
 using Altalia.GraphComponent.Graph.Axes;
-using Altalia.GraphComponent.Graph.AxisTools;
-using Altalia.GraphComponent.Graph.Graphs;
 using Altalia.GraphComponent.Graph.Marker;
 using Altalia.GraphComponent.Resources;
 using Altalia.Menu;

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Altalia.DoubleBufferPanel;
 using Altalia.GraphComponent.Graph;
 using Altalia.GraphComponent.Graph.Axes;
-using Altalia.GraphComponent.Graph.XY;
 using Altalia.GraphComponent.Properties;
 using Altalia.Globalization;
 using Altalia.Serialization;

@@ -15,14 +15,10 @@ using Altalia.Serialization;
 using Altalia.Themes;
 
 using Altalia.GraphComponent.Graph;
-using Altalia.GraphComponent.Graph.Annotations;
 using Altalia.GraphComponent.Graph.Axes;
 using Altalia.GraphComponent.Graph.Axes.MeasTools;
-using Altalia.GraphComponent.Graph.Axes.MinorGrids;
-using Altalia.GraphComponent.Graph.Domains;
 using Altalia.GraphComponent.Graph.Headers;
 using Altalia.GraphComponent.Graph.Marker;
-using Altalia.GraphComponent.Graph.Serialization;
 
 namespace Altalia.GraphComponent
 {
@@ -68,7 +64,7 @@ namespace Altalia.GraphComponent
         private MarkerPosInfo _markerPos;
         private const int _toolTipMarkerSize = 9;
         private bool _drawFPSExtended = true;
-        private DrawBufferType _drawType = DrawBufferType.GdiPlus;
+        private DrawBufferType _drawType = DrawBufferType.GDIPlus;
 
         static Theme _DefaultTheme;
         static Theme _DefaultPrintTheme;
@@ -604,7 +600,7 @@ namespace Altalia.GraphComponent
             return FileMapperCache.Inst._SeparateUpdater.AddOperation(this,
                 (AbortFlag abortflag) =>
                 {
-                    Plotter.DelayedFinalizer finalizer = new Plotter.DelayedFinalizer();
+                    Graph.Plotter.DelayedFinalizer finalizer = new Graph.Plotter.DelayedFinalizer();
 
                     // X labels are refreshed before the graph data, and the graph loop below is
                     // skipped entirely if the label step was already aborted.
@@ -738,8 +734,8 @@ namespace Altalia.GraphComponent
             foreach (var debParam in _dbgParams)
             {
                 debParam.Key.GetLastResult(ref lastval1, ref lastval2);
-                // Each debug entry supplies its own format string, which receives the two last
-                // values of its delay line as {0} and {1}.
+                // Each debug entry supplies its own format string, which receives the last value
+                // of its delay line and the average of its remembered values as {0} and {1}.
                 debugStrs.Add(string.Format(debParam.Value, lastval1, lastval2));
             }
 

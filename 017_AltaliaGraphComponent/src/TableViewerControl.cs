@@ -45,7 +45,7 @@ namespace Altalia.GraphComponent
 
         /// <summary>
         /// Indexed by (int)TableScreenData.CellStyle; InitDefaultStyles fills slots Default,
-        /// GrayedOut and Error, so the enum's values must stay within 0..2.
+        /// Grayed and Error, so the enum's values must stay within 0..2.
         /// </summary>
         public readonly StyleOverride[] DefaultStyles = new StyleOverride[3];
 
@@ -483,7 +483,7 @@ namespace Altalia.GraphComponent
                         {
                             if (dataLine.cells[cell].style == TableScreenData.CellStyle.Default)
                             {
-                                _grid[cell, row].Style = DefaultStyles[(int)TableScreenData.CellStyle.GrayedOut].overrideStyle;
+                                _grid[cell, row].Style = DefaultStyles[(int)TableScreenData.CellStyle.Grayed].overrideStyle;
                             }
                         }
                     }
@@ -1889,13 +1889,13 @@ namespace Altalia.GraphComponent
             DefaultStyles[(int)TableScreenData.CellStyle.Default].overrideStyle.ForeColor =
                 SystemColors.ControlText;
 
-            DefaultStyles[(int)TableScreenData.CellStyle.GrayedOut] =
+            DefaultStyles[(int)TableScreenData.CellStyle.Grayed] =
                 new StyleOverride(_grid.DefaultCellStyle);
-            DefaultStyles[(int)TableScreenData.CellStyle.GrayedOut].overrideStyle.ForeColor =
+            DefaultStyles[(int)TableScreenData.CellStyle.Grayed].overrideStyle.ForeColor =
                 SystemColors.GrayText;
-            DefaultStyles[(int)TableScreenData.CellStyle.GrayedOut].overrideStyle.SelectionForeColor =
+            DefaultStyles[(int)TableScreenData.CellStyle.Grayed].overrideStyle.SelectionForeColor =
                 Color.Black;
-            DefaultStyles[(int)TableScreenData.CellStyle.GrayedOut].overrideStyle.SelectionBackColor =
+            DefaultStyles[(int)TableScreenData.CellStyle.Grayed].overrideStyle.SelectionBackColor =
                 Color.LightGray;
             
             DefaultStyles[(int)TableScreenData.CellStyle.Error] =
@@ -2401,9 +2401,9 @@ namespace Altalia.GraphComponent
                 }
 
                 char[] columnSeparators = new[] { '\t', ';' };
-                // FilterIndex is 1-based, so filter 1 gives ';'; clamping maps any index to one of
-                // the two separators.
-                char columnSeparator = columnSeparators[Math.Min(Math.Max(dlg.FilterIndex, 0), columnSeparators.Length - 1)];
+                // FilterIndex is 1-based: filter 1 (tab-separated) gives '\t', filter 2 (CSV) gives
+                // ';'; clamping maps any index to one of the two separators.
+                char columnSeparator = columnSeparators[Math.Min(Math.Max(dlg.FilterIndex - 1, 0), columnSeparators.Length - 1)];
                 text.Append("t").Append(columnSeparator).AppendLine(column.Name);
                 foreach (DataSample sample in samples)
                 {

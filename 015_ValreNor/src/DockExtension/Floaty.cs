@@ -145,7 +145,7 @@ namespace ValreNor.DockExtension {
     }
 
     private Double CalcDistance (double x1, double y1, double x2, double y2) {
-      return Math.Sqrt((x1 - x2) * (x1 - x2) + (y1 - y2) * (y1 - y2));
+      return System.Math.Sqrt((x1 - x2) * (x1 - x2) + (y1 - y2) * (y1 - y2));
     }
     private void TrackLocationAndSize (ref Rectangle rect) {
       // The position comes from the cursor plus the grab offset stored in MakeFloatable, not from

@@ -57,7 +57,7 @@ namespace ValreNor.GUI
         {
             // Rings are square and centred on the shorter side. For the 24x28 default at 0.9, 21.6
             // rounds to 22, giving X 1 and Y 3. At 0.6, 14.4 gives 14, with X 5 and Y 7.
-            int nSize = Convert.ToInt32(dSizeFactor * (Math.Min(rectBase.Width, rectBase.Height)));
+            int nSize = Convert.ToInt32(dSizeFactor * (System.Math.Min(rectBase.Width, rectBase.Height)));
             return new Rectangle()
             {
                 Height = nSize,

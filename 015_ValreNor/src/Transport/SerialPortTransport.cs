@@ -203,7 +203,7 @@ namespace ValreNor.Transport
 
         public TypeProtocol GetTypeProtocol()
         {
-            return TypeProtocol.RS232;
+            return TypeProtocol.SerialPort;
         }
 
     }

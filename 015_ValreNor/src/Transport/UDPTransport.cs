@@ -169,7 +169,7 @@ namespace ValreNor.Transport
             // Takes one whole datagram from any sender. Anything beyond count is dropped: a
             // 100-byte datagram read with count 64 returns 64 and loses the last 36.
             var readed = _udpClient.Receive(ref endPoint);
-            var size = Math.Min(readed.Length, count);
+            var size = System.Math.Min(readed.Length, count);
             Array.Copy(readed, 0, data, offset, size);
             return size;
         }
@@ -251,7 +251,7 @@ namespace ValreNor.Transport
                 while (_udpClient.Available > 0)
                 {
                     Array.Resize(ref buf, 256);
-                    ClientReceive(buf, 0, Math.Min(buf.Length, _udpClient.Available));
+                    ClientReceive(buf, 0, System.Math.Min(buf.Length, _udpClient.Available));
                 }
             }
         }
@@ -272,7 +272,7 @@ namespace ValreNor.Transport
 
         public TypeProtocol GetTypeProtocol()
         {
-            return TypeProtocol.Ethernet_UDP;
+            return TypeProtocol.UDP;
         }
 
     }

@@ -31,7 +31,7 @@ namespace Altalia.GraphComponent.Editor
             ValueFormater formater = new SimpleFormater("##0.0", sepDec);
             // Init signal with empty points 
             _columnEmptyPoints = new ColumnConfig(SignalForEmptyPoints, "<internal>", "", "", formater, 
-                                                                        alignToCenter: true, true, ColumnConfig.Interpolation.None);
+                                                                        isPersistent: true, true, ColumnConfig.Interpolation.None);
         }
 
         public override double GetTimeByRow(long rowIndex, List<ColumnConfig> columns, AbortFlag asyncAbort)

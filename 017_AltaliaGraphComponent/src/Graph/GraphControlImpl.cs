@@ -279,7 +279,7 @@ namespace Altalia.GraphComponent.Graph
       // fell outside the tracked side.
       AxisTracker.Result xZoomApplied = _xAxis.Tracker.Track(useRange);
       if (Check.Valid(_sightPoint)) {
-        if (xZoomApplied == AxisTracker.Result.Nothing) {
+        if (xZoomApplied == AxisTracker.Result.NoTrack) {
           _UpdateSightPointData();
         } else {
           if (useRange != null) {
@@ -694,7 +694,7 @@ namespace Altalia.GraphComponent.Graph
             if (Check.Valid(spi.Value)) {
               double pos_valY = Math.Floor(gw.Axis.ValueToScreen(spi.Value));
               if (Plotter.Plotter.GetClipCode(screenClipRect, sightPointX, pos_valY) ==
-                  OutCode.InBounds)
+                  Plotter.Plotter.ClipCode.None)
               {
                 // Example: size 7 gives island 3 and smallMark 6, so the circle is a 6x6 box
                 // centred on the value.
@@ -883,8 +883,8 @@ namespace Altalia.GraphComponent.Graph
       {
         return new Rectangle(imageArea.Left, imageArea.Top, 0, 0);
       }
-      AnchorX xAnchor = (AnchorX)((int)anchor & (int)AnchorX.Anchors);
-      AnchorY yAnchor = (AnchorY)((int)anchor & (int)AnchorY.Anchors);
+      AnchorX xAnchor = (AnchorX)((int)anchor & ((int)AnchorX.Left | (int)AnchorX.Center | (int)AnchorX.Right));
+      AnchorY yAnchor = (AnchorY)((int)anchor & ((int)AnchorY.Bottom | (int)AnchorY.Middle | (int)AnchorY.Top));
       int deltaX = (
         xAnchor == AnchorX.Right ? imageArea.Width - imageSize.Width :
           xAnchor == AnchorX.Center ? ((imageArea.Width - imageSize.Width) / 2) :
@@ -892,7 +892,7 @@ namespace Altalia.GraphComponent.Graph
       );
       int deltaY = (
         yAnchor == AnchorY.Bottom ? imageArea.Height - 1 - imageSize.Height - 2 :
-          yAnchor == AnchorY.Center ? ((imageArea.Height - imageSize.Height) / 2) :
+          yAnchor == AnchorY.Middle ? ((imageArea.Height - imageSize.Height) / 2) :
             2
       );
       return new Rectangle(
@@ -1752,7 +1752,7 @@ namespace Altalia.GraphComponent.Graph
           if (pointIndex == dataTable.PointsCnt) {
             --pointIndex;
           }
-          if (!dataTable.GetTableData(pointIndex, 1, out data) || data == null || data.Length != 1 ||
+          if (!dataTable.GetTableData(pointIndex, 1, ref data) || data == null || data.Length != 1 ||
               data[0].IsDiscontinuity)
           {
             continue;
@@ -1762,7 +1762,7 @@ namespace Altalia.GraphComponent.Graph
         } else {
           // Otherwise the two samples around the sight point, at pointIndex-1 and pointIndex, are
           // read.
-          if (!dataTable.GetTableData(pointIndex - 1, 2, out data) || data == null || data.Length != 2)
+          if (!dataTable.GetTableData(pointIndex - 1, 2, ref data) || data == null || data.Length != 2)
           {
             continue;
           }
@@ -1778,7 +1778,7 @@ namespace Altalia.GraphComponent.Graph
           } else if (data[1].IsDiscontinuity) {
             dataTime = time0;
             dataVal = val0;
-          } else if (lineStyle == LineStyle.Points) {
+          } else if (lineStyle == LineStyle.None) {
             // For point style the nearer sample is taken; on a tie the left one wins.
             if (Math.Abs(time0 - _sightPoint) <= Math.Abs(time1 - _sightPoint)) {
               dataTime = time0;

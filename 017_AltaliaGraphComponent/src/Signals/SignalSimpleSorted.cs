@@ -183,7 +183,7 @@ public class SignalSimpleSorted : SignalSimple, IDataSource, IDataSourceGraph, I
                 _data.RemoveAt((int)pos1);
 
                 _dataRect.Left = _data[0].Time;
-                _dataRect.Right = _data[^1].Time;
+                _dataRect.Right = _data[_data.Count - 1].Time;
                 if (reevaluate) {
                     _dataRect.Top = _dataRect.Bottom = _data[0].Value;
                     foreach (DataSample pt in _data) {
@@ -223,7 +223,7 @@ public class SignalSimpleSorted : SignalSimple, IDataSource, IDataSourceGraph, I
             }
             _data.Insert((int)pos2, new DataSample(newTime, value));
             _dataRect.Left = _data[0].Time;
-            _dataRect.Right = _data[^1].Time;
+            _dataRect.Right = _data[_data.Count - 1].Time;
 
             _DataChanged();
             return true;
@@ -272,7 +272,7 @@ public class SignalSimpleSorted : SignalSimple, IDataSource, IDataSourceGraph, I
 
             undoStack?.Add(new UndoOperation_MovePoints(this, minTime, maxTime, shift));
             _dataRect.Left = _data[0].Time;
-            _dataRect.Right = _data[^1].Time;
+            _dataRect.Right = _data[_data.Count - 1].Time;
             _DataChanged();
             return true;
         }
@@ -400,7 +400,7 @@ public class SignalSimpleSorted : SignalSimple, IDataSource, IDataSourceGraph, I
                 if (pos > 0 && _data[(int)pos - 1].Time >= points[0].Time) {
                     return false;
                 }
-                if (points[^1].Time >= _data[(int)pos].Time) {
+                if (points[points.Count - 1].Time >= _data[(int)pos].Time) {
                     return false;
                 }
             }
@@ -413,7 +413,7 @@ public class SignalSimpleSorted : SignalSimple, IDataSource, IDataSourceGraph, I
                 _dataRect.Left = points[0].Time;
             }
             if (pos + points.Count == _data.Count) {
-                _dataRect.Right = points[^1].Time;
+                _dataRect.Right = points[points.Count - 1].Time;
             }
             // The series was empty before, so the value bounds start from the first new point.
             if (_data.Count == points.Count) {
@@ -488,7 +488,7 @@ public class SignalSimpleSorted : SignalSimple, IDataSource, IDataSourceGraph, I
             // Removing everything resets the bounds to a zero rectangle and stores the whole list
             // for undo.
             if (_data.Count == count) {
-                undoStack?.Add(new UndoOperation_EntireChange(this, _data));
+                undoStack?.Add(new UndoOperation_EntireChange(this, _data, null));
 
                 changes = _data.Count;
                 _data.Clear();
@@ -547,7 +547,7 @@ public class SignalSimpleSorted : SignalSimple, IDataSource, IDataSourceGraph, I
         lock (this) {
             // Clearing an empty series records no undo step and raises no event.
             if (_data.Count == 0) { return; }
-            undoStack?.Add(new UndoOperation_EntireChange(this, _data));
+            undoStack?.Add(new UndoOperation_EntireChange(this, _data, null));
 
             _data.Clear();
             _dataRect = new RectD(0, 0, 0, 0);

@@ -51,11 +51,11 @@ namespace Altalia.GraphComponent.Editor.Undo
             {
                 // Removal uses _editPosition as an index. InsertSamples takes no position, so
                 // where the samples land is up to the signal.
-                _baseSignal.RemoveSamples(_editPosition, _valueBefore.Count);
+                _baseSignal.RemoveSamples(_editPosition, _valueBefore.Count, null);
             }
             if (_valueAfter != null)
             {
-                _baseSignal.InsertSamples(_valueAfter);
+                _baseSignal.InsertSamples(_valueAfter, null);
             }
             // If the count then differs, false is returned, but the signal stays modified.
             if (_pointsCntAfter != _baseSignal.PointsCnt)
@@ -71,11 +71,11 @@ namespace Altalia.GraphComponent.Editor.Undo
 
             if (_valueAfter != null)
             {
-                _baseSignal.RemoveSamples(_editPosition, _valueAfter.Count);
+                _baseSignal.RemoveSamples(_editPosition, _valueAfter.Count, null);
             }
             if (_valueBefore != null)
             {
-                _baseSignal.InsertSamples(_valueBefore);
+                _baseSignal.InsertSamples(_valueBefore, null);
             }
             if (_pointsCntBefore != _baseSignal.PointsCnt)
             { return false; }

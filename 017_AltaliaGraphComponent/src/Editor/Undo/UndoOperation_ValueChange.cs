@@ -45,11 +45,11 @@ namespace Altalia.GraphComponent.Editor.Undo
 
             if (!float.IsNaN(_valueAfter))
             {
-                _baseSignal.InsertPoint(new DataSample(_time, _valueAfter));
+                _baseSignal.InsertPoint(new DataSample(_time, _valueAfter), null);
             }
             else
             {
-                _baseSignal.RemoveSample(_time);
+                _baseSignal.RemoveSample(_time, null);
             }
             return true;
         }
@@ -71,10 +71,10 @@ namespace Altalia.GraphComponent.Editor.Undo
 
             // If the before value is NaN, the point is removed instead of restored.
             if (!float.IsNaN(_valueBefore))
-            { return _baseSignal.InsertPoint(new DataSample(_time, _valueBefore)); }
+            { return _baseSignal.InsertPoint(new DataSample(_time, _valueBefore), null); }
             else
             {
-                _baseSignal.RemoveSample(_time);
+                _baseSignal.RemoveSample(_time, null);
             }
             return true;
         }

@@ -245,8 +245,7 @@ namespace Altalia.GraphComponent.Graph.Axes
 			var limMin = _precision/10;
 			var base1 = _GetOctaveBase(limMin);
 			var minLim = Math.Max(_minValue, base1);			// cannot show negative numbers or zeros
-			// ticks[0] is the upper display limit for this axis.
-			var maxLim = Math.Min(_maxValue, ticks[0]);	// view max limit
+			var maxLim = _maxValue;	// view max limit
 			var startBase = _GetOctaveBase(minLim);	// base for first octave (example: for 5 => (1)10)
 
 			_gridStep = Math.Abs(ValueToScreenSaturated(10*startBase) - ValueToScreen(startBase));	// pixels to 1-10

@@ -30,6 +30,7 @@ internal class YAxesScrollBar : HScrollBar
     /// <summary>Подстройка состояния полоски прокрутки (видима/невидима, размер ползунка и т.д.)</summary>
     public void UpdateState()
     {
+        if (_impl == null) return; // a resize during InitializeComponent comes before AttachTo
         int yAxesPanelPrefferedWidth = _impl.GetYAxesPanelPrefferedWidth(_yAxesPanel.DrawBuffer);
         int panelWidth = _yAxesPanel.Width;
         Enabled = yAxesPanelPrefferedWidth > panelWidth;

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 
 using Altalia.Common;
 using Altalia.DoubleBufferPanel;
-using Altalia.GraphComponent.Graph.Graphs;
 using Altalia.GraphComponent.Graph.SightPoint;
 using Altalia.Serialization;
 using Altalia.Themes;

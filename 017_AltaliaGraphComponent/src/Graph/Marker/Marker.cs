@@ -163,7 +163,7 @@ public class Marker : ISerializer, ICloneable
     {
         // Masks off the vertical bits of the combined anchor, leaving only the Left, Centre or
         // Right flag.
-        get => (AnchorX)((int)Anchor & ((int)AnchorX.Left | (int)AnchorX.Centre | (int)AnchorX.Right));
+        get => (AnchorX)((int)Anchor & ((int)AnchorX.Left | (int)AnchorX.Center | (int)AnchorX.Right));
     }
 
     /// <summary>
@@ -256,7 +256,7 @@ public class Marker : ISerializer, ICloneable
 
         // recalculate marker pos
         int halfShift = halfWidth + halfCrossSize + (AnchorY == AnchorY.Middle ? 1 : 0);
-        int halfHeightShift = halfHeight + halfCrossSize + (AnchorX == AnchorX.Centre ? 1 : 0);
+        int halfHeightShift = halfHeight + halfCrossSize + (AnchorX == AnchorX.Center ? 1 : 0);
 
         // Left anchor puts the frame to the right of the point, and Right anchor puts it to the
         // left. With no horizontal flag, x stays at the point.
@@ -264,7 +264,7 @@ public class Marker : ISerializer, ICloneable
         {
             x = x - halfWidth + halfShift;
         }
-        else if (AnchorX == AnchorX.Centre)
+        else if (AnchorX == AnchorX.Center)
         {
             x = x - halfWidth;
         }

@@ -28,7 +28,7 @@ public class MarkerPosInfo
         PointIndex = pointIndex;
         // A marker placed from a data point defaults to a frame that is centred horizontally and
         // anchored at the top.
-        Anchor = AnchorXY.Centre | AnchorXY.Top;
+        Anchor = AnchorXY.CenterTop;
     }
 
     public MarkerPosInfo(Marker marker, GraphWrapper graph, long pointIndex): this(

@@ -90,7 +90,7 @@ namespace Altalia.GraphComponent.Graph.Plotter
 			dist2 = Int32.MaxValue;
 			long iBest = -1;
 			bool forbidStaticMarkerCreation = false;
-			var anchor = AnchorXY.C;
+			var anchor = AnchorXY.CenterMiddle;
 
 			string pointAdditionalInfo;
 			lock( this )
@@ -149,7 +149,7 @@ namespace Altalia.GraphComponent.Graph.Plotter
 						if( dyAvg >= dyMin )
 						{
 							bestPt = _Data[i].MinPoint;
-							anchor = AnchorXY.C;
+							anchor = AnchorXY.CenterMiddle;
 						}
 						else
 						{
@@ -166,7 +166,7 @@ namespace Altalia.GraphComponent.Graph.Plotter
 						if( dyAvg >= dyMax )
 						{
 							bestPt = _Data[i].MaxPoint;
-							anchor = AnchorXY.D;
+							anchor = AnchorXY.Undefined;
 						}
 						else
 						{
@@ -239,7 +239,7 @@ namespace Altalia.GraphComponent.Graph.Plotter
 				GraphSampleProb[] data = null;
 				// Data is fetched outside the lock and only published through the finalizer, so
 				// drawing never sees a half-built array.
-				bool res = _dataSource.GetGraphData(xAxis, out data, asyncAbort);
+				bool res = _dataSource.GetGraphData(xAxis, ref data, asyncAbort);
 
 				fin.OnFinalize += delegate
 				{

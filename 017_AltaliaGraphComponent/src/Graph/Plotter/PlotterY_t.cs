@@ -96,7 +96,7 @@ namespace Altalia.GraphComponent.Graph.Plotter
 				spyY = -spyY;
 			PointD wp=new PointD(double.NaN,double.NaN);
 			dist2=int.MaxValue;
-			AnchorXY anchor=AnchorXY.N|AnchorXY.W;
+			AnchorXY anchor=AnchorXY.LeftTop;
 			string addstr;
 			long index;
 			// _Data is swapped under this lock by the finalize/abort callbacks of UpdateData.
@@ -144,12 +144,12 @@ namespace Altalia.GraphComponent.Graph.Plotter
 					if (psy < psy1)
 					{
 						wp=_Data[i].MinPoint;
-						anchor = AnchorXY.N|AnchorXY.W;
+						anchor = AnchorXY.LeftTop;
 					}
 					else
 					{
 						wp=_Data[i].MaxPoint;
-						anchor = AnchorXY.S|AnchorXY.W;
+						anchor = AnchorXY.LeftBottom;
 					}
 				}
 			}

@@ -752,8 +752,8 @@ namespace Altalia.GraphComponent.Graph.Axes.MeasTools
 
             // Create menu builders.
 
-            var mb1 = new MenuBuilder(items, canNavigate:true);
-            var mb2 = new MenuBuilder(itemsWithStates, canNavigate:false);
+            var mb1 = new MenuBuilder(items, closeOnItemClick:true);
+            var mb2 = new MenuBuilder(itemsWithStates, closeOnItemClick:false);
 
             // Add items.
 
@@ -893,7 +893,7 @@ namespace Altalia.GraphComponent.Graph.Axes.MeasTools
         {
             // A fresh copy of the resource image is taken each time, because the letter is painted
             // onto it.
-            button.Image = new Bitmap(Resources.XMeasTool);
+            button.Image = new Bitmap(Properties.Resources.XMeasTool);
 
             if (_buttonToolTipOverride == null)
                 button.Text = GraphControlLocalization.localiz_Menu_ShowXAxisMeasTool_Text.GetTranslation() + " " + ButtonText;

@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using Altalia.Common;
+using Altalia.GraphComponent.Signals;
+using Altalia.Signals;
+using Xunit;
+
+namespace MeterFramework.Tests.Graph
+{
+	public class SignalTests
+	{
+		/// <summary>0..10 on 100 pixels.</summary>
+		class TenPixelsPerUnit : IAxis
+		{
+			public bool Disposed { get { return false; } }
+			public void Dispose() { }
+			public double ValueToScreen(double value) { return value * 10; }
+			public double ValueToScreenSaturated(double value) { return value * 10; }
+			public double ScreenToValue(double pixel) { return pixel / 10; }
+			public double GetPixelWeight(double axisValue) { return 0.1; }
+			public int Length { get { return 100; } }
+			public double MinValue { get { return 0; } }
+			public double MaxValue { get { return 10; } }
+		}
+
+		[Fact]
+		public void SamplesInOnePixelBecomeTheirMinAndMaxAndGapsAreSkipped()
+		{
+			var signal = new SignalSimpleSorted();
+			signal.AddSamples(new List<DataSample> {
+				new DataSample(0.00, 3), new DataSample(0.02, float.NaN), new DataSample(0.04, -1), new DataSample(0.06, 2) });
+			GraphSample[] data = null;
+
+			Assert.True(signal.GetGraphData(new TenPixelsPerUnit(), ref data, null));
+
+			GraphSample column = Assert.Single(data);
+			Assert.Equal(0, column.ScreenPosX);
+			Assert.Equal(new[] { 0.04, -1 }, new[] { column.MinPoint.X, column.MinPoint.Y });
+			Assert.Equal(new[] { 0.00, 3 }, new[] { column.MaxPoint.X, column.MaxPoint.Y });
+		}
+
+		[Fact]
+		public void UnionGrowsARectangleOfNaNsToThePointsGiven()
+		{
+			var rect = new RectD(double.NaN, double.NaN, double.NaN, double.NaN).Union(3, -1).Union(5, 2);
+			Assert.Equal(new double[] { 3, 5, -1, 2 }, new[] { rect.Left, rect.Right, rect.Bottom, rect.Top });
+		}
+	}
+}

@@ -1,0 +1,33 @@
+using System.IO;
+using ValreNor.Xml;
+using Xunit;
+
+namespace MeterFramework.Tests.ValreNor
+{
+	public class XMLLibTests
+	{
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void DocumentSavedPlainOrGzippedLoadsBack(bool compress)
+		{
+			string file = Path.GetTempFileName();
+			try
+			{
+				var doc = XMLLib.CreateEmptyXml("Measurement");
+				doc.DocumentElement.AddXmlNode("Name", "Опыт 1");
+				doc.SaveXmlToFile(file, compress);
+
+				byte[] head = File.ReadAllBytes(file);
+				Assert.Equal(compress, head[0] == 0x1F && head[1] == 0x8B);
+
+				var loaded = XMLLib.LoadXmlFromFile(file);
+				Assert.Equal("Опыт 1", loaded.DocumentElement.GetXmlNode("Name").InnerText);
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+	}
+}
