@@ -6,7 +6,7 @@ using System.Threading;
 using System.Xml;
 using ValreNor;
 using ValreNor.Xml;
-using Libraries.Signals;
+using Altalia.Signals;
 using MeterFramework.Core.MathFunctions;
 using MeterFramework.Core.Signal;
 using MeterFramework.GraphNetwork;

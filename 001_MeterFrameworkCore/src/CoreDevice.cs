@@ -1,7 +1,6 @@
 namespace MeterFramework.Core
 {
     using ValreNor.Xml;
-    using Interfaces.UI;
     using MeterFramework.Core.Helpers;
 
     /// <summary>

@@ -148,7 +148,7 @@ namespace MeterFramework.Core
             }
             // Samples are pulled in chunks of 128 until FillData reports that no full chunk could
             // be produced.
-            var buffer = new System.Collections.Generic.List<Libraries.Signals.DataSample>(128);
+            var buffer = new System.Collections.Generic.List<Altalia.Signals.DataSample>(128);
             bool b;
             do
             {

@@ -4,7 +4,6 @@ namespace MeterFramework.Core
     using System.Collections.Generic;
     using System.Linq;
     using System.Xml;
-    using Interfaces.UI;
     using ValreNor;
     using ValreNor.Xml;
     using GraphNetwork;
@@ -154,16 +153,16 @@ namespace MeterFramework.Core
         {
             get
             {
-                // Idle and Ready both count as ready; states other than Stopping count toward
-                // running. With no sources ready equals i at 0, so the result is Ready.
+                // Stopped and StoppedWithError both count as ready; states other than Stopping
+                // count toward running. With no sources ready equals i at 0, so the result is Ready.
                 int ready = 0; int stopping = 0; int i = 0;
                 foreach (var source in Sources)
                 {
                     i++;
                     switch (source.Description.RunningState)
                     {
-                        case EnumRunningState.Idle:
-                        case EnumRunningState.Ready:
+                        case EnumRunningState.Stopped:
+                        case EnumRunningState.StoppedWithError:
                             ready++;
                             break;
                         case EnumRunningState.Stopping:

@@ -4,7 +4,7 @@ namespace MeterFramework.Core
     using System.Runtime.InteropServices;
     using System.Xml;
     using ValreNor.Xml;
-    using Libraries.Signals;
+    using Altalia.Signals;
 
     /// <summary>
     /// Unit holding one stored signal, filled from arrays or copied from another unit's output.

@@ -115,7 +115,7 @@ namespace MeterFramework.Core
     #region Math functions
     public interface ICoreMathFunction
     {
-        Libraries.Signals.DataSample GetSample(long index);
+        Altalia.Signals.DataSample GetSample(long index);
 
         void Reset();
 

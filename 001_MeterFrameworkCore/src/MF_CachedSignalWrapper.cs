@@ -1,6 +1,6 @@
 namespace MeterFramework.Core
 {
-    using Libraries.Signals;
+    using Altalia.Signals;
     using ValreNor;
 
     /// <summary>

@@ -2,14 +2,14 @@ using System.Collections.Generic;
 
 namespace MeterFramework.Core
 {
-    using Libraries.Signals;
-    public class MF_Helper
+    using Altalia.Signals;
+    public static class MF_Helper
     {
         /// <summary>
         /// Fills buffer with up to count samples from index start. Returns true only when all count
         /// samples were added; false means the function ran dry or start is before FirstIndex.
         /// </summary>
-        public static bool FillData(ICoreMathFunction math, List<DataSample> buffer, long start, int count)
+        public static bool FillData(this ICoreMathFunction math, List<DataSample> buffer, long start, int count)
         {
             // The buffer is cleared even when nothing is added, so the caller never appends stale
             // samples again.

@@ -30,9 +30,13 @@ namespace ValreNor
                         {
                             return t.GetTypes();
                         }
+                        catch (System.Reflection.ReflectionTypeLoadException e)
+                        {
+                            // The types that did load are kept; the ones that failed come as null.
+                            return e.Types.Where(type => type != null).ToArray();
+                        }
                         catch
                         {
-                            // An assembly whose types cannot all be loaded is skipped as a whole.
                             return Type.EmptyTypes;
                         }
                     }).ToList();

@@ -1,4 +1,4 @@
-namespace MeterFramework.Core.Core
+namespace MeterFramework.Core
 {
     /// <summary>
     /// Empty type with no members.

@@ -26,6 +26,19 @@ namespace MeterFramework.Core.Helpers
             SetLimits(min, max);
         }
 
+        void Fix(T newValue)
+        {
+            T old = _Value;
+            _Value = newValue;
+            if (_Value.CompareTo(MinValue) < 0)
+                _Value = MinValue;
+            else if (_Value.CompareTo(MaxValue) > 0)
+                _Value = MaxValue;
+            // As in SettingsAsCode: raised also when the request was clamped.
+            if (_Value.CompareTo(old) != 0 || _Value.CompareTo(newValue) != 0)
+                EmitOnChanged();
+        }
+
         void EmitOnChanged()
         {
             DelegateOnChange tmp = OnChange;

@@ -1,7 +1,7 @@
 using System;
 using ValreNor;
 using ValreNor.Math;
-using MeterFramework.Libraries.Signals;
+using Altalia.Signals;
 
 namespace MeterFramework.Core.MathFunctions
 {

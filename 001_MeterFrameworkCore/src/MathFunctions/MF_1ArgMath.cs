@@ -12,7 +12,7 @@ namespace MeterFramework.Core.MathFunctions
         {
             _Operation = operation;
         }
-        protected override float Calculate(Libraries.Signals.DataSample value)
+        protected override float Calculate(Altalia.Signals.DataSample value)
         {
             return _Operation(value.Value);
         }
@@ -25,7 +25,7 @@ namespace MeterFramework.Core.MathFunctions
         public MF_Sign(ICoreMathFunction arg) : base(arg)
         {
         }
-        protected override float Calculate(Libraries.Signals.DataSample value)
+        protected override float Calculate(Altalia.Signals.DataSample value)
         {
             // Math.Sign throws on NaN values.
             return Math.Sign(value.Value);
@@ -39,7 +39,7 @@ namespace MeterFramework.Core.MathFunctions
         public MF_Time(ICoreMathFunction arg) : base(arg)
         {
         }
-        protected override float Calculate(Libraries.Signals.DataSample value)
+        protected override float Calculate(Altalia.Signals.DataSample value)
         {
             // Time is narrowed to float, so precision is lost for large times.
             return (float)value.Time;

@@ -68,7 +68,7 @@ namespace MeterFramework.Core.MathFunctions
         /// <summary>
         ///     Метод, который фильтрует текущий отсчёт
         /// </summary>
-        protected override Libraries.Signals.DataSample CalculateSample()
+        protected override Altalia.Signals.DataSample CalculateSample()
         {
             var sample = _Argument.GetSample(_ArgPos);
             // The first sample has no predecessor to measure dt from, so it passes through
@@ -78,7 +78,7 @@ namespace MeterFramework.Core.MathFunctions
                 _yCache.Enqueue(sample.Value);
                 return sample;
             }
-            var lastsample = (Libraries.Signals.DataSample)LastInCache(0);
+            var lastsample = (Altalia.Signals.DataSample)LastInCache(0);
 
             var dt = Math.Abs(sample.Time - lastsample.Time);
             // Duplicate or unordered timestamps give no usable rate. The sample is returned raw

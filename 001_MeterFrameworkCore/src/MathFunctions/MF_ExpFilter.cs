@@ -1,4 +1,4 @@
-using Libraries.Signals;
+using Altalia.Signals;
 using ValreNor;
 using System;
 

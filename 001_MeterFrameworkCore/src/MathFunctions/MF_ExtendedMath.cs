@@ -1,4 +1,4 @@
-using Libraries.Signals;
+using Altalia.Signals;
 
 namespace MeterFramework.Core.MathFunctions
 {

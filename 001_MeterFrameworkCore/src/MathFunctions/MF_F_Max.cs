@@ -14,7 +14,7 @@ namespace MeterFramework.Core.MathFunctions
         #region Protected Methods
         protected override float CalculateOnFrame(long begpos, long endpos)
         {
-            var sample = (Libraries.Signals.DataSample)_Argument.GetSample(begpos);
+            var sample = (Altalia.Signals.DataSample)_Argument.GetSample(begpos);
             var val = sample.Value;
             for (var idx = begpos + 1; idx <= endpos; idx++)
             {

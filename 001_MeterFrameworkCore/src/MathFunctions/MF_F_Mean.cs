@@ -14,8 +14,8 @@ namespace MeterFramework.Core.MathFunctions
         #region Protected Methods
         protected override float CalculateOnFrame(long begpos, long endpos)
         {
-            var sample = (Libraries.Signals.DataSample)_Argument.GetSample(begpos);
-            var lastsample = (Libraries.Signals.DataSample)_Argument.GetSample(endpos);
+            var sample = (Altalia.Signals.DataSample)_Argument.GetSample(begpos);
+            var lastsample = (Altalia.Signals.DataSample)_Argument.GetSample(endpos);
 
             var dt = (lastsample.Time - sample.Time);
             // A zero or backward time span returns the last value and avoids dividing by zero.
@@ -24,7 +24,7 @@ namespace MeterFramework.Core.MathFunctions
             double sum = 0;
             for (var idx = begpos + 1; idx <= endpos; idx++)
             {
-                lastsample = (Libraries.Signals.DataSample)_Argument.GetSample(idx);
+                lastsample = (Altalia.Signals.DataSample)_Argument.GetSample(idx);
                 var dt1 = (lastsample.Time - sample.Time);
                 // Trapezoid integral of the value over time. Dividing by the total span gives the
                 // time-weighted mean.

@@ -16,8 +16,8 @@ namespace MeterFramework.Core.MathFunctions
         #region Protected Methods
         protected override float CalculateOnFrame(long begpos, long endpos)
         {
-            var sample = (Libraries.Signals.DataSample)_Argument.GetSample(begpos);
-            var lastsample = (Libraries.Signals.DataSample)_Argument.GetSample(endpos);
+            var sample = (Altalia.Signals.DataSample)_Argument.GetSample(begpos);
+            var lastsample = (Altalia.Signals.DataSample)_Argument.GetSample(endpos);
 
             var dt = lastsample.Time - sample.Time;
             // Returns the last value when the window has no positive time span.
@@ -26,7 +26,7 @@ namespace MeterFramework.Core.MathFunctions
             double sum = 0;
             for (var idx = begpos + 1; idx <= endpos; idx++)
             {
-                lastsample = (Libraries.Signals.DataSample)_Argument.GetSample(idx);
+                lastsample = (Altalia.Signals.DataSample)_Argument.GetSample(idx);
                 var dt1 = lastsample.Time - sample.Time;
                 // Trapezoid integral of the squared value. The time-weighted mean square divided
                 // by the span gives the RMS.

@@ -16,8 +16,8 @@ namespace MeterFramework.Core.MathFunctions
         #region Protected Methods
         protected override float CalculateOnFrame(long begpos, long endpos)
         {
-            var sample = (Libraries.Signals.DataSample)_Argument.GetSample(begpos);
-            var lastsample = (Libraries.Signals.DataSample)_Argument.GetSample(endpos);
+            var sample = (Altalia.Signals.DataSample)_Argument.GetSample(begpos);
+            var lastsample = (Altalia.Signals.DataSample)_Argument.GetSample(endpos);
 
             var dt = (lastsample.Time - sample.Time);
             // A window with no positive time span returns the last value instead of dividing by
@@ -28,7 +28,7 @@ namespace MeterFramework.Core.MathFunctions
             double sum2 = 0;
             for (var idx = begpos + 1; idx <= endpos; idx++)
             {
-                lastsample = (Libraries.Signals.DataSample)_Argument.GetSample(idx);
+                lastsample = (Altalia.Signals.DataSample)_Argument.GetSample(idx);
                 // Trapezoid rule over time, so uneven sample spacing is weighted correctly. Half
                 // of dt is applied here once for both sums.
                 var dt1 = (lastsample.Time - sample.Time) * 0.5;

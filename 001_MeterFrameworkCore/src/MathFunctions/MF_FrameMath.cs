@@ -54,7 +54,7 @@ namespace MeterFramework.Core.MathFunctions
         /// <returns>Результат вычисления функции на заданном фрейме</returns>
         protected abstract float CalculateOnFrame(long begpos, long endpos);
 
-        protected override Libraries.Signals.DataSample CalculateSample()
+        protected override Altalia.Signals.DataSample CalculateSample()
         {
             var endpos = _ArgPos;
             // With a centred frame, the window ends half a frame ahead. For FrameSize 21 it runs

@@ -13,17 +13,17 @@ namespace MeterFramework.Core.MathFunctions
         #endregion
 
         #region Protected Methods
-        protected override Libraries.Signals.DataSample CalculateSample()
+        protected override Altalia.Signals.DataSample CalculateSample()
         {
             var sample = _Argument.GetSample(_ArgPos);
             // The first sample of a block starts the integral at 0.
-            if (!HasData) return new Libraries.Signals.DataSample(sample.Time, 0);
+            if (!HasData) return new Altalia.Signals.DataSample(sample.Time, 0);
             var prevsample = _Argument.GetSample(_ArgPos - 1);
             // Adds one trapezoid to the previous output. For example, values 1 and 3 over 0.5 s
             // add 1.0.
             var val = _Cache.Tail.Value + (float)(0.5 * (sample.Value + prevsample.Value) * (sample.Time - prevsample.Time));
 
-            return new Libraries.Signals.DataSample(sample.Time, val);
+            return new Altalia.Signals.DataSample(sample.Time, val);
         }
         #endregion
     }

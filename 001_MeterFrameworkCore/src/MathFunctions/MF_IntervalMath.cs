@@ -1,5 +1,3 @@
-using Libraries.Signals;
-
 namespace MeterFramework.Core.MathFunctions
 {
     /// <summary>

@@ -8,7 +8,7 @@ namespace MeterFramework.Core.MathFunctions
     public class MF_Min : MF_IntervalMath
     {
         #region Variables declaration
-        private Libraries.Signals.DataSample _minSample;
+        private Altalia.Signals.DataSample _minSample;
         #endregion
         #region Constructor
         public MF_Min(ICoreMathFunction arg) : base(arg) { }
@@ -16,7 +16,7 @@ namespace MeterFramework.Core.MathFunctions
         #endregion
 
         #region Protected Methods
-        protected override Libraries.Signals.DataSample CalculateSample()
+        protected override Altalia.Signals.DataSample CalculateSample()
         {
             var sample = _Argument.GetSample(_ArgPos);
             // The first sample of a block starts the running minimum.
@@ -38,7 +38,7 @@ namespace MeterFramework.Core.MathFunctions
     public class MF_MinTime : MF_IntervalMath
     {
         #region Variables declaration
-        private Libraries.Signals.DataSample _minSample;
+        private Altalia.Signals.DataSample _minSample;
         #endregion
         #region Constructor
         public MF_MinTime(ICoreMathFunction arg) : base(arg) { }
@@ -46,7 +46,7 @@ namespace MeterFramework.Core.MathFunctions
         #endregion
 
         #region Protected Methods
-        protected override Libraries.Signals.DataSample CalculateSample()
+        protected override Altalia.Signals.DataSample CalculateSample()
         {
             var sample = _Argument.GetSample(_ArgPos);
             if (!HasData)
@@ -68,7 +68,7 @@ namespace MeterFramework.Core.MathFunctions
     public class MF_Max : MF_IntervalMath
     {
         #region Variables declaration
-        private Libraries.Signals.DataSample _maxSample;
+        private Altalia.Signals.DataSample _maxSample;
         #endregion
         #region Constructor
         public MF_Max(ICoreMathFunction arg) : base(arg) { }
@@ -76,7 +76,7 @@ namespace MeterFramework.Core.MathFunctions
         #endregion
 
         #region Protected Methods
-        protected override Libraries.Signals.DataSample CalculateSample()
+        protected override Altalia.Signals.DataSample CalculateSample()
         {
             var sample = _Argument.GetSample(_ArgPos);
             if (!HasData)
@@ -96,14 +96,14 @@ namespace MeterFramework.Core.MathFunctions
     public class MF_MaxTime : MF_IntervalMath
     {
         #region Variables declaration
-        private Libraries.Signals.DataSample _maxSample;
+        private Altalia.Signals.DataSample _maxSample;
         #endregion
         #region Constructor
         public MF_MaxTime(ICoreMathFunction arg) : base(arg) { }
         public MF_MaxTime(ICoreMathFunction arg, double tbeg, double tend) : base(arg, tbeg, tend) { }
         #endregion
         #region Protected Methods
-        protected override Libraries.Signals.DataSample CalculateSample()
+        protected override Altalia.Signals.DataSample CalculateSample()
         {
             var sample = _Argument.GetSample(_ArgPos);
             if (!HasData)
@@ -125,8 +125,8 @@ namespace MeterFramework.Core.MathFunctions
     public class MF_Range : MF_IntervalMath
     {
         #region Variables declaration
-        private Libraries.Signals.DataSample _minSample;
-        private Libraries.Signals.DataSample _maxSample;
+        private Altalia.Signals.DataSample _minSample;
+        private Altalia.Signals.DataSample _maxSample;
         #endregion
 
         #region Constructor
@@ -134,7 +134,7 @@ namespace MeterFramework.Core.MathFunctions
         public MF_Range(ICoreMathFunction arg, double tbeg, double tend) : base(arg, tbeg, tend) { }
         #endregion
         #region Protected Methods
-        protected override Libraries.Signals.DataSample CalculateSample()
+        protected override Altalia.Signals.DataSample CalculateSample()
         {
             var sample = _Argument.GetSample(_ArgPos);
             if (!HasData)

@@ -1,9 +1,8 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Libraries.Signals;
+using Altalia.Signals;
 using ValreNor;
-using ValreNor.DSP.Interpolation;
 
 namespace MeterFramework.Core.MathFunctions
 {

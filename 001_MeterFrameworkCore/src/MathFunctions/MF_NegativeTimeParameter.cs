@@ -1,4 +1,3 @@
-using Libraries.Signals;
 using ValreNor;
 using MeterFramework.Core.MathFunctions;
 

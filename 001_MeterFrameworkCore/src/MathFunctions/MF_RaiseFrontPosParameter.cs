@@ -1,5 +1,4 @@
 using System;
-using Libraries.Signals;
 using ValreNor;
 using MeterFramework.Core.MathFunctions;
 

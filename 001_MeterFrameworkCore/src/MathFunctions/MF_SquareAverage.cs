@@ -31,7 +31,7 @@ namespace MeterFramework.Core.MathFunctions
         #endregion
 
         #region Protected Methods
-        protected override Libraries.Signals.DataSample CalculateSample()
+        protected override Altalia.Signals.DataSample CalculateSample()
         {
             var smpl = _Argument.GetSample(_ArgPos);
             // The squaring is done in float before widening into the double sum.
@@ -54,7 +54,7 @@ namespace MeterFramework.Core.MathFunctions
         #endregion
 
         #region Protected Methods
-        protected override Libraries.Signals.DataSample CalculateSample()
+        protected override Altalia.Signals.DataSample CalculateSample()
         {
             var smpl = base.CalculateSample();
             smpl.Value = (float)Math.Sqrt(smpl.Value);

@@ -29,7 +29,7 @@ namespace MeterFramework.Core.MathFunctions
 
         #endregion
         #region Protected Methods
-        protected override Libraries.Signals.DataSample CalculateSample()
+        protected override Altalia.Signals.DataSample CalculateSample()
         {
             var smpl = _Argument.GetSample(_ArgPos);
             _Sum += smpl.Value;

@@ -1,6 +1,6 @@
 using System;
 using ValreNor;
-using MeterFramework.Libraries.Signals;
+using Altalia.Signals;
 
 namespace MeterFramework.Core.MathFunctions
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Libraries.Signals;
+using Altalia.Signals;
 using ValreNor;
 
 namespace MeterFramework.Core.MathFunctions

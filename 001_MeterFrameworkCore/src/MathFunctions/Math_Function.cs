@@ -1,5 +1,5 @@
 using ValreNor;
-using Libraries.Signals;
+using Altalia.Signals;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -23,6 +23,10 @@ namespace MeterFramework.Core.RawDataConverters
             _ABSPos = absPos;
             _LastPos = lastPos;
         }
+        public void Init()
+        {
+            Init(0, 0);
+        }
         public float TickFactor
         {
             get;

@@ -9,18 +9,18 @@ namespace MeterFramework.Core.Signal
     /// * IDataSourceGraph, IDataSourceSimple, IDataSourceTable
     /// Также осуществляет поддержку линейного преобразования значений отсчетов сигнала 
     /// </summary>
-    public abstract class BaseSignal : Libraries.Signals.IDataSource, Libraries.Signals.IDataSourceGraph, Libraries.Signals.IDataSourceSimple, Libraries.Signals.IDataSourceTable
+    public abstract class BaseSignal : Altalia.Signals.IDataSource, Altalia.Signals.IDataSourceGraph, Altalia.Signals.IDataSourceSimple, Altalia.Signals.IDataSourceTable
     {
 
         /// <summary>
         /// пустой заглушка
         /// </summary>
-        protected static Libraries.Signals.DataSourceEmpty EmptyGraphSignal = new Libraries.Signals.DataSourceEmpty();
+        protected static Altalia.Signals.DataSourceEmpty EmptyGraphSignal = new Altalia.Signals.DataSourceEmpty();
 
         /// <summary>
         /// Активный сигнал
         /// </summary>
-        public abstract Libraries.Signals.ISignalFreeTime ActiveSignal { get; }
+        public abstract Altalia.Signals.ISignalFreeTime ActiveSignal { get; }
         /// <summary>
         /// Общее число сигналов
         /// </summary>
@@ -40,7 +40,12 @@ namespace MeterFramework.Core.Signal
         /// <summary>
         /// Доступ к сигналу 
         /// </summary>
-        public abstract Libraries.Signals.ISignalFreeTime Signal(int idx);
+        public abstract Altalia.Signals.ISignalFreeTime Signal(int idx);
+
+        /// <summary>
+        /// Сигнал с исходными данными (индекс 0)
+        /// </summary>
+        public Altalia.Signals.ISignalFreeTime Signal() { return Signal(0); }
 
         /// <summary>
         /// Признак того что сигнал уже открыт (или создан)
@@ -159,7 +164,7 @@ namespace MeterFramework.Core.Signal
                 long nPointIndex = 0;// индекс первой точки, которую будем запрашивать 
 
                 //цикл чтения по N точек
-                Libraries.Signals.DataSample[] data = null;
+                Altalia.Signals.DataSample[] data = null;
                 // Reads 1024 samples per call until GetTableData fails or returns nothing. Each
                 // line is time and value separated by a tab, written with the current culture.
                 while (GetTableData(nPointIndex, nMaxBufferSize, ref data))
@@ -180,11 +185,11 @@ namespace MeterFramework.Core.Signal
         //////////////////////////////////////////////////////////////////////////
         // линейное преобразование
         //////////////////////////////////////////////////////////////////////////
-        public Libraries.Signals.LinearTransform LinearTransform
+        public Altalia.Signals.LinearTransform LinearTransform
         {
             // When closed, returns a default transform and ignores assignments. Only signal 0
             // carries the transform, even for several signals.
-            get { if (IsOpened) return Signal(0).Transform; else return new Libraries.Signals.LinearTransform(); }
+            get { if (IsOpened) return Signal(0).Transform; else return new Altalia.Signals.LinearTransform(); }
             set { if (IsOpened) Signal(0).Transform = value; }
         }
 
@@ -259,7 +264,7 @@ namespace MeterFramework.Core.Signal
         /// <summary>
         /// Для удобства доступа к сигналу (так можно работать и в случае нескольких сигналов - в этом случае будет только к одному)
         /// </summary>
-        protected Libraries.Signals.IDataSource DataSource
+        protected Altalia.Signals.IDataSource DataSource
         { get { return (this.ActiveSignal != null) ? this.ActiveSignal : EmptyGraphSignal; } }
 
         public void Clear()
@@ -269,7 +274,7 @@ namespace MeterFramework.Core.Signal
                 this.Signal(i).Clear(false);
         }
         //IDataSourceTable
-        public bool GetTableData(long fromIndex, int count, ref Libraries.Signals.DataSample[] data)
+        public bool GetTableData(long fromIndex, int count, ref Altalia.Signals.DataSample[] data)
         {
             return DataSource.GetTableData(fromIndex, count, ref data);
         }
@@ -290,16 +295,16 @@ namespace MeterFramework.Core.Signal
         }
 
         //IDataSourceSimple
-        public void GetDataRange(out Libraries.Signals.RectD full_data_range, out Libraries.Signals.RectD sensor_range)
+        public void GetDataRange(out Altalia.Signals.RectD full_data_range, out Altalia.Signals.RectD sensor_range)
         {
             DataSource.GetDataRange(out full_data_range, out sensor_range);
             // перекрытие значения для Y
             if (!double.IsNaN(_maxY) && !double.IsNaN(_minY))
-                sensor_range = new Libraries.Signals.RectD(0, 0, _minY, _maxY);
+                sensor_range = new Altalia.Signals.RectD(0, 0, _minY, _maxY);
         }
 
         //IDataSourceGraph
-        public bool GetGraphData(Libraries.Signals.IAxis axis, ref Libraries.Signals.GraphSample[] data_samples, Libraries.Signals.AbortFlag asyncAbort)
+        public bool GetGraphData(Altalia.Signals.IAxis axis, ref Altalia.Signals.GraphSample[] data_samples, Altalia.Signals.AbortFlag asyncAbort)
         {
             return DataSource.GetGraphData(axis, ref data_samples, asyncAbort);
         }
@@ -315,7 +320,7 @@ namespace MeterFramework.Core.Signal
 
 
         //IDataSource
-        public event Libraries.Signals.SignalAbstractEventDelegate OnDataChanged
+        public event Altalia.Signals.SignalAbstractEventDelegate OnDataChanged
         {
             // Subscriptions are dropped, so handlers never fire.
             add { /*нет смысла, UI сам обновляется при вызове всяких Invalidate */}
@@ -329,7 +334,7 @@ namespace MeterFramework.Core.Signal
         /// <summary>
         /// Возвращает первый отсчет данных
         /// </summary>
-        public static Libraries.Signals.DataSample GetFirstSample(Libraries.Signals.IDataSource src)
+        public static Altalia.Signals.DataSample GetFirstSample(Altalia.Signals.IDataSource src)
         {
             return GetSample(src, 0);
         }
@@ -337,12 +342,12 @@ namespace MeterFramework.Core.Signal
         /// <summary>
         /// Возвращает последний отсчет данных
         /// </summary>
-        public static Libraries.Signals.DataSample GetLastSample(Libraries.Signals.IDataSource src)
+        public static Altalia.Signals.DataSample GetLastSample(Altalia.Signals.IDataSource src)
         {
             long N = src.PointsCnt;
             // An empty source gives (NaN, NaN) instead of throwing, unlike GetFirstSample.
             if (N < 1)
-                return new Libraries.Signals.DataSample(double.NaN, float.NaN);
+                return new Altalia.Signals.DataSample(double.NaN, float.NaN);
 
             return GetSample(src, N - 1);
         }
@@ -350,12 +355,12 @@ namespace MeterFramework.Core.Signal
         /// <summary>
         /// Чтение отсчета по индексу. Возвращает 1 - отсчет, если операция успешна, иначе - исключение
         /// </summary>
-        public static Libraries.Signals.DataSample GetSample(Libraries.Signals.IDataSource src, long index)
+        public static Altalia.Signals.DataSample GetSample(Altalia.Signals.IDataSource src, long index)
         {
             if (index < 0 || index >= src.PointsCnt)
                 throw new System.IndexOutOfRangeException("An index out of range [0,Signal.PointsCnt]");
 
-            Libraries.Signals.DataSample[] data = new Libraries.Signals.DataSample[1];
+            Altalia.Signals.DataSample[] data = new Altalia.Signals.DataSample[1];
             if (!src.GetTableData(index, 1, ref data) || data.Length != 1)
                 throw new Exception("Read signal data error");
 
@@ -366,14 +371,14 @@ namespace MeterFramework.Core.Signal
         /// <summary>
         /// Копирование сигнала в другой (удаляет предыдущее содержимое)
         /// </summary>
-        public static void CopySignal(Libraries.Signals.IDataSource src, Libraries.Signals.ISignalFreeTime dest)
+        public static void CopySignal(Altalia.Signals.IDataSource src, Altalia.Signals.ISignalFreeTime dest)
         {
             dest.Clear();
 
             long nFromPointIndex = 0;
             // Copies in blocks of 4096 samples; dest is cleared first, so its old content is lost.
             const long N = 4096;// шаг чтения за один вызов
-            Libraries.Signals.DataSample[] data = null;
+            Altalia.Signals.DataSample[] data = null;
 
             while (src.GetTableData(nFromPointIndex, (int)N, ref data))
             {
@@ -389,14 +394,14 @@ namespace MeterFramework.Core.Signal
         /// <summary>
         /// Копирование сигнала с обрезкой в другой (удаляет предыдущее содержимое)
         /// </summary>
-        public static void CopySignal(Libraries.Signals.IDataSource src, Libraries.Signals.ISignalFreeTime dest, double begTime, double endTime)
+        public static void CopySignal(Altalia.Signals.IDataSource src, Altalia.Signals.ISignalFreeTime dest, double begTime, double endTime)
         {
             dest.Clear();
 
             // находим с которой точки начинать копировать. не сдвигаем на левый т.к. может в этой точке еще попадает на интервал
             long nFromPointIndex = src.FindPointByX(begTime);
             const int N = 4096;// шаг чтения за один вызов
-            Libraries.Signals.DataSample[] data = null;
+            Altalia.Signals.DataSample[] data = null;
 
             while (src.GetTableData(nFromPointIndex, N, ref data))
             {
@@ -420,7 +425,7 @@ namespace MeterFramework.Core.Signal
         // утилиты для добавления в выбранные
         //////////////////////////////////////////////////////////////////////////
 
-        public static Libraries.Signals.AddSamplesResult AddSamples(Libraries.Signals.ISignalFreeTime signal, Libraries.Signals.DataSample[] samples, int start, int count)
+        public static Altalia.Signals.AddSamplesResult AddSamples(Altalia.Signals.ISignalFreeTime signal, Altalia.Signals.DataSample[] samples, int start, int count)
         {
             if (samples == null)
                 throw new ArgumentNullException("samples");
@@ -430,7 +435,7 @@ namespace MeterFramework.Core.Signal
             // count is clamped to the samples left. Example: Length 10, start 7, count 5 gives 3.
             count = ValreNor.MathLib.Bound(count, 0, samples.Length - start);
 
-            var sampleList = new List<Libraries.Signals.DataSample>(count);
+            var sampleList = new List<Altalia.Signals.DataSample>(count);
             for (int i = 0; i < count; i++)
                 sampleList.Add(samples[start + i]);
 
@@ -438,21 +443,21 @@ namespace MeterFramework.Core.Signal
         }
 
 
-        public static Libraries.Signals.AddSamplesResult AddXY(Libraries.Signals.ISignalFreeTime signal, double x, float y)
+        public static Altalia.Signals.AddSamplesResult AddXY(Altalia.Signals.ISignalFreeTime signal, double x, float y)
         {
-            return signal.AddSamples(new Libraries.Signals.DataSample(x, y));
+            return signal.AddSamples(new Altalia.Signals.DataSample(x, y));
         }
 
-        public static Libraries.Signals.AddSamplesResult AddData(Libraries.Signals.ISignalFreeTime signal, double firstX, double deltaX, float[] yArray)
+        public static Altalia.Signals.AddSamplesResult AddData(Altalia.Signals.ISignalFreeTime signal, double firstX, double deltaX, float[] yArray)
         {
             if (yArray == null || yArray.Length < 1)
-                return new Libraries.Signals.AddSamplesResult();
+                return new Altalia.Signals.AddSamplesResult();
 
-            List<Libraries.Signals.DataSample> sampleList = new List<Libraries.Signals.DataSample>(yArray.Length);
+            List<Altalia.Signals.DataSample> sampleList = new List<Altalia.Signals.DataSample>(yArray.Length);
             for (int i = 0; i < yArray.Length; i++)
             {
                 // The times are firstX + i*deltaX, built by repeated addition.
-                sampleList.Add(new Libraries.Signals.DataSample(firstX, yArray[i]));
+                sampleList.Add(new Altalia.Signals.DataSample(firstX, yArray[i]));
                 firstX += deltaX;
             }
 

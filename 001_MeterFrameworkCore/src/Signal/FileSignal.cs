@@ -6,18 +6,18 @@ namespace MeterFramework.Core.Signal
 {
     public class FileSignal : BaseSignal
     {
-        private Libraries.Signals.SignalFreeTime _signal;
+        private Altalia.Signals.SignalFreeTime _signal;
 
         /// <summary>
         /// Активный сигнал
         /// </summary>
-        public override Libraries.Signals.ISignalFreeTime ActiveSignal { get { return _signal; } }
+        public override Altalia.Signals.ISignalFreeTime ActiveSignal { get { return _signal; } }
 
         /// <summary>
         /// Общее число сигналов
         /// </summary>
         public override int SignalCount { get { return 1; } }
-        public override Libraries.Signals.ISignalFreeTime Signal(int idx) { return _signal; }
+        public override Altalia.Signals.ISignalFreeTime Signal(int idx) { return _signal; }
 
         /// <summary>
         /// Признак того что сигнал уже открыт (или создан)
@@ -29,7 +29,7 @@ namespace MeterFramework.Core.Signal
         /// </summary>
         protected override void CreateSignals()
         {
-            _signal = Libraries.Signals.SignalFreeTime.CreateNewSignal("Signal", "", FileMask, 128 * 1024);
+            _signal = Altalia.Signals.SignalFreeTime.CreateNewSignal("Signal", "", FileMask, 128 * 1024);
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace MeterFramework.Core.Signal
             try
             {
                 bool wasRestored;
-                _signal = Libraries.Signals.SignalFreeTime.OpenSignal("Signal", "", FileMask, true, 128 * 1024, out wasRestored);
+                _signal = Altalia.Signals.SignalFreeTime.OpenSignal("Signal", "", FileMask, true, 128 * 1024, out wasRestored);
             }
             catch (Exception e)
             {
@@ -101,7 +101,7 @@ namespace MeterFramework.Core.Signal
 
         public string FileMask
         {
-            get { return this.StorageDir + "\\" + FileNameMask; }
+            get { return System.IO.Path.Combine(this.StorageDir, FileNameMask); }
         }
 
         protected string GetFileName(int i)

@@ -6,7 +6,7 @@ namespace MeterFramework.Core.Signal
 {
     public class MultiSignal : BaseSignal
     {
-        private readonly Libraries.Signals.SignalFreeTime[] _signals;
+        private readonly Altalia.Signals.SignalFreeTime[] _signals;
         private int _activeSignalIdx;
 
         /// <summary>
@@ -18,7 +18,7 @@ namespace MeterFramework.Core.Signal
             if (count < 1)
                 throw new ArgumentOutOfRangeException("count");
 
-            _signals = new Libraries.Signals.SignalFreeTime[count];
+            _signals = new Altalia.Signals.SignalFreeTime[count];
             _activeSignalIdx = 0;// активный по умолчанию
         }
 
@@ -34,13 +34,13 @@ namespace MeterFramework.Core.Signal
         /// <summary>
         /// Активный сигнал
         /// </summary>
-        public override Libraries.Signals.ISignalFreeTime ActiveSignal { get { return _signals[_activeSignalIdx]; } }
+        public override Altalia.Signals.ISignalFreeTime ActiveSignal { get { return _signals[_activeSignalIdx]; } }
 
         /// <summary>
         /// Общее число сигналов
         /// </summary>
         public override int SignalCount { get { return _signals.Length; } }
-        public override Libraries.Signals.ISignalFreeTime Signal(int idx) { return _signals[idx]; }
+        public override Altalia.Signals.ISignalFreeTime Signal(int idx) { return _signals[idx]; }
 
         /// <summary>
         /// Признак того что сигнал уже открыт (или создан)
@@ -55,13 +55,13 @@ namespace MeterFramework.Core.Signal
         {
             // Each channel gets its own file mask built from its index; 128*1024 is passed to the
             // library unchanged.
-            _signals[i] = Libraries.Signals.SignalFreeTime.CreateNewSignal("Signal", "", FileMask(i), 128 * 1024);
+            _signals[i] = Altalia.Signals.SignalFreeTime.CreateNewSignal("Signal", "", FileMask(i), 128 * 1024);
         }
 
         bool OpenSignal(int i)
         {
             bool wasRestored;
-            _signals[i] = Libraries.Signals.SignalFreeTime.OpenSignal("Signal", "", FileMask(i), true, 128 * 1024, out wasRestored);
+            _signals[i] = Altalia.Signals.SignalFreeTime.OpenSignal("Signal", "", FileMask(i), true, 128 * 1024, out wasRestored);
             return wasRestored;
         }
 
@@ -159,7 +159,7 @@ namespace MeterFramework.Core.Signal
 
         private string FileMask(int fileIdx)
         {
-            return this.StorageDir + "\\" + FileNameMask(fileIdx);
+            return System.IO.Path.Combine(this.StorageDir, FileNameMask(fileIdx));
         }
 
         /// <summary>
@@ -202,23 +202,23 @@ namespace MeterFramework.Core.Signal
         // отдельные методы для IMultiSignal
         //////////////////////////////////////////////////////////////////////////
 
-        public Libraries.Signals.DataSample GetFirstSample()
+        public Altalia.Signals.DataSample GetFirstSample()
         {
             return GetSample(0);
         }
 
-        public Libraries.Signals.DataSample GetLastSample()
+        public Altalia.Signals.DataSample GetLastSample()
         {
             // On an empty signal the index is -1, so this throws.
             return GetSample(PointsCnt - 1);
         }
 
-        public Libraries.Signals.DataSample GetSample(long index)
+        public Altalia.Signals.DataSample GetSample(long index)
         {
             if (index < 0 || index >= PointsCnt)
                 throw new System.IndexOutOfRangeException("An index out of range [0,Signal.PointsCnt]");
 
-            Libraries.Signals.DataSample[] data = new Libraries.Signals.DataSample[1];
+            Altalia.Signals.DataSample[] data = new Altalia.Signals.DataSample[1];
             if (!this.GetTableData(index, 1, ref data) || data.Length != 1)
                 throw new Exception("Read signal data error");
 

@@ -24,6 +24,14 @@ namespace ValreNor.Math
         {
         }
 
+        /// <summary>
+        /// |z|.
+        /// </summary>
+        public double Magnitude
+        {
+            get { return System.Math.Sqrt(Re * Re + Im * Im); }
+        }
+
         public static Complex Sqr(Complex z)
         {
             return z * z;

@@ -1,4 +1,4 @@
-using Libraries.Signals;
+using Altalia.Signals;
 using MeterFramework.Core.MathFunctions;
 
 namespace MeterFramework.Core.MathFunctions._1ArgOperation
