@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Xml;
+using ValreNor;
 using ValreNor.Xml;
 
 namespace BrireDex.Theme

@@ -9,9 +9,10 @@ namespace BrireDex.Theme
     using System.Drawing;
     using Aga.Controls.Tree;
     using Aga.Controls.Tree.NodeControls;
+    using ValreNor;
     using ValreNor.Controls;
     using BrireDex.Theme.Controls;
-    using Libraries.Globalization;
+    using Altalia.Globalization;
     using Properties;
 
     public class ThemeDialog:Form
@@ -206,6 +207,23 @@ namespace BrireDex.Theme
 
         private void _TreeViewAdv_NodeMouseClick(object sender, TreeNodeAdvMouseEventArgs e)
         {
+            // A right click opens the context menu on the node it selected.
+            if (e.Button != MouseButtons.Right) return;
+            TreeNodeNode treenode = e.Node.Tag as TreeNodeNode;
+            if (treenode == null) return;
+            this.PrepareContextMenu(treenode);
+            this._ContextMenuStrip.Show(this._TreeViewAdv, e.Location);
+        }
+
+        /// <summary>
+        /// The id itself when the group holds no node of that id, else the id with the first free number, e.g.
+        /// "Цвет 2".
+        /// </summary>
+        private static String FreeID(BaseTreeNode group, String id)
+        {
+            String result = id;
+            for (int i = 2; group.Contains(result); i++) result = id + " " + i;
+            return result;
         }
 
         private void PrepareContextMenu(TreeNodeNode node)
@@ -236,8 +254,12 @@ namespace BrireDex.Theme
         {
             TreeNodeNode treenode = this._TreeViewAdv.SelectedNode.Tag as TreeNodeNode;
             if (treenode == null) return;
-            // Removes the selected node from its parent in the tree model.
-            treenode.Parent.Nodes.Remove(treenode);
+            // The root is the edited theme itself and has no group to leave.
+            TreeNodeNode parent = treenode.Parent as TreeNodeNode;
+            if (parent == null) return;
+            // Removes the selected node from its group in the theme and in the tree model.
+            parent.SourceNode.Remove(treenode.ID);
+            parent.Nodes.Remove(treenode);
         }
 
         private void _MenuItemSave_Click(object sender, EventArgs e)
@@ -261,6 +283,8 @@ namespace BrireDex.Theme
             this.LoadTheme("Открыть тему", out id, out newTheme, out app_id, out version);
             if (newTheme == null) return;
             // The loaded theme is attached as a child of the selected group, named after its file.
+            id = FreeID(treenode.SourceNode, id);
+            treenode.SourceNode.Add(id, newTheme);
             this.AddNode(treenode, id, newTheme);
         }
 
@@ -269,7 +293,9 @@ namespace BrireDex.Theme
             TreeNodeNode treenode = this._TreeViewAdv.SelectedNode.Tag as TreeNodeNode;
             if (treenode == null || treenode.IsLeaf) return;
             ThemeColorV3 color = new ThemeColorV3();
-            this.AddNode(treenode, "Цвет", color);
+            String id = FreeID(treenode.SourceNode, "Цвет");
+            treenode.SourceNode.Add(id, color);
+            this.AddNode(treenode, id, color);
             // Expands the selected node so the newly added child is visible.
             this._TreeViewAdv.SelectedNode.Expand();
         }
@@ -278,7 +304,9 @@ namespace BrireDex.Theme
             TreeNodeNode treenode = this._TreeViewAdv.SelectedNode.Tag as TreeNodeNode;
             if (treenode == null || treenode.IsLeaf) return;
             ThemeFontV3 font = new ThemeFontV3();
-            this.AddNode(treenode, "Шрифт", font);
+            String id = FreeID(treenode.SourceNode, "Шрифт");
+            treenode.SourceNode.Add(id, font);
+            this.AddNode(treenode, id, font);
             this._TreeViewAdv.SelectedNode.Expand();
         }
         private void _MenuItemAddPenNode_Click(object sender, EventArgs e)
@@ -286,7 +314,9 @@ namespace BrireDex.Theme
             TreeNodeNode treenode = this._TreeViewAdv.SelectedNode.Tag as TreeNodeNode;
             if (treenode == null || treenode.IsLeaf) return;
             ThemePenV3 pen = new ThemePenV3();
-            this.AddNode(treenode, "Линия", pen);
+            String id = FreeID(treenode.SourceNode, "Линия");
+            treenode.SourceNode.Add(id, pen);
+            this.AddNode(treenode, id, pen);
             this._TreeViewAdv.SelectedNode.Expand();
         }
         private void _MenuItemAddGroupNode_Click(object sender, EventArgs e)
@@ -294,7 +324,9 @@ namespace BrireDex.Theme
             TreeNodeNode treenode = this._TreeViewAdv.SelectedNode.Tag as TreeNodeNode;
             if (treenode == null || treenode.IsLeaf) return;
             ThemeV3 theme = new ThemeV3();
-            this.AddNode(treenode, "Группа", theme);
+            String id = FreeID(treenode.SourceNode, "Группа");
+            treenode.SourceNode.Add(id, theme);
+            this.AddNode(treenode, id, theme);
         }
 
         private void _NodeValuePicker_OnShowEditor(object sender, NodeValuePicker.NodeValuePickerEventArgs e)
@@ -401,7 +433,7 @@ namespace BrireDex.Theme
                 {
                     using (Brush brsh_text = new SolidBrush(this._TreeViewAdv.ForeColor))
                     {
-                        str = StringLib.Compact(str, valueRect, grf, font1, StringLib.EllipsisFormat.EndEllipsis);
+                        str = StringLib.Compact(str, valueRect, grf, font1, StringLib.EllipsisFormat.End);
                         grf.DrawString(str, font1, brsh_text, new RectangleF(valueRect.X, valueRect.Y, valueRect.Width, valueRect.Height));
                     }
                 }

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Runtime.InteropServices;
+using ValreNor;
 using ValreNor.GDI;
 using ValreNor.Xml;
 using System.Xml;

@@ -1,4 +1,5 @@
-using Libraries.Globalization;
+using Altalia.Globalization;
+using ValreNor;
 
 namespace BrireDex.Theme
 {

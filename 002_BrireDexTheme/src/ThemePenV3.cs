@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Runtime.InteropServices;
+using ValreNor;
 using ValreNor.Xml;
 using System.Xml;
 using ValreNor.GDI;

@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using Libraries.Globalization;
+using ValreNor;
 using ValreNor.Xml;
 using System.Xml;
 

@@ -1076,14 +1076,14 @@ namespace BrireDex.Theme
         {
             // A new document is built each time and written with SaveXmlToFile, so one call stores
             // exactly one ToolbarColors node.
-            XmlDocument xml = Xml.XMLLib.CreateEmptyXml();
+            XmlDocument xml = XMLLib.CreateEmptyXml();
 
-            // NodeProperties serializes this object's public properties as child nodes of
-            // ToolbarColors. Only the Custom* values and UseSystemColors carry state; the
-            // overrides have no setters.
-            Xml.XMLLib.AddXmlNode((XmlNode)xml.DocumentElement, "ToolbarColors", this, Xml.XMLLib.EnumSerializeType.NodeProperties);
+            // Xml serializes this object's public properties (XmlSerializer) into ToolbarColors.
+            // Only the Custom* values and UseSystemColors carry state; the overrides have no
+            // setters.
+            XMLLib.AddXmlNode((XmlNode)xml.DocumentElement, "ToolbarColors", this, XMLLib.EnumSerializeType.Xml);
 
-            Xml.XMLLib.SaveXmlToFile(xml, fileName, false);
+            XMLLib.SaveXmlToFile(xml, fileName, false);
         }
 
         /// <summary>
@@ -1095,9 +1095,9 @@ namespace BrireDex.Theme
         {
             // LoadXmlFromFile is called before any check, so a missing or malformed file is
             // handled by that library call, not here.
-            XmlDocument xml = Xml.XMLLib.LoadXmlFromFile(fileName);
+            XmlDocument xml = XMLLib.LoadXmlFromFile(fileName);
 
-            XmlNode node = Xml.XMLLib.GetXmlNode((XmlNode)xml.DocumentElement, "ToolbarColors");
+            XmlNode node = XMLLib.GetXmlNode((XmlNode)xml.DocumentElement, "ToolbarColors");
 
             // A file with no ToolbarColors node gives a fresh table built by the constructor, that
             // is, the base professional colors.
@@ -1106,7 +1106,7 @@ namespace BrireDex.Theme
 
             // The node name and serialize type must match those used in SaveToXmlFile, or
             // properties will not be read back.
-            return (ToolStripTheme)Xml.XMLLib.NodeToObject(node, typeof(ToolStripTheme), Xml.XMLLib.EnumSerializeType.NodeProperties);
+            return (ToolStripTheme)XMLLib.NodeToObject(node, typeof(ToolStripTheme), XMLLib.EnumSerializeType.Xml);
         }
 
         #region Theme V3

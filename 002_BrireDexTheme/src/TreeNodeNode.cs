@@ -1,9 +1,9 @@
 using System;
 using System.Drawing;
 using Aga.Controls.Tree;
-using Libraries.Globalization;
+using Altalia.Globalization;
 using BrireDex.Properties;
-using ValreNor.GDI;
+using ValreNor;
 
 namespace BrireDex.Theme
 {
@@ -35,6 +35,11 @@ namespace BrireDex.Theme
             get { return _SourceNode; }
         }
 
+        public string ID
+        {
+            get { return _id; }
+        }
+
         public override string Text
         {
             get
@@ -45,6 +50,23 @@ namespace BrireDex.Theme
                     return _localization.GetTranslation();
                 else
                     return _id;
+            }
+            set
+            {
+                // Renaming moves the source node to the new id in its parent group, so the theme keeps the
+                // name; the caption then shows the id. An empty or used id throws ArgumentException before
+                // anything changes. The root has no parent group and changes only its caption.
+                TreeNodeNode parent = Parent as TreeNodeNode;
+                if (parent != null && value != _id)
+                {
+                    if (parent.SourceNode.Contains(value))
+                        throw new ArgumentException(value + ": this name is already used");
+                    parent.SourceNode.Add(value, _SourceNode);
+                    parent.SourceNode.Remove(_id);
+                }
+                _id = value;
+                _localization = null;
+                base.Text = value;
             }
         }
 

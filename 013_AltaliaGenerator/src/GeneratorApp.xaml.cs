@@ -105,11 +105,11 @@ namespace Altalia.Generator
             {
                 // Проверяем версию настроек и обновляем
                 var version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
-                if (Properties.Settings.Default.App_Version != version)
+                if (Settings.Default.App_Version != version)
                 {
-                    Properties.Settings.Default.Upgrade();
-                    Properties.Settings.Default.App_Version = version;
-                    Properties.Settings.Default.Save();
+                    Settings.Default.Upgrade();
+                    Settings.Default.App_Version = version;
+                    Settings.Default.Save();
                 }
             }catch(Exception ex)
             {
@@ -129,15 +129,14 @@ namespace Altalia.Generator
                     showError = false;
                     var curDir = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
                     var config_dir = Path.Combine(curDir, Assembly.GetExecutingAssembly().GetName().Name);
-                    fileName = Path.Combine(config_dir, Properties.Resources.App_ConfigFile);
+                    fileName = Path.Combine(config_dir, Altalia.Generator.Properties.Resources.App_ConfigFile);
                 }
                 // If Load returns null, the bundle already in memory is kept.
                 _config = Bundle.Load(fileName)??_config;
-                var configs = new Bundle();
                foreach(var g in DeviceManager.Generators)
                {
                    if(g.Disposed) continue;
-                   g.LoadSettings(configs.GetBundle(g.Type.ToString()));
+                   g.LoadSettings(_config.GetBundle(g.Type.ToString()));
                }
                MainWindow?.LoadSettings(_config.GetBundle("MainWindow"));
             }catch(Exception ex)
@@ -170,7 +169,7 @@ namespace Altalia.Generator
                     var config_dir = Path.Combine(curDir, Assembly.GetExecutingAssembly().GetName().Name);
                     // The folder under LocalApplicationData may not exist yet on first run.
                     Directory.CreateDirectory(config_dir);
-                    fileName = Path.Combine(config_dir, Properties.Resources.App_ConfigFile);
+                    fileName = Path.Combine(config_dir, Altalia.Generator.Properties.Resources.App_ConfigFile);
                 }
                 foreach (var g in DeviceManager.Generators)
                 {

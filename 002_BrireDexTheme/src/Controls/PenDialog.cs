@@ -6,6 +6,7 @@ using System.Data;
 using System.Windows.Forms;
 using System.Security.Permissions;
 
+using ValreNor;
 using ValreNor.Controls;
 
 namespace BrireDex.Theme.Controls
@@ -91,7 +92,7 @@ namespace BrireDex.Theme.Controls
                 // Manual start position is needed for Location to be honoured.
                 dlg.StartPosition = FormStartPosition.Manual;
                 dlg.Location = WindowsLib.LocateDocking(this.RectangleToScreen(_ColorPanel.Bounds), 
-                    dlg.Size, System.Windows.Forms.Orientation.Horizontal, EnumCorner.BottomRight);
+                    dlg.Size, System.Windows.Forms.Orientation.Horizontal, EnumCorner.RightBottom);
                                                
                 dlg.Color = this.PenColor;
                 if (dlg.ShowDialog(this) == DialogResult.OK)

@@ -15,19 +15,19 @@ namespace Altalia.Generator.Controls
     public partial class ChannelStatusControl
     {
         /// <summary>
-        /// Shared icons for each status; hardware failure and communication error both use the
-        /// yellow icon.
+        /// Shared icons for each status; waiting for the start source and waiting out the start
+        /// delay both use the yellow icon.
         /// </summary>
         [SuppressMessage("Microsoft.Reliability", "CA2000:Dispose objects before losing scope",
             Justification = "Object is stored in static Dictionary.")]
         public static readonly Dictionary<ChannelStatus, ImageSource> StatusIcons =
             new Dictionary<ChannelStatus, ImageSource>
             {
-                { ChannelStatus.ChannelStatus_HardwareFailure, new BitmapImage(new System.Uri("pack://application:,,,/Resources/Yellow.png")) },
-                { ChannelStatus.ChannelStatus_Overheat, new BitmapImage(new System.Uri("pack://application:,,,/Resources/Orange.png")) },
-                { ChannelStatus.ChannelStatus_Normal, new BitmapImage(new System.Uri("pack://application:,,,/Resources/Green.png")) },
-                { ChannelStatus.ChannelStatus_OutOfOperationalRange, new BitmapImage(new System.Uri("pack://application:,,,/Resources/Red.png")) },
-                { ChannelStatus.ChannelStatus_CommunicationError, new BitmapImage(new System.Uri("pack://application:,,,/Resources/Yellow.png"))}
+                { ChannelStatus.WaitStatus, new BitmapImage(new System.Uri("pack://application:,,,/Resources/Yellow.png")) },
+                { ChannelStatus.PausedStatus, new BitmapImage(new System.Uri("pack://application:,,,/Resources/Orange.png")) },
+                { ChannelStatus.StartedStatus, new BitmapImage(new System.Uri("pack://application:,,,/Resources/Green.png")) },
+                { ChannelStatus.StoppedStatus, new BitmapImage(new System.Uri("pack://application:,,,/Resources/Red.png")) },
+                { ChannelStatus.DelayedStatus, new BitmapImage(new System.Uri("pack://application:,,,/Resources/Yellow.png"))}
             };
 
         public ChannelStatusControl()

@@ -17,8 +17,8 @@ namespace Altalia.Generator.Controls
         public SignalSlope Slope
         {
             // Anything other than the falling item, including no selection, reads as rising.
-            get => ComboBox.SelectedItem == FallingItem ? SignalSlope.SignalSlope_Falling : SignalSlope.SignalSlope_Rising;
-            set => ComboBox.SelectedItem = (value == SignalSlope.SignalSlope_Falling ? FallingItem : RisingItem);
+            get => ComboBox.SelectedItem == FallingItem ? SignalSlope.FallingSlope : SignalSlope.RisingSlope;
+            set => ComboBox.SelectedItem = (value == SignalSlope.FallingSlope ? FallingItem : RisingItem);
         }
 
         #region Events

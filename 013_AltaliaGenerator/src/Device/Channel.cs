@@ -6,8 +6,6 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Threading;
 using GeneratorsLibrary.Interop;
-using DigitalFilter = GeneratorsLibrary.Modulation.DigitalFilter;
-using GeneratorsLibrary;
 using Altalia.Generator.Properties;
 
 namespace Altalia.Generator.Device
@@ -558,7 +556,7 @@ namespace Altalia.Generator.Device
         /// <summary>
         /// StatusChanged fires only when the status differs from the last one read. On a
         /// COMException the timer stops first, so no later tick reaches the lost connection. Then
-        /// the generator is closed, the error dialog is queued, and the generator is disposed.
+        /// the generator is closed, which disposes it and this channel, and the error dialog is queued.
         /// </summary>
         private void StatusTimer_Tick(object sender, EventArgs e)
         {
@@ -579,7 +577,6 @@ namespace Altalia.Generator.Device
                     _statusTimer.Stop();
                     App.CurrentApp.DeviceManager.CloseGenerator(Generator);
                     App.BackgroundInvoke(new Action(() => { new ErrorDialog() { Text = ex.ToString() }.ShowDialog(); }));
-                    Generator.Dispose();
                 }
             }
         }
@@ -607,9 +604,9 @@ namespace Altalia.Generator.Device
         }
 
         /// <summary>
-        /// Pulse-family waveforms put the channel in Pulse mode and all others in Arbitrare, which
-        /// also resets DDS to Normal. The mode is set before the signal is loaded. Failures are
-        /// logged and not rethrown.
+        /// Pulse-family waveforms put the channel in Pulse mode, the sine in Generator (DDS) mode,
+        /// where sweep and FM apply, and all others in Arbitrare, which also resets DDS to Normal.
+        /// The mode is set before the signal is loaded. Failures are logged and not rethrown.
         /// </summary>
         public void SetSignalProvider(IWaveform provider)
         {
@@ -622,6 +619,9 @@ namespace Altalia.Generator.Device
                     case WaveformType.SingleInterval:
                     case WaveformType.DoublePulse:
                         Mode = ChannelMode.Pulse;
+                        break;
+                    case WaveformType.Sinus:
+                        Mode = ChannelMode.Generator;
                         break;
                     default:
                         Mode = ChannelMode.Arbitrare;
@@ -683,30 +683,30 @@ namespace Altalia.Generator.Device
         }
 
         /// <summary>
-        /// Start is allowed only from Stopped or Ready.
+        /// Start is allowed only from Paused or Stopped.
         /// </summary>
         public bool CanStart(ChannelStatus status)
         {
             return
-                status == ChannelStatus.Stopped ||
-                status == ChannelStatus.Ready;
+                status == ChannelStatus.PausedStatus ||
+                status == ChannelStatus.StoppedStatus;
         }
 
         /// <summary>
-        /// Stop is allowed from any status except Ready.
+        /// Stop is allowed from any status except Stopped.
         /// </summary>
         public bool CanStop(ChannelStatus status)
         {
             return
-                status != ChannelStatus.Ready;
+                status != ChannelStatus.StoppedStatus;
         }
 
         public bool CanPause(ChannelStatus status)
         {
-            // Pause needs device support and is allowed only while Launched.
+            // Pause needs device support and is allowed only while Started.
             return
                 ChannlInfo.IsPauseSupport &&
-                status == ChannelStatus.Launched;
+                status == ChannelStatus.StartedStatus;
         }
 
         public override string ToString()

@@ -1,6 +1,5 @@
 using System;
 using GeneratorsLibrary.Interop;
-using GeneratorsLibrary.Modulation;
 
 namespace Altalia.Generator.Device
 {

@@ -21,7 +21,7 @@ namespace Altalia.Generator.Device
             var ts = "Unknown Filter";
             switch (types)
             {
-                case DigitalFilterType.DigitalFilter_Off:
+                case DigitalFilterType.NoneSpecialFilter:
                     ts = "Выкл.";
                     break;
                 case DigitalFilterType.DigitalFilter_SinX_x:

@@ -84,7 +84,7 @@ namespace Altalia.Generator.Device
 
         public bool TriggerOutSupport => Convert.ToBoolean(Info.isTriggerOutSupport);
 
-        public bool TriggerInSupport => Convert.ToBoolean(Info.isTriggerOutSupport);
+        public bool TriggerInSupport => Convert.ToBoolean(Info.isTriggerInSupport);
 
         public GeneratorInfo Info => _device.GetGeneratorInfo();
 

@@ -3,8 +3,6 @@ using System.Windows;
 using Altalia.Generator.Configuration;
 using Altalia.Generator.Controls.Value;
 using Altalia.Generator.Device;
-using Altalia.Generator.Gen8C.Device;
-using Altalia.Generator.Gen9C;
 using Altalia.Generator.Properties;
 using GeneratorsLibrary.Interop;
 
@@ -129,11 +127,11 @@ namespace Altalia.Generator.Views
                     StartSourceComboBox.Items.Add(new StartSourceValue(supportStartSource));
                 }
 
-                // Software is preselected when it is offered. If it is not in the list, nothing is
-                // selected and the StartSource getter would fail on a null cast.
+                // The internal start is preselected when it is offered. If it is not in the list,
+                // nothing is selected and the StartSource getter would fail on a null cast.
                 foreach (StartSourceValue startSource in StartSourceComboBox.Items)
                 {
-                    if (startSource.GetStartSource() == StartSource.Software)
+                    if (startSource.GetStartSource() == StartSource.InternalStart)
                     {
                         StartSourceComboBox.SelectedItem = startSource;
                         break;
@@ -242,9 +240,9 @@ namespace Altalia.Generator.Views
             var startSource = StartSource;
             _channel.StartSource = startSource;
 
-            // A slope only matters for external start sources, so it is hidden for software and
-            // internal starts.
-            if (startSource == StartSource.Software || startSource == StartSource.Internal)
+            // A slope only matters for external start sources, so it is hidden for the internal
+            // start.
+            if (startSource == StartSource.InternalStart)
             {
                 SlopeSelect.Visibility = Visibility.Hidden;
             }

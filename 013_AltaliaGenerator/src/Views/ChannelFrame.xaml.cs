@@ -11,13 +11,7 @@ using Altalia.GraphComponent.Signals;
 using Altalia.Generator.Configuration;
 using Altalia.Generator.Controls.Value;
 using Altalia.Generator.Device;
-using Altalia.Generator.Gen8C.Device;
-using Altalia.Generator.Gen9C;
-using Altalia.Generator.Gen9C.Density;
-using Altalia.Generator.Gen9C.Protocol;
 using Altalia.Generator.Properties;
-using Altalia.Generator.Tools;
-using Altalia.Generator.Tools.FileFormat;
 using Altalia.Themes;
 using GeneratorsLibrary.Interop;
 
@@ -59,11 +53,11 @@ namespace Altalia.Generator.Views
             SweepConfigBox.Content = new SweepPanel(channel);
             // Only the sweep and FM boxes follow the DDS mode. The AM and PM boxes are always
             // hidden.
-            SweepConfigBox.Visibility = Channel.DdsMode == ChannelDDSMode.CHANNEL_DDS_MODE_SWEEP ? Visibility.Visible : Visibility.Hidden;
+            SweepConfigBox.Visibility = Channel.DdsMode == ChannelDDSMode.Sweep ? Visibility.Visible : Visibility.Hidden;
             AmConfigBox.Content = new AmPanel(channel);
             AmConfigBox.Visibility = Visibility.Hidden;
             FmConfigBox.Content = new FmPanel(channel);
-            FmConfigBox.Visibility = Channel.DdsMode == ChannelDDSMode.CHANNEL_DDS_MODE_FM ? Visibility.Visible : Visibility.Hidden;
+            FmConfigBox.Visibility = Channel.DdsMode == ChannelDDSMode.FM ? Visibility.Visible : Visibility.Hidden;
             PmConfigBox.Content = new PmPanel(channel);
             PmConfigBox.Visibility = Visibility.Hidden;
 
@@ -177,7 +171,7 @@ namespace Altalia.Generator.Views
             _fixedSignal1 = new YarrayXdxSignalF();
             _fixedSignal2 = new YarrayXdxSignalF();
 
-            _plotter = new PlotterY_t(_fixedSignal1, new ThemePen(Color.DarkRed), LineStyle.Lines)
+            _plotter = new PlotterY_t(_fixedSignal1, new ThemePen(Color.DarkRed), LineStyle.Linear)
             {
                 SubPlotterAdaptor = new SubPlotterMarkersAsParent(new PlotterY_t(_fixedSignal2, new ThemePen(Color.Beige))),
                 Color = Color.FromArgb(255, 196, 079, 35)
@@ -234,8 +228,10 @@ namespace Altalia.Generator.Views
 
             StatusControl.Status = status;
 
-            // The DDS mode can be changed only while the channel is idle in generator mode.
-            ModeComboBox.IsEnabled = status == ChannelStatus.Idle && Channel.Mode == ChannelMode.Generator;
+            // The DDS mode can be changed only while the channel is idle in generator mode; the
+            // combo shows the mode the channel is in.
+            ModeComboBox.SelectedItem = Channel.DdsMode;
+            ModeComboBox.IsEnabled = status == ChannelStatus.StoppedStatus && Channel.Mode == ChannelMode.Generator;
         }
 
         #region Events handlers
@@ -289,7 +285,7 @@ namespace Altalia.Generator.Views
             Channel.DdsMode = (ChannelDDSMode)ModeComboBox.SelectedValue;
             if (SweepConfigBox != null)
             {
-                SweepConfigBox.Visibility = Channel.DdsMode == ChannelDDSMode.CHANNEL_DDS_MODE_SWEEP
+                SweepConfigBox.Visibility = Channel.DdsMode == ChannelDDSMode.Sweep
                     ? Visibility.Visible
                     : Visibility.Hidden;
             }
@@ -301,7 +297,7 @@ namespace Altalia.Generator.Views
 
             if (FmConfigBox != null)
             {
-                FmConfigBox.Visibility = Channel.DdsMode == ChannelDDSMode.CHANNEL_DDS_MODE_FM
+                FmConfigBox.Visibility = Channel.DdsMode == ChannelDDSMode.FM
                     ? Visibility.Visible
                     : Visibility.Hidden;
             }

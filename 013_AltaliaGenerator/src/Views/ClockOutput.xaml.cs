@@ -15,10 +15,10 @@ namespace Altalia.Generator.Views
         /// The generator may be null; then only the off entry is listed and clock-out commands are
         /// skipped.
         /// </summary>
-        private readonly Generator _generator;
-        private readonly string _disenable = Resources.SignalFrame_off;
+        private readonly Device.Generator _generator;
+        private readonly string _disenable = Properties.Resources.SignalFrame_off;
 
-        public ClockOutput(Generator generator)
+        public ClockOutput(Device.Generator generator)
         {
             this.InitializeComponent();
             // The off entry goes first so it sits at index 0, ahead of every channel.

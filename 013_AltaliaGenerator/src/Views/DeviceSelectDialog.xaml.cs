@@ -18,6 +18,7 @@ namespace Altalia.Generator.Views
 
             Owner = System.Windows.Application.Current.MainWindow;
             FillDeviceTree();
+            TreeView.AfterCheck += TreeView_OnAfterCheck;
         }
 
         /// <summary>
@@ -30,7 +31,7 @@ namespace Altalia.Generator.Views
 
         private void FillDeviceTree()
         {
-            foreach (Generator generator in App.CurrentApp.DeviceManager.Generators)
+            foreach (Device.Generator generator in App.CurrentApp.DeviceManager.Generators)
             {
                 TreeNode genNode = new TreeNode
                 {

@@ -28,8 +28,7 @@ namespace Altalia.Generator.Views {
         /// </summary>
         private IFreqCounter _freqCounter;
         /// <summary>
-        /// Neither timer is started in the code shown, so ticks only arrive once something else
-        /// starts them.
+        /// Both timers run while a device with a frequency counter is shown.
         /// </summary>
         private readonly DispatcherTimer _statusTimer = new DispatcherTimer();
         private readonly DispatcherTimer _updateTimer = new DispatcherTimer();
@@ -44,7 +43,7 @@ namespace Altalia.Generator.Views {
         }
 
         public string Title {
-            get { return Resources.FreqCounterFrame_Title; }
+            get { return Properties.Resources.FreqCounterFrame_Title; }
         }
 
         /// <summary>
@@ -67,6 +66,8 @@ namespace Altalia.Generator.Views {
                 // Re-derives the mode from the combo box, so switching devices keeps the user's
                 // chosen mode.
                 UpdateMode();
+                _statusTimer.Start();
+                _updateTimer.Start();
             }
         }
 
@@ -109,13 +110,13 @@ namespace Altalia.Generator.Views {
                 double period, periodError, periodRms;
                 _freqCounter.GetMeasuredPulsePeriod(out period, out periodError, out periodRms);
                 if (_mode == FreqCounterMode.Frequency) {
-                    ResultUnits.Text = Resources.Units_Hz;
+                    ResultUnits.Text = Properties.Resources.Units_Hz;
                     // Frequency is the reciprocal of the period, e.g. a period of 0.002 s shows
                     // "500.000"; a zero period gives infinity under double division rather than an
                     // exception.
                     ResultValue.Text = (1 / period).ToString("F3");
                 } else {
-                    ResultUnits.Text = Resources.FreqCounterFrame_S;
+                    ResultUnits.Text = Properties.Resources.FreqCounterFrame_S;
                     ResultValue.Text = period.ToString("F3");
                 }
             }

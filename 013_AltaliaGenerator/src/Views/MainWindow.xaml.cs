@@ -243,9 +243,9 @@ namespace Altalia.Generator.Views {
 
             if (frame != null) {
                 Title =
-                    $"{Resources.MainWindow_Title} {frame.Channel.Generator.Name} {frame.Channel.Name}";
+                    $"{Properties.Resources.MainWindow_Title} {frame.Channel.Generator.Name} {frame.Channel.Name}";
                 MenuItemGenerator.Header =
-                    $"{Resources.Menu_Generator} ({frame.Channel.Generator.Name})";
+                    $"{Properties.Resources.Menu_Generator} ({frame.Channel.Generator.Name})";
                 MenuItemGenerator.Visibility = Visibility.Visible;
 
                 // The Sync menu is hidden only when the generator has neither trigger direction.
@@ -270,7 +270,7 @@ namespace Altalia.Generator.Views {
                 FreqCounterFrame.Device = frame.Channel.Generator;
             } else {
                 MenuItemGenerator.Visibility = Visibility.Collapsed;
-                Title = Resources.MainWindow_Title;
+                Title = Properties.Resources.MainWindow_Title;
                 // Clears all tool frames so none keeps a reference to a generator that is no
                 // longer active.
                 TrigInFrame.Device = null;

@@ -9,7 +9,6 @@ using Altalia.Generator.Configuration;
 using Altalia.Generator.Device;
 using Altalia.Generator.Views.SignalProviders;
 using Altalia.Signals;
-using Altalia.Signals.Signals;
 
 namespace Altalia.Generator.Views
 {

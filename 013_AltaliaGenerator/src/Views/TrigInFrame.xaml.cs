@@ -23,7 +23,7 @@ namespace Altalia.Generator.Views
             // KeyValuePair.
             var list = ((SyncMode[])Enum.GetValues(typeof(SyncMode)))
                 .Cast<SyncMode>()
-                .Select(item => new KeyValuePair<string, SyncMode>(Resources.ResourceManager.GetString($"SyncMode_{item}"), item)).ToList();
+                .Select(item => new KeyValuePair<string, SyncMode>(Properties.Resources.ResourceManager.GetString($"SyncMode_{item}"), item)).ToList();
             ComboBox.DataContext = this;
             ComboBox.ItemsSource = list;
             ComboBox.SelectedValuePath = "Value";
@@ -34,7 +34,7 @@ namespace Altalia.Generator.Views
             Update();
         }
 
-        public string Title => Resources.TrigInFrame_Title;
+        public string Title => Properties.Resources.TrigInFrame_Title;
 
         public Generator.Device.Generator Device
         {
@@ -111,7 +111,7 @@ namespace Altalia.Generator.Views
             catch (Exception exception)
             {
                 ApplicationLog.Error("Sync find level failed.", exception);
-                MessageBox.Show(Resources.TrigInFrame_FindError);
+                MessageBox.Show(Properties.Resources.TrigInFrame_FindError);
             }
         }
 

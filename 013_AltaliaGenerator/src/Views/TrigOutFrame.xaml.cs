@@ -43,13 +43,13 @@ namespace Altalia.Generator.Views
 				// SquareGenerator; it is rebuilt on every device change.
 				_sourceItems = new ObservableCollection<TriggerSourceItem>
 				{
-					new TriggerSourceItem(TriggerSource.TriggerSourceInternal)
+					new TriggerSourceItem(TriggerSource.InternalTriggerSource)
 				};
 				for (uint channel = 0; channel < value.Channels.Count(); channel++)
 				{
-					_sourceItems.Add(new TriggerSourceItem(TriggerSource.TriggerSourceChannelOut, channel));
+					_sourceItems.Add(new TriggerSourceItem(TriggerSource.ChannelTriggerSource, channel));
 				}
-				_sourceItems.Add(new TriggerSourceItem(TriggerSource.TriggerSourceSquareGenerator));
+				_sourceItems.Add(new TriggerSourceItem(TriggerSource.PulseGenTriggerSource));
 				SourceComboBox.ItemsSource = _sourceItems;
 
 				// Subscribe before UpdateState and reveal the panel last, so the controls show the
@@ -60,7 +60,7 @@ namespace Altalia.Generator.Views
 			}
 		}
 
-		public string Title => Resources.TrigOutFrame_Title;
+		public string Title => Properties.Resources.TrigOutFrame_Title;
 
 		private void TriggerOnConfigChanged(object sender, EventArgs eventArgs)
 		{
@@ -73,19 +73,20 @@ namespace Altalia.Generator.Views
 		private void UpdateState()
 		{
 			var config = _trigger.GetConfig();
-            // Base and ChannelIn have no entry in the source list, so they are shown as Internal;
-            // the device config itself is left unchanged here.
-            if (config.source == TriggerSource.TriggerSourceBase ||
-                config.source == TriggerSource.TriggerSourceChannelIn)
+            // The external input and the oscilloscope and logic-analyser sources have no entry in the
+            // source list, so they are shown as Internal; the device config itself is left unchanged here.
+            if (config.source == TriggerSource.ExternalTriggerSource ||
+                config.source == TriggerSource.OscTriggerSource ||
+                config.source == TriggerSource.LagTriggerSource)
             {
-                config.source = TriggerSource.TriggerSourceInternal;
+                config.source = TriggerSource.InternalTriggerSource;
             }
 
 			foreach (var item in _sourceItems)
 			{
 				// Channel is compared only for ChannelOut, because the other sources are all
 				// created with channel 0.
-				if (item.Source == config.source && (config.source != TriggerSource.TriggerSourceChannelOut || config.channel == item.Channel))
+				if (item.Source == config.source && (config.source != TriggerSource.ChannelTriggerSource || config.channel == item.Channel))
 				{
 					SourceComboBox.SelectedItem = item;
 					break;
@@ -129,8 +130,8 @@ namespace Altalia.Generator.Views
 
 			// Period only applies to the square generator; slope is hidden for the square
 			// generator and for channel outputs.
-			PeriodPanel.Visibility = selected.Source == TriggerSource.TriggerSourceSquareGenerator ? Visibility.Visible : Visibility.Collapsed;
-			SlopeSelect.Visibility = selected.Source == TriggerSource.TriggerSourceSquareGenerator || selected.Source == TriggerSource.TriggerSourceChannelOut ? Visibility.Collapsed : Visibility.Visible;
+			PeriodPanel.Visibility = selected.Source == TriggerSource.PulseGenTriggerSource ? Visibility.Visible : Visibility.Collapsed;
+			SlopeSelect.Visibility = selected.Source == TriggerSource.PulseGenTriggerSource || selected.Source == TriggerSource.ChannelTriggerSource ? Visibility.Collapsed : Visibility.Visible;
 
 			// Read-modify-write keeps the fields that are not edited here; the same pattern is
 			// used by the other handlers.
@@ -237,12 +238,12 @@ namespace Altalia.Generator.Views
 
 			public override string ToString()
 			{
-				if (_source == TriggerSource.TriggerSourceChannelOut)
+				if (_source == TriggerSource.ChannelTriggerSource)
 				{
 					return Generator.Device.Channel.GetChannelName(_channel);
 				}
 				// Falls back to the enum name when no "TriggerSource_<name>" resource exists.
-				return Resources.ResourceManager.GetString($"TriggerSource_{_source}") ?? _source.ToString();
+				return Properties.Resources.ResourceManager.GetString($"TriggerSource_{_source}") ?? _source.ToString();
 			}
 		}
 	}

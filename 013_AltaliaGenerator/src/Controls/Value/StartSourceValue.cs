@@ -29,7 +29,7 @@ namespace Altalia.Generator.Controls.Value
                 case StartSource.ExternalStart:
                     stringBuilder.Append(Resources.StartSource_ExternalStart);
                     break;
-                case StartSource.AnotherChannelStart:
+                case StartSource.AnotherChanStart:
                     stringBuilder.Append(Resources.StartSource_AnotherChanStart);
                     break;
                 case StartSource.TriggerStart:

@@ -59,6 +59,14 @@ namespace GeneratorsLibrary.Interop
         /// Its value, 7, equals the number of waveform kinds listed before it.
         /// </summary>
         CountWaveform = 7,
+
+        Clock = 8,
+
+        Pulse = 9,
+
+        SingleInterval = 10,
+
+        DoublePulse = 11,
     }
 
 
@@ -82,6 +90,8 @@ namespace GeneratorsLibrary.Interop
         ChannelTriggerSource = 3,
 
         PulseGenTriggerSource = 4,
+
+        InternalTriggerSource = 5,
     }
 
     /// <summary>

@@ -23,7 +23,7 @@ namespace Altalia.Generator.Views.SignalProviders
             var wfact = new GeneratorsLibrary.Interop.WaveFormFactoryClass();
             // The factory returns the generic waveform interface; the wtArray type is cast to the
             // array form.
-            _waveform = (GeneratorsLibrary.Interop.IArrayForm)wfact.Create(GeneratorsLibrary.Interop.WaveformType.wtArray);
+            _waveform = (GeneratorsLibrary.Interop.IArrayForm)wfact.Create(GeneratorsLibrary.Interop.WaveformType.UserDefined);
 
             //заполняем combobox Interpolate
             var listInterpolate = new List<InterpolateValue>();
@@ -148,7 +148,7 @@ namespace Altalia.Generator.Views.SignalProviders
             //отображение View
             if (arrP5.Count < 1)
             {
-                MessageBox.Show($"{error}Проверьте знаки разделители.", Resources.MainWindow_Title, MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageBox.Show($"{error}Проверьте знаки разделители.", Properties.Resources.MainWindow_Title, MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
             CountPointArray.Text = $"{arrP5.Count}";

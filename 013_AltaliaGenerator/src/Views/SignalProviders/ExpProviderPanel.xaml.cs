@@ -12,7 +12,7 @@ namespace Altalia.Generator.Views.SignalProviders
         {
             InitializeComponent();
             var generationFormFactory = new GeneratorsLibrary.Interop.WaveFormFactoryClass();
-            waveform = (GeneratorsLibrary.Interop.IExponentForm) generationFormFactory.Create(GeneratorsLibrary.Interop.WaveformType.wtExponent);
+            waveform = (GeneratorsLibrary.Interop.IExponentForm) generationFormFactory.Create(GeneratorsLibrary.Interop.WaveformType.Exponent);
             // The controls are filled from the new waveform's defaults; these assignments run the
             // value handlers, which write the same values back.
             PhaseBox.Value = waveform.GetPhase();

@@ -23,7 +23,7 @@ namespace Altalia.Generator.Views.SignalProviders
         {
             InitializeComponent();
             WaveFormFactory factory = new WaveFormFactory();
-            waveform = (IFormulaForm) factory.Create(WaveformType.wf_formula);
+            waveform = (IFormulaForm) factory.Create(WaveformType.Formula);
         }
 
         public event EventHandler ValueChanged;

@@ -19,7 +19,7 @@ namespace Altalia.Generator.Views.SignalProviders
             InitializeComponent();
             WaveFormFactory factory = new WaveFormFactory();
             // The boxes are seeded from the new waveform so they start out showing its defaults.
-            _waveform = (IMeandrForm) factory.Create(WaveformType.wf_meandr);
+            _waveform = (IMeandrForm) factory.Create(WaveformType.Meander);
 
             PhaseBox.Value = _waveform.GetPhase();
             // Duty is held as a fraction and shown as a percentage, for example 0.25 shows as 25.

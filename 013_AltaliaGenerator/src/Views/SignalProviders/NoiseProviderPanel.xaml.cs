@@ -18,7 +18,7 @@ namespace Altalia.Generator.Views.SignalProviders
             InitializeComponent();
             WaveFormFactory factory = new WaveFormFactory();
             // No settings are kept for noise, so loading and saving leave the bundle untouched.
-            waveform = (INoiseForm) factory.Create(WaveformType.wf_noise);
+            waveform = (INoiseForm) factory.Create(WaveformType.Noise);
 
         }
 

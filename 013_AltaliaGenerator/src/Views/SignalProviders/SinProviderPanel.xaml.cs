@@ -18,7 +18,7 @@ namespace Altalia.Generator.Views.SignalProviders
         {
             InitializeComponent();
             WaveFormFactory factory = new WaveFormFactory();
-            waveform = (ISinusForm) factory.Create(WaveformType.wf_sinus);
+            waveform = (ISinusForm) factory.Create(WaveformType.Sinus);
 
             // The box is seeded from the waveform's default phase; this also runs the change
             // handler.

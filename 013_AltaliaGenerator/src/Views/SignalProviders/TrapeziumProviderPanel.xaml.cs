@@ -24,7 +24,7 @@ namespace Altalia.Generator.Views.SignalProviders
         {
             InitializeComponent();
             WaveFormFactory factory = new WaveFormFactory();
-            _waveform = (ITrapezForm) factory.Create(WaveformType.wf_trapezium);
+            _waveform = (ITrapezForm) factory.Create(WaveformType.Trapezium);
 
             // Seeding goes through the same path as loading, so the boxes match the waveform's
             // defaults.

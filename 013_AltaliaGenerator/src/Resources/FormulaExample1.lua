@@ -1,0 +1,1 @@
+sin(t)+random(10)/2
