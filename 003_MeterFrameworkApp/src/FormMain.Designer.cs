@@ -807,7 +807,6 @@ namespace MeterFramework.App
             dockPanelGradient1.EndColor = SystemColors.ControlLight;
             dockPanelGradient1.StartColor = SystemColors.ControlLight;
             autoHideStripSkin1.DockStripGradient = dockPanelGradient1;
-            tabGradient1.BorderColor = SystemColors.GrayText;
             tabGradient1.EndColor = SystemColors.Control;
             tabGradient1.StartColor = SystemColors.Control;
             tabGradient1.TextColor = SystemColors.ControlDarkDark;
@@ -815,7 +814,6 @@ namespace MeterFramework.App
             autoHideStripSkin1.TextFont = new System.Drawing.Font("Segoe UI", 9.75F,
                 FontStyle.Regular, GraphicsUnit.Point, ((System.Byte)(204)));
             dockPanelSkin1.AutoHideStripSkin = autoHideStripSkin1;
-            tabGradient2.BorderColor = SystemColors.GrayText;
             tabGradient2.EndColor = SystemColors.ControlLightLight;
             tabGradient2.StartColor = SystemColors.ControlLightLight;
             tabGradient2.TextColor = SystemColors.ControlText;
@@ -823,20 +821,17 @@ namespace MeterFramework.App
             dockPanelGradient2.EndColor = SystemColors.Control;
             dockPanelGradient2.StartColor = SystemColors.Control;
             dockPaneStripGradient1.DockStripGradient = dockPanelGradient2;
-            tabGradient3.BorderColor = SystemColors.GrayText;
             tabGradient3.EndColor = SystemColors.ControlLight;
             tabGradient3.StartColor = SystemColors.ControlLight;
             tabGradient3.TextColor = SystemColors.ControlText;
             dockPaneStripGradient1.InactiveTabGradient = tabGradient3;
             dockPaneStripSkin1.DocumentGradient = dockPaneStripGradient1;
             dockPaneStripSkin1.TextFont = new System.Drawing.Font("Segoe UI", 9F);
-            tabGradient4.BorderColor = SystemColors.GrayText;
             tabGradient4.EndColor = SystemColors.ActiveCaption;
             tabGradient4.LinearGradientMode = System.Drawing.Drawing2D.LinearGradientMode.Vertical;
             tabGradient4.StartColor = SystemColors.GradientActiveCaption;
             tabGradient4.TextColor = SystemColors.ActiveCaptionText;
             dockPaneStripToolWindowGradient1.ActiveCaptionGradient = tabGradient4;
-            tabGradient5.BorderColor = SystemColors.GrayText;
             tabGradient5.EndColor = SystemColors.Control;
             tabGradient5.StartColor = SystemColors.Control;
             tabGradient5.TextColor = SystemColors.ControlText;
@@ -844,20 +839,18 @@ namespace MeterFramework.App
             dockPanelGradient3.EndColor = SystemColors.ControlLight;
             dockPanelGradient3.StartColor = SystemColors.ControlLight;
             dockPaneStripToolWindowGradient1.DockStripGradient = dockPanelGradient3;
-            tabGradient6.BorderColor = SystemColors.GrayText;
             tabGradient6.EndColor = SystemColors.GradientInactiveCaption;
             tabGradient6.LinearGradientMode = System.Drawing.Drawing2D.LinearGradientMode.Vertical;
             tabGradient6.StartColor = SystemColors.GradientInactiveCaption;
             tabGradient6.TextColor = SystemColors.ControlText;
             dockPaneStripToolWindowGradient1.InactiveCaptionGradient = tabGradient6;
-            tabGradient7.BorderColor = SystemColors.GrayText;
             tabGradient7.EndColor = System.Drawing.Color.Transparent;
             tabGradient7.StartColor = System.Drawing.Color.Transparent;
             tabGradient7.TextColor = SystemColors.ControlDarkDark;
             dockPaneStripToolWindowGradient1.InactiveTabGradient = tabGradient7;
             dockPaneStripSkin1.ToolWindowGradient = dockPaneStripToolWindowGradient1;
             dockPanelSkin1.DockPaneStripSkin = dockPaneStripSkin1;
-            _DockPanel.Skin = dockPanelSkin1;
+            _DockPanel.Theme = new DockPanelSuiteTheme.ClassicTheme { Skin = dockPanelSkin1 };
             this._DockPanel.ActiveDocumentChanged += new System.EventHandler(this._DockPanel_ActiveDocumentChanged);
 
             resources.ApplyResources(this, "$this");

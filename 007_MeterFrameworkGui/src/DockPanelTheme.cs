@@ -124,19 +124,15 @@ namespace MeterFramework.Gui
 
             dockPanelSkin.AutoHideStripSkin.TabGradient.StartColor = recommendedColor;
             dockPanelSkin.AutoHideStripSkin.TabGradient.EndColor = recommendedColor;
-            // The tab text colour is reused for the tab border.
             dockPanelSkin.AutoHideStripSkin.TabGradient.TextColor = txtcolor;
-            dockPanelSkin.AutoHideStripSkin.TabGradient.BorderColor = txtcolor;
 
             dockPanelSkin.DockPaneStripSkin.DocumentGradient.InactiveTabGradient.StartColor = recommendedColor;
             dockPanelSkin.DockPaneStripSkin.DocumentGradient.InactiveTabGradient.EndColor = recommendedColor;
             dockPanelSkin.DockPaneStripSkin.DocumentGradient.InactiveTabGradient.TextColor = txtcolor;
-            dockPanelSkin.DockPaneStripSkin.DocumentGradient.InactiveTabGradient.BorderColor = txtcolor;
 
             dockPanelSkin.DockPaneStripSkin.ToolWindowGradient.InactiveTabGradient.StartColor = recommendedColor;
             dockPanelSkin.DockPaneStripSkin.ToolWindowGradient.InactiveTabGradient.EndColor = recommendedColor;
             dockPanelSkin.DockPaneStripSkin.ToolWindowGradient.InactiveTabGradient.TextColor = txtcolor;
-            dockPanelSkin.DockPaneStripSkin.ToolWindowGradient.InactiveTabGradient.BorderColor = txtcolor;
 
             recommendedColor = theme.NodeByPath<ThemeColorV3>("ActiveTab/BackColor").Color;
             txtcolor = theme.NodeByPath<ThemeColorV3>("ActiveTab/ForeColor").Color;
@@ -144,12 +140,10 @@ namespace MeterFramework.Gui
             dockPanelSkin.DockPaneStripSkin.DocumentGradient.ActiveTabGradient.StartColor = recommendedColor;
             dockPanelSkin.DockPaneStripSkin.DocumentGradient.ActiveTabGradient.EndColor = recommendedColor;
             dockPanelSkin.DockPaneStripSkin.DocumentGradient.ActiveTabGradient.TextColor = txtcolor;
-            dockPanelSkin.DockPaneStripSkin.DocumentGradient.ActiveTabGradient.BorderColor = txtcolor;
 
             dockPanelSkin.DockPaneStripSkin.ToolWindowGradient.ActiveTabGradient.StartColor = recommendedColor;
             dockPanelSkin.DockPaneStripSkin.ToolWindowGradient.ActiveTabGradient.EndColor = recommendedColor;
             dockPanelSkin.DockPaneStripSkin.ToolWindowGradient.ActiveTabGradient.TextColor = txtcolor;
-            dockPanelSkin.DockPaneStripSkin.ToolWindowGradient.ActiveTabGradient.BorderColor = txtcolor;
 
             // Captions are the only real gradients, running from BackColor1 at the top to
             // BackColor2 at the bottom. The txtcolor1 variable holds a back colour, not a text
@@ -178,7 +172,7 @@ namespace MeterFramework.Gui
 
             // Assigning the skin replaces any skin set earlier, including one set in the designer.
             // Refresh repaints the panel with the new skin.
-            dockPanel.Skin = dockPanelSkin;
+            ((DockPanelSuiteTheme.ClassicTheme)dockPanel.Theme).Skin = dockPanelSkin;
             dockPanel.Refresh();
         }
     }

@@ -118,8 +118,12 @@ namespace ValreNor.Transport
             while (i < size)
             {
                 int wait = (int)(deadline - DateTime.Now).TotalMilliseconds;
-                if (wait <= 0 || !_tcpClient.Client.Poll(wait * 1000, SelectMode.SelectRead))
+                if (wait <= 0)
                     break;
+                // Poll may come back early without data (an interrupted wait): it is asked again
+                // until the deadline.
+                if (!_tcpClient.Client.Poll(wait * 1000, SelectMode.SelectRead))
+                    continue;
                 int read = _stream.Read(data, offset + i, size - i);
                 if (read == 0)
                 {
