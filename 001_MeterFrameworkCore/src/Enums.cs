@@ -9,6 +9,7 @@ namespace MeterFramework.Core
         Ready       =   0,
         Running     =   1,
         Stopping    =   2,
+        Aborted     =   3,
     }
     #endregion
     #region CoreMessages
@@ -99,6 +100,7 @@ namespace MeterFramework.Core
         OutputsCountChanged         = 6,
         OutputsChanged              = 7,
         OutputsSettingsChanged      = 8,
+        TimeScaleChanged            = 9,
     }
 
     /// <summary>

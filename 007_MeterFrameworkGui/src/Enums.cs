@@ -99,7 +99,27 @@ namespace MeterFramework.Gui
         SettingsChanged,
         StateChanged,
         MeasChanged,
-        AttachedMessage
+        AttachedMessage,
+        /// <summary>
+        /// Элемент переименован.
+        /// </summary>
+        Renamed,
+        /// <summary>
+        /// Дерево элементов перестроено.
+        /// </summary>
+        Rebuild,
+        /// <summary>
+        /// Изменения измерения подтверждены (сохранены).
+        /// </summary>
+        ConfirmChanges,
+        /// <summary>
+        /// Измерение сбрасывается.
+        /// </summary>
+        Resetting,
+        /// <summary>
+        /// Изменен режим измерения.
+        /// </summary>
+        MeasurementModeChanged
     }
 
     /// <summary>
@@ -138,7 +158,11 @@ namespace MeterFramework.Gui
         /// A third mode alongside Oscilloscope and Meter; its behaviour is defined where it is
         /// used.
         /// </summary>
-        Run1
+        Run1,
+        /// <summary>
+        /// Режим не задан.
+        /// </summary>
+        Undefined
     }
 
     /// <summary>

@@ -1,6 +1,13 @@
-using BECSControls;
 using BrireDex.Theme;
-using GraphComponent;
+using Altalia.GraphComponent;
+using Altalia.GraphComponent.Graph;
+using Altalia.GraphComponent.Graph.Axes;
+using Altalia.GraphComponent.Graph.Axes.MeasTools;
+using Altalia.GraphComponent.Graph.Axes.Trackers;
+using Altalia.GraphComponent.Graph.Axes.XLabels;
+using Altalia.GraphComponent.Graph.Marker;
+using Altalia.GraphComponent.Graph.Plotter;
+using Altalia.GraphComponent.ValueTypes;
 using MeterFramework.Core;
 using System;
 using System.Collections.Generic;
@@ -140,18 +147,18 @@ namespace MeterFramework.Gui
             if (input.IsValid)
             {
                 wraper.Graph.Plotter.Color = input.Output.Color;
-                wraper.Graph.Plotter.LineStyle = LineStyle.Solid;
+                wraper.Graph.Plotter.LineStyle = LineStyle.Linear;
                 wraper.Axis.Units = input.Output.Units;
 
                 wraper.Graph.Units = input.Output.Units;
-                input.Signal.GetDataRange(out Libraries.Signals.RectD vp, out Libraries.Signals.RectD dr);
+                input.Signal.GetDataRange(out Altalia.Signals.RectD vp, out Altalia.Signals.RectD dr);
                 // Prefer the union of view and data ranges; fall back to the data range alone, and
                 // to null when neither is valid.
-                Libraries.Signals.RectD allRange = Libraries.Signals.RectD.IsValid(vp) ? vp.Union(dr) : Libraries.Signals.RectD.IsValid(dr) ? dr : null;
+                Altalia.Signals.RectD allRange = Altalia.Signals.RectD.IsValid(vp) ? vp.Union(dr) : Altalia.Signals.RectD.IsValid(dr) ? dr : null;
                 // The fixed-point formatter needs finite bottom and top values; otherwise the axis
                 // falls back to no formatter and zero precision.
-                if (allRange != null && Libraries.Check.Valid(allRange.Bottom) && Libraries.Check.Valid(allRange.Top))
-                    wraper.Axis.ValueFormater = new Libraries.FixedPointFormater(allRange.Bottom, allRange.Top, input.Output.Units);
+                if (allRange != null && Altalia.Common.Check.Valid(allRange.Bottom) && Altalia.Common.Check.Valid(allRange.Top))
+                    wraper.Axis.ValueFormater = new Altalia.Common.FixedPointFormater(allRange.Bottom, allRange.Top, input.Output.Units);
                 else
                 {
                     wraper.Axis.ValueFormater = null;
@@ -247,7 +254,7 @@ namespace MeterFramework.Gui
         {
             // Export starts from a fresh dark default so the print theme never alters the
             // on-screen theme.
-            Libraries.Themes.Theme printThemeConv = GraphControl.CreateDefaultDarkTheme();
+            Altalia.Themes.Theme printThemeConv = GraphControl.CreateDefaultDarkTheme();
             if (printTheme != null) ConvertTheme(printThemeConv, printTheme);
             return GraphControl.GetGraphAsImage(imageSize, printThemeConv);
         }
@@ -265,21 +272,21 @@ namespace MeterFramework.Gui
                     ApplyTheme();
             }
         }
-        private static void ApplayThemeColorV3(Libraries.Themes.Theme dest, string destid, ThemeV3 src, string srcid)
+        private static void ApplayThemeColorV3(Altalia.Themes.Theme dest, string destid, ThemeV3 src, string srcid)
         {
             // Every srcid path must exist in the source theme; NodeByPath is used without a null
             // check.
-            dest.GetElement<Libraries.Themes.ThemeBrush>(destid).Info = new Libraries.Themes.BrushDescr(src.NodeByPath<ThemeColorV3>(srcid).Color);
+            dest.GetElement<Altalia.Themes.ThemeBrush>(destid).Info = new Altalia.Themes.BrushDescr(src.NodeByPath<ThemeColorV3>(srcid).Color);
         }
-        private static void ApplayThemePenV3(Libraries.Themes.Theme dest, string destid, ThemeV3 src, string srcid)
+        private static void ApplayThemePenV3(Altalia.Themes.Theme dest, string destid, ThemeV3 src, string srcid)
         {
             ValreNor.GDI.PenDescriptor pen = src.NodeByPath<ThemePenV3>(srcid).Descriptor;
-            dest.GetElement<Libraries.Themes.ThemePen>(destid).Info = new Libraries.Themes.PenDescr(pen.Color, pen.Width, pen.DashStyle);
+            dest.GetElement<Altalia.Themes.ThemePen>(destid).Info = new Altalia.Themes.PenDescr(pen.Color, pen.Width, pen.DashStyle);
         }
-        private static void ApplayThemeFontV3(Libraries.Themes.Theme dest, string destid, ThemeV3 src, string srcid)
+        private static void ApplayThemeFontV3(Altalia.Themes.Theme dest, string destid, ThemeV3 src, string srcid)
         {
             ValreNor.GDI.FontDescriptor font = src.NodeByPath<ThemeFontV3>(srcid).Descriptor;
-            dest.GetElement<Libraries.Themes.ThemeFont>(destid).Info = new Libraries.Themes.FontDescr(font.FamilyName, font.Size, font.Style);
+            dest.GetElement<Altalia.Themes.ThemeFont>(destid).Info = new Altalia.Themes.FontDescr(font.FamilyName, font.Size, font.Style);
         }
         private void ApplyTheme()
         {
@@ -288,16 +295,16 @@ namespace MeterFramework.Gui
             ConvertTheme(GraphControl.Theme, _theme);
 
             ValreNor.GDI.PenDescriptor measPen = Theme.NodeByPath<ThemePenV3>("AxisTool/ForePen1").Descriptor;
-            AxisMeasureToolA.ForePen.Info = new Libraries.Themes.PenDescr(measPen.Color, measPen.Width, measPen.DashStyle);
+            AxisMeasureToolA.ForePen.Info = new Altalia.Themes.PenDescr(measPen.Color, measPen.Width, measPen.DashStyle);
             measPen = Theme.NodeByPath<ThemePenV3>("AxisTool/ForePen2").Descriptor;
-            AxisMeasureToolB.ForePen.Info = new Libraries.Themes.PenDescr(measPen.Color, measPen.Width, measPen.DashStyle);
+            AxisMeasureToolB.ForePen.Info = new Altalia.Themes.PenDescr(measPen.Color, measPen.Width, measPen.DashStyle);
 
             // Fonts may have changed sizes, so the layout is recomputed before redrawing with the
             // existing data.
             GraphControl.UpdateLayout();
             GraphControl.RedrawWithoutDataUpdate();
         }
-        private static void ConvertTheme(Libraries.Themes.Theme destTheme, ThemeV3 srcTheme)
+        private static void ConvertTheme(Altalia.Themes.Theme destTheme, ThemeV3 srcTheme)
         {
             ApplayThemeColorV3(destTheme, GraphControlTheme.GraphBackBrushID, srcTheme, "BackColor");
             ApplayThemeColorV3(destTheme, GraphControlTheme.GraphGridBrushID, srcTheme, "GridColor");
@@ -355,18 +362,18 @@ namespace MeterFramework.Gui
             ApplayThemePenV3(destTheme, GraphControlTheme.MarkerForePenID + "3", srcTheme, "Marker3/Line");
         }
 
-        private static ValreNor.BaseTreeNode FromThemeBrush(Libraries.Themes.Theme srctheme, string id)
+        private static ValreNor.BaseTreeNode FromThemeBrush(Altalia.Themes.Theme srctheme, string id)
         {
-            return new ThemeColorV3(srctheme.GetElement<Libraries.Themes.ThemeBrush>(id).Info.Color);
+            return new ThemeColorV3(srctheme.GetElement<Altalia.Themes.ThemeBrush>(id).Info.Color);
         }
-        private static ValreNor.BaseTreeNode FromThemePen(Libraries.Themes.Theme srctheme, string id)
+        private static ValreNor.BaseTreeNode FromThemePen(Altalia.Themes.Theme srctheme, string id)
         {
-            Libraries.Themes.PenDescr pen = srctheme.GetElement<Libraries.Themes.ThemePen>(id).Info;
+            Altalia.Themes.PenDescr pen = srctheme.GetElement<Altalia.Themes.ThemePen>(id).Info;
             return new ThemePenV3(pen.Color, pen.Width, pen.Style);
         }
-        private static ValreNor.BaseTreeNode FromThemeFont(Libraries.Themes.Theme srctheme, string id)
+        private static ValreNor.BaseTreeNode FromThemeFont(Altalia.Themes.Theme srctheme, string id)
         {
-            Libraries.Themes.FontDescr font = srctheme.GetElement<Libraries.Themes.ThemeFont>(id).Info;
+            Altalia.Themes.FontDescr font = srctheme.GetElement<Altalia.Themes.ThemeFont>(id).Info;
             return new ThemeFontV3(font.FontFamily, font.FontSize, font.FontStyle);
         }
         /// <summary>
@@ -375,7 +382,7 @@ namespace MeterFramework.Gui
         /// </summary>
         public static ThemeV3 CreateDefaultTheme()
         {
-            Libraries.Themes.Theme srctheme = GraphControlTheme.CreateDefaultDarkTheme();
+            Altalia.Themes.Theme srctheme = GraphControlTheme.CreateDefaultDarkTheme();
             ThemeV3 newtheme = new ThemeV3();
             newtheme.AddByPath("BackColor", FromThemeBrush(srctheme, GraphControlTheme.GraphBackBrushID));
             newtheme.AddByPath("GridColor", FromThemeBrush(srctheme, GraphControlTheme.GraphGridBrushID));
@@ -573,7 +580,7 @@ namespace MeterFramework.Gui
 
             xnode = ValreNor.Xml.XMLLib.GetXmlNode(src, "MarkersMode");
             if (xnode != null)
-                GraphControl.MarkersMode = (GraphControl.MarkersModeEnum)ValreNor.Xml.XMLLib.NodeToEnum(xnode, GraphControl.MarkersModeEnum.SetOnClick);
+                GraphControl.MarkersMode = (GraphControl.MarkersModeEnum)ValreNor.Xml.XMLLib.NodeToEnum(xnode, GraphControl.MarkersModeEnum.AllowManipulate_ShowMarkers);
         }
 
         private void WriteToXml(XmlNode dest, GuiInput input, GraphWrapper graphWrapper)
@@ -645,7 +652,7 @@ namespace MeterFramework.Gui
             return new MyMarker(
                 ValreNor.Xml.XMLLib.NodeToDouble(xnodeX), ValreNor.Xml.XMLLib.NodeToDouble(xnodeY),
                 ValreNor.Xml.XMLLib.NodeToString(xnodeCaption),
-                (Libraries.Themes.AnchorXY)ValreNor.Xml.XMLLib.NodeToEnum(xnodeAnchor, Libraries.Themes.AnchorXY.TopLeft),
+                (Altalia.Themes.AnchorXY)ValreNor.Xml.XMLLib.NodeToEnum(xnodeAnchor, Altalia.Themes.AnchorXY.LeftTop),
                 ValreNor.Xml.XMLLib.NodeToInt32(xnodeGroup),
                 GraphControl.Theme);
         }
@@ -744,7 +751,7 @@ namespace MeterFramework.Gui
             _GraphControl.ExportImageSize = new Size(0, 0);
             _GraphControl.Location = new Point(0, 0);
             _GraphControl.Margin = new Padding(0);
-            _GraphControl.MarkersMode = GraphControl.MarkersModeEnum.SetOnClick;
+            _GraphControl.MarkersMode = GraphControl.MarkersModeEnum.AllowManipulate_ShowMarkers;
             _GraphControl.Name = "_GraphControl";
             _GraphControl.ShowMarkers = false;
             _GraphControl.ShowToolStrip = false;
@@ -789,7 +796,7 @@ namespace MeterFramework.Gui
             public RangeD GetXAxisLabelsRange()
             {
                 var dr = GetVisibleDataRect();
-                if (!Libraries.Signals.RectD.IsValid(dr)) return null;
+                if (!Altalia.Signals.RectD.IsValid(dr)) return null;
                 Axis axis = _graphControl.XAxis;
                 // The range is clipped to both the data and the axis bounds, so it is never wider
                 // than either.
@@ -797,10 +804,10 @@ namespace MeterFramework.Gui
                 double ve = Math.Min(dr.Right, axis.ScreenToValue(axis.Length - axis.Bound));
                 return new RangeD(vb, ve);
             }
-            public XLabelPixelated[] GetXAxisLabels(Axis xAxis, Libraries.Themes.Theme theme, Libraries.Signals.AbortFlag asyncAbort)
+            public XLabelPixelated[] GetXAxisLabels(Axis xAxis, Altalia.Themes.Theme theme, Altalia.Signals.AbortFlag asyncAbort)
             {
                 var dr = GetVisibleDataRect();
-                if (!Libraries.Signals.RectD.IsValid(dr)) return XLabelCollection.Empty;
+                if (!Altalia.Signals.RectD.IsValid(dr)) return XLabelCollection.Empty;
                 List<XLabelPixelated> res = new List<XLabelPixelated>();
                 double vb = xAxis.ScreenToValue(xAxis.Bound);
                 double ve = xAxis.ScreenToValue(xAxis.Length - xAxis.Bound);
@@ -829,15 +836,15 @@ namespace MeterFramework.Gui
             }
             public int RowCount => 1;
 
-            private Libraries.Signals.RectD GetVisibleDataRect()
+            private Altalia.Signals.RectD GetVisibleDataRect()
             {
                 // Starts as an all-NaN rectangle so the first Union takes the data range of the
                 // first visible graph; with no visible graphs it stays invalid and callers return
                 // empty.
-                Libraries.Signals.RectD res = new Libraries.Signals.RectD(double.NaN, double.NaN, double.NaN, double.NaN);
+                Altalia.Signals.RectD res = new Altalia.Signals.RectD(double.NaN, double.NaN, double.NaN, double.NaN);
                 foreach (var graph in _graphControl.VisibleGraphs)
                 {
-                    graph.Plotter.GetDataRange(out Libraries.Signals.RectD dr, out Libraries.Signals.RectD pr);
+                    graph.Plotter.GetDataRange(out Altalia.Signals.RectD dr, out Altalia.Signals.RectD pr);
                     // The result of Union is discarded here, so this relies on Union changing res
                     // in place.
                     res.Union(dr);
@@ -847,34 +854,34 @@ namespace MeterFramework.Gui
         }
         private class MyMarker : Marker
         {
-            private static readonly IDictionary<Libraries.Themes.AnchorX, int> AnchorOffsetX =
-                new SortedList<Libraries.Themes.AnchorX, int>()
+            private static readonly IDictionary<Altalia.Themes.AnchorX, int> AnchorOffsetX =
+                new SortedList<Altalia.Themes.AnchorX, int>()
                 {
-                { Libraries.Themes.AnchorX.Left, 1 },
-                { Libraries.Themes.AnchorX.Center, 0 },
-                { Libraries.Themes.AnchorX.Right, -1 }
+                { Altalia.Themes.AnchorX.Left, 1 },
+                { Altalia.Themes.AnchorX.Center, 0 },
+                { Altalia.Themes.AnchorX.Right, -1 }
                 };
-            private static readonly IDictionary<Libraries.Themes.AnchorY, int> AnchorOffsetY =
-            new SortedList<Libraries.Themes.AnchorY, int>()
+            private static readonly IDictionary<Altalia.Themes.AnchorY, int> AnchorOffsetY =
+            new SortedList<Altalia.Themes.AnchorY, int>()
             {
-                { Libraries.Themes.AnchorY.Top, 1 },
-                { Libraries.Themes.AnchorY.Center, 0 },
-                { Libraries.Themes.AnchorY.Bottom, -1 }
+                { Altalia.Themes.AnchorY.Top, 1 },
+                { Altalia.Themes.AnchorY.Middle, 0 },
+                { Altalia.Themes.AnchorY.Bottom, -1 }
             };
-            private readonly Libraries.Themes.BrushDescrModif _forePenToBrush;
+            private readonly Altalia.Themes.BrushDescrModif _forePenToBrush;
 
-            public MyMarker(Libraries.PointD point, string caption, Libraries.Themes.AnchorXY anchor,
-                int group, Libraries.Themes.Theme theme) : base(point, caption, anchor, group, theme)
+            public MyMarker(Altalia.Common.PointD point, string caption, Altalia.Themes.AnchorXY anchor,
+                int group, Altalia.Themes.Theme theme) : base(point, caption, anchor, group, theme)
             {
-                _forePenToBrush = Libraries.Themes.BrushDescrModif.CreateBrushFromPenModif();
+                _forePenToBrush = Altalia.Themes.BrushDescrModif.CreateBrushFromPenModif();
             }
-            public MyMarker(double x, double y, string caption, Libraries.Themes.AnchorXY anchor,
-                int group, Libraries.Themes.Theme theme) : base(x, y, caption, anchor, group, theme)
+            public MyMarker(double x, double y, string caption, Altalia.Themes.AnchorXY anchor,
+                int group, Altalia.Themes.Theme theme) : base(x, y, caption, anchor, group, theme)
             {
-                _forePenToBrush = Libraries.Themes.BrushDescrModif.CreateBrushFromPenModif();
+                _forePenToBrush = Altalia.Themes.BrushDescrModif.CreateBrushFromPenModif();
             }
 
-            public override bool GetMarkerViewInfo(Libraries.Drawing.DrawBuffer g, GraphWrapper graph, Axis xAxis, out MarkerViewInfo markerViewInfo)
+            public override bool GetMarkerViewInfo(Altalia.DoubleBufferPanel.DrawBuffer g, GraphWrapper graph, Axis xAxis, out MarkerViewInfo markerViewInfo)
             {
                 if (!base.GetMarkerViewInfo(g, graph, xAxis, out markerViewInfo))
                     return false;
@@ -885,12 +892,12 @@ namespace MeterFramework.Gui
                 markerViewInfo.TextRect.Offset(offs);
                 return true;
             }
-            public override void DrawMarker(Libraries.Drawing.DrawBuffer drawer, GraphWrapper graph, Axis xAxis, StringFormat textFormat)
+            public override void DrawMarker(Altalia.DoubleBufferPanel.DrawBuffer drawer, GraphWrapper graph, Axis xAxis, StringFormat textFormat)
             {
                 if (!GetMarkerViewInfo(drawer, graph, xAxis, out MarkerViewInfo markerViewInfo))
                     return;
-                Libraries.Themes.PenDescr themepen = markerViewInfo.GraphWrapper.Plotter.ThemePen.Info;
-                Libraries.Themes.BrushDescr themebrush = markerViewInfo.GraphWrapper.Plotter.ThemePenToBrush;
+                Altalia.Themes.PenDescr themepen = markerViewInfo.GraphWrapper.Plotter.ThemePen.Info;
+                Altalia.Themes.BrushDescr themebrush = markerViewInfo.GraphWrapper.Plotter.ThemePenToBrush;
                 Point pnt = markerViewInfo.MarkerPos, pnt2 = markerViewInfo.MarkerPos;
                 // The leader line runs from 1 to 10 pixels out along the anchor direction, ending
                 // where the text box starts.
@@ -901,7 +908,7 @@ namespace MeterFramework.Gui
                 drawer.DrawRectangle(themepen, markerViewInfo.TextRect);
                 drawer.DrawString(Caption, ThemeFont.Info, themebrush, markerViewInfo.TextPos.X, markerViewInfo.TextPos.Y, textFormat);
             }
-            private static Point GetOffset(Libraries.Themes.AnchorX anchorX, Libraries.Themes.AnchorY anchorY, int mult = 1, int offs = 0)
+            private static Point GetOffset(Altalia.Themes.AnchorX anchorX, Altalia.Themes.AnchorY anchorY, int mult = 1, int offs = 0)
             {
                 // Only the three listed anchor values are keys; any other AnchorX or AnchorY value
                 // makes the indexer throw KeyNotFoundException.
@@ -914,7 +921,7 @@ namespace MeterFramework.Gui
         }
         private class MyPlotter : PlotterY_t
         {
-            public MyPlotter(Libraries.Signals.IDataSource dataSource, Color color) : base(dataSource, color)
+            public MyPlotter(Altalia.Signals.IDataSource dataSource, Color color) : base(dataSource, color)
             {
                 OverrideMarkers = false;
             }

@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using ValreNor;
 using ValreNor.Xml;
-using Libraries.Signals;
+using Altalia.Signals;
 using MeterFramework.Core;
 using MeterFramework.Gui.Helpers;
 

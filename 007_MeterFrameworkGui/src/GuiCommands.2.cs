@@ -1,11 +1,6 @@
 using System;
 using MeterFramework.Gui.Mathematics;
-using MeterFramework.Gui.SignalProcessing;
-using MeterFramework.Gui.Generator.Signal;
-using MeterFramework.Gui.Receiver;
-using MeterFramework.Gui.SignalSource.Channel;
 using MeterFramework.Core;
-using MeterFramework.Core.Mathematics;
 
 namespace MeterFramework.Gui {
 	/// <summary>
@@ -32,7 +27,7 @@ namespace MeterFramework.Gui {
 			// added to a running measurement; the stored flag alone cannot enable it.
 			get { 
 				return _Enabled && _Measurement != null &&
-					_Measurement.State == EnumMeasurementState.Stopped;
+					_Measurement.State == EnumMeasurementState.Ready;
 			}
 			set { _Enabled = value; }
 		}
@@ -74,7 +69,7 @@ namespace MeterFramework.Gui {
 			// the stored flag is set.
 			get { 
 				return _Enabled && _measurement != null &&
-					_measurement.State == EnumMeasurementState.Stopped;
+					_measurement.State == EnumMeasurementState.Ready;
 			}
 			set { _Enabled = value; }
 		}
@@ -175,6 +170,26 @@ namespace MeterFramework.Gui {
 		}
 
 		/// <summary>
+		/// Слои иконки в активном состоянии (выход без своей иконки рисует иконку по умолчанию в рамке).
+		/// </summary>
+		protected virtual System.Collections.Generic.IEnumerable<Helpers.IconLayerPainter> ActiveIconLayers {
+			get {
+				yield return new Helpers.ImagePainter(_DefaultIcon);
+				yield return _IconBorderPainter;
+			}
+		}
+
+		/// <summary>
+		/// Слои иконки в неактивном состоянии.
+		/// </summary>
+		protected virtual System.Collections.Generic.IEnumerable<Helpers.IconLayerPainter> InactiveIconLayers {
+			get {
+				yield return new Helpers.ImagePainter(_DefaultIcon);
+				yield return _IconBorderPainter;
+			}
+		}
+
+		/// <summary>
 		/// Возвращает флаг видимости свойства по отдельности
 		/// Данный метод определяется методами устройства, если видимость зависит от состояния устройства
 		/// </summary>
@@ -189,7 +204,7 @@ namespace MeterFramework.Gui {
 			} else if (propertyName == "SmoothingWindow") {
 				return PostProcSupport && (PostProcType == EnumPostProcType.Smoothing);
 			} else if (propertyName == "FcutAsString") {
-				return PostProcSupport && (PostProcType == EnumPostProcType.LowPassFilter);
+				return PostProcSupport && (PostProcType == EnumPostProcType.LPFilter);
 			} else {
 				return base.GetVisibleOfProperty(propertyName);
 			}
@@ -414,10 +429,10 @@ namespace MeterFramework.Gui {
 		/// <param name="commands">Список команд</param>
 		/// <param name="output">Выход, к которому относятся команды</param>
 		protected static void AddMathCommands(System.Collections.Generic.List<GuiCommand> commands, GuiOutput output) {
-			// One command is added per one-argument operation; the Unknown placeholder is skipped,
+			// One command is added per one-argument operation; the Undefined placeholder is skipped,
 			// so new enum values show up in the menu automatically.
 			foreach (GuiMath1ArgOperation.EnumMathOperation math in Enum.GetValues(typeof(GuiMath1ArgOperation.EnumMathOperation))) {
-				if (math != GuiMath1ArgOperation.EnumMathOperation.Unknown) {
+				if (math != GuiMath1ArgOperation.EnumMathOperation.Undefined) {
 					commands.Add(new GuiCmdAdd1ArgOperation(output, math));
 				}
 			}

@@ -102,7 +102,7 @@ namespace MeterFramework.Gui
                 EnumRunningState runningState = _deviceDescription.RunningState;
 
                 if (runningState == EnumRunningState.Stopped) return GuiResources.GuiDescription_RunningState_Stopped;
-                else if (runningState == EnumRunningState.Error) return "остановлено (ошибка)";
+                else if (runningState == EnumRunningState.StoppedWithError) return "остановлено (ошибка)";
 
                 // A state not updated within half a minute is shown with its age.
                 TimeSpan t = DateTime.Now - _deviceDescription.LastUpdateRunningState;
@@ -136,16 +136,16 @@ namespace MeterFramework.Gui
                     case EnumRunningState.Stopping:
                         status = "остановка";
                         break;
-                    case EnumRunningState.WaitForClientReady:
+                    case EnumRunningState.WaitReady:
                         status = "ожидание готовности";
                         break;
-                    case EnumRunningState.WaitForData:
+                    case EnumRunningState.WaitData:
                         status = "ожидание данных";
                         break;
-                    case EnumRunningState.Processing:
+                    case EnumRunningState.ProcessData:
                         status = "обработка данных";
                         break;
-                    case EnumRunningState.Loading:
+                    case EnumRunningState.GetData:
                         status = "загрузка данных";
                         break;
                 }
@@ -164,11 +164,11 @@ namespace MeterFramework.Gui
                 // A stopped device is red only when its functioning state isn't Normal.
                 if (runningState == EnumRunningState.Stopped)
                 {
-                    if (State != EnumSourceState.Normal) return EnumColorState.Red;
+                    if (State != EnumSourceState.Ready) return EnumColorState.Red;
 
                     return EnumColorState.Normal;
                 }
-                if (runningState == EnumRunningState.Error) return EnumColorState.Red;
+                if (runningState == EnumRunningState.StoppedWithError) return EnumColorState.Red;
 
                 TimeSpan t = DateTime.Now - _deviceDescription.LastUpdateRunningState;
 

@@ -9,7 +9,8 @@ using ValreNor;
 using BrireDex.Theme;
 using ValreNor.IO;
 using ValreNor.Xml;
-using GraphComponent;
+using Altalia.GraphComponent;
+using Altalia.GraphComponent.Graph.Axes.MeasTools;
 using MeterFramework.Core;
 using WeifenLuo.WinFormsUI.Docking;
 

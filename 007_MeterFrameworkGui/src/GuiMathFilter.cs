@@ -68,8 +68,8 @@ namespace MeterFramework.Gui
             // The created function is kept so Fcut can be read and set later; each rebuild
             // replaces it.
             _mathFunction = new MF_ExpFilter(arg);
-            // Fcut mode makes the exponential filter use a cutoff frequency.
-            _mathFunction.Mode = MF_ExpFilter.EnumExpFilterMode.Fcut;
+            // Filter mode makes the exponential filter use a cutoff frequency.
+            _mathFunction.Mode = MF_ExpFilter.EnumExpFilterMode.Filter;
             return _mathFunction;
         }
 
@@ -105,7 +105,7 @@ namespace MeterFramework.Gui
             if (_mathFunction.Fcut == fcut) return;
             _mathFunction.Fcut = fcut;
             // Tells the core the data changed, so the output is recalculated with the new cutoff.
-            CoreMath.ProcessCoreMessage(EnumCoreMessage.ObjectDataChanged);
+            CoreMath.ProcessCoreMessage(EnumCoreMessage.NewData);
         }
 
         public override void WriteToXml(XmlNode dest)

@@ -73,7 +73,7 @@ namespace MeterFramework.Gui
 
         private ICoreMathFunction CreateSmoothingFunction(ICoreMathFunction arg)
         {
-            return new MF_MNK1Smoothing(arg, MF_MNK1Smoothing.EnumSize.Size5);
+            return new MF_MNK1Smoothing(arg, MF_MNK1Smoothing.EnumSize.S5);
         }
 
         #endregion

@@ -5,12 +5,10 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Xml;
 using ValreNor;
-using ValreNor.MathFunctions;
 using ValreNor.Xml;
 using MeterFramework.Core;
 using MeterFramework.Core.MathFunctions;
 using MeterFramework.Gui.Helpers;
-using DelegateMathOperation = MeterFramework.Core.MathFunctions.DelegateMathOperation;
 
 namespace MeterFramework.Gui
 {
@@ -115,7 +113,7 @@ namespace MeterFramework.Gui
             base.ProcessOnLocalChanged(msg);
             if (msg.Value == EnumGuiUnitChangeType.CoreChanged)
             {
-                if (msg.CoreUnitChangedArgs.ChangeType == EnumCoreUnitChangeType.OnInputChanged)
+                if (msg.CoreUnitChangedArgs.ChangeType == EnumCoreUnitChangeType.InputsCountChanged)
                 {
                     // GUI inputs are resynced before the function is rebuilt, so both follow the
                     // new core input count.

@@ -128,7 +128,7 @@ namespace MeterFramework.Gui
                 // Adding is allowed only while the measurement is stopped.
                 return _Enabled &&
                        (Mathematics != null || Output != null) &&
-                       Measurement.State == EnumMeasurementState.MeasurementStopped;
+                       Measurement.State == EnumMeasurementState.Ready;
             }
             set
             {
@@ -264,7 +264,7 @@ namespace MeterFramework.Gui
         {
             get
             {
-                return _Enabled && _guiMathematics != null && _guiMathematics.Measurement.State == EnumMeasurementState.MeasurementStopped;
+                return _Enabled && _guiMathematics != null && _guiMathematics.Measurement.State == EnumMeasurementState.Ready;
             }
             set
             {
@@ -293,7 +293,7 @@ namespace MeterFramework.Gui
         {
             get
             {
-                return _Enabled && _guiMathematics != null && _guiMathematics.Measurement.State == EnumMeasurementState.MeasurementStopped;
+                return _Enabled && _guiMathematics != null && _guiMathematics.Measurement.State == EnumMeasurementState.Ready;
             }
             set
             {
@@ -322,7 +322,7 @@ namespace MeterFramework.Gui
         {
             get
             {
-                return _Enabled && _guiMathematics != null && _guiMathematics.Measurement.State == EnumMeasurementState.MeasurementStopped;
+                return _Enabled && _guiMathematics != null && _guiMathematics.Measurement.State == EnumMeasurementState.Ready;
             }
             set
             {
@@ -380,7 +380,7 @@ namespace MeterFramework.Gui
         {
             get
             {
-                return _Enabled && _guiMathematics != null && _guiMathematics.Measurement.State == EnumMeasurementState.MeasurementStopped;
+                return _Enabled && _guiMathematics != null && _guiMathematics.Measurement.State == EnumMeasurementState.Ready;
             }
             set
             {

@@ -20,7 +20,7 @@ using System.Threading;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
-using MeterFramework.Gui.Libraries;
+using Altalia.Common;
 
 namespace MeterFramework.Gui
 {
@@ -181,13 +181,13 @@ namespace MeterFramework.Gui
                 // Any working mode not listed here reports as Oscilloscope.
                 switch (CoreScheme.WorkingMode)
                 {
-                    case EnumWorkingMode.Oscilloscope:
+                    case EnumWorkingMode.Frame:
                         mode = EnumMeasurementMode.Oscilloscope;
                         break;
-                    case EnumWorkingMode.Meter:
+                    case EnumWorkingMode.Continuous:
                         mode = EnumMeasurementMode.Meter;
                         break;
-                    case EnumWorkingMode.Run1:
+                    case EnumWorkingMode.OneFrame:
                         mode = EnumMeasurementMode.Run1;
                         break;
                 }
@@ -208,13 +208,13 @@ namespace MeterFramework.Gui
                     // Unknown values fall back to Oscilloscope, mirroring the getter.
                     case EnumMeasurementMode.Oscilloscope:
                     default:
-                        CoreScheme.WorkingMode = EnumWorkingMode.Oscilloscope;
+                        CoreScheme.WorkingMode = EnumWorkingMode.Frame;
                         break;
                     case EnumMeasurementMode.Meter:
-                        CoreScheme.WorkingMode = EnumWorkingMode.Meter;
+                        CoreScheme.WorkingMode = EnumWorkingMode.Continuous;
                         break;
                     case EnumMeasurementMode.Run1:
-                        CoreScheme.WorkingMode = EnumWorkingMode.Run1;
+                        CoreScheme.WorkingMode = EnumWorkingMode.OneFrame;
                         break;
                 }
             }
@@ -227,7 +227,7 @@ namespace MeterFramework.Gui
         /// </summary>
         public bool ClearDataIfNeed()
         {
-            if (Measurement.State != EnumMeasurementState.Stopped)
+            if (Measurement.State != EnumMeasurementState.Ready)
                 return true;
             if (!CoreScheme.Sources.Any((s) => { return s.HasData(); }))
                 return true;
@@ -264,7 +264,7 @@ namespace MeterFramework.Gui
                 if (_Signals == null)
                 {
                     _Signals = new GuiSignals(this, GuiResources.GuiParamSignals);
-                    AddChild(_Signals, EnumAutoNameMode.Enable);
+                    AddChild(_Signals, EnumAutoNameMode.OnlyIfNameAlreadyExist);
                 }
                 return _Signals;
             }
@@ -416,19 +416,19 @@ namespace MeterFramework.Gui
         public string WorkSpace { get; private set; }
         public string GetNetSchemeFileName(string workDir)
         {
-            return workDir + "\\scheme.cfg";
+            return Path.Combine(workDir, "scheme.cfg");
         }
         public string GetCoreSettingsFileName(string workDir)
         {
-            return workDir + "\\core.cfg";
+            return Path.Combine(workDir, "core.cfg");
         }
         public string GetGuiSettingsFileName(string workDir)
         {
-            return workDir + "\\gui.cfg";
+            return Path.Combine(workDir, "gui.cfg");
         }
         public string GetDockSettingsFileName(string workDir)
         {
-            return workDir + "\\dockpanels.cfg";
+            return Path.Combine(workDir, "dockpanels.cfg");
         }
 
         [Browsable(false)]
@@ -440,7 +440,7 @@ namespace MeterFramework.Gui
         {
             // The random GUID name makes the Exists check a formality. The folder is hidden and
             // excluded from indexing because it only holds scratch files.
-            string workDir = workSpace + "\\" + Guid.NewGuid().ToString();
+            string workDir = Path.Combine(workSpace, Guid.NewGuid().ToString());
             if (!Directory.Exists(workDir))
                 Directory.CreateDirectory(workDir).Attributes |= System.IO.FileAttributes.Hidden
                     | System.IO.FileAttributes.NotContentIndexed;
@@ -674,9 +674,9 @@ namespace MeterFramework.Gui
             _StopTime = _StartTime = DateTime.MinValue;
 
             GuiUnitChanged(EnumGuiUnitChangeType.BeforeStart, null, false);
-            // State is set to Going before StartAll, so listeners of SettingsChanged already see a
+            // State is set to Running before StartAll, so listeners of SettingsChanged already see a
             // running measurement.
-            State = EnumMeasurementState.Going;
+            State = EnumMeasurementState.Running;
             GuiUnitChanged(EnumGuiUnitChangeType.SettingsChanged, null, false);
             // Sleep(0) yields the rest of the time slice to other ready threads before the core
             // starts acquiring.
@@ -716,9 +716,9 @@ namespace MeterFramework.Gui
                     GuiUnitChanged(EnumGuiUnitChangeType.AfterStop, null, false);
                 });
             }
-            else if (State == EnumMeasurementState.Stopped)
+            else if (State == EnumMeasurementState.Ready)
             {
-                // The stop time is taken when the core reports Stopped, not when Stop was
+                // The stop time is taken when the core reports Ready, not when Stop was
                 // requested. Aborted runs keep StopTime unset.
                 _StopTime = DateTime.Now;
                 _GuiSynchronizer.CallAsync(() =>
@@ -750,7 +750,7 @@ namespace MeterFramework.Gui
                     Changed |= coreUnitChangeType != EnumCoreUnitChangeType.TimeScaleChanged;
                     break;
                 case EnumGuiUnitChangeType.Added:
-                case EnumGuiUnitChangeType.Removed:
+                case EnumGuiUnitChangeType.ChildRemoved:
                 case EnumGuiUnitChangeType.Renamed:
                 case EnumGuiUnitChangeType.SettingsChanged:
                     Changed = true;

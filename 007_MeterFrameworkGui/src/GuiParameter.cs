@@ -15,7 +15,7 @@ using MeterFramework.Core.Helpers;
 using MeterFramework.Gui.Helpers;
 using MeterFramework.Gui.Parameters;
 
-using GraphComponent;
+using Altalia.GraphComponent.Graph.Axes.MeasTools;
 
 
 namespace MeterFramework.Gui
@@ -117,7 +117,7 @@ namespace MeterFramework.Gui
         {
             // Averaging count is hidden in the property panel while the parameter works in analog
             // mode.
-            if (propertyName == "AveragingCount" && CoreParameter.WorkingMode == EnumWorkingMode.Analog)
+            if (propertyName == "AveragingCount" && CoreParameter.WorkingMode == EnumWorkingMode.Continuous)
                 return false;
 
             return true;
@@ -267,7 +267,7 @@ namespace MeterFramework.Gui
             // other units' messages are ignored.
             if (msg.SourceUnit.Parent == this && msg.SourceUnit is GuiInput)
             {
-                if (msg.Value == EnumGuiUnitChangeType.Component)
+                if (msg.Value == EnumGuiUnitChangeType.BindingChanged)
                 {
                     UpdateSettingsInParamBox();
                     return;
@@ -432,9 +432,9 @@ namespace MeterFramework.Gui
             if (IntervalSettings.AttachedXTool == EnumAttachedXTool.B)
                 axisMeasureTool = _linkedGraph.Instance.AxisMeasureToolB;
 
-            // Cursor positions are pushed only in TwoCursors mode. The tool is chosen before this
+            // Cursor positions are pushed only in DefinedInterval mode. The tool is chosen before this
             // check, but the result is used only below it.
-            if (IntervalSettings.MeasInterval != EnumMeasInterval.TwoCursors)
+            if (IntervalSettings.MeasInterval != EnumMeasInterval.DefinedInterval)
                 return;
 
             // A two-cursor interval needs at least two cursors on the chosen tool; with fewer, the
@@ -517,7 +517,7 @@ namespace MeterFramework.Gui
             GuiInput mainInput = Inputs.First();
 
             ParameterBox.Caption = mainInput.Name;
-            if (this.IntervalSettings.MeasInterval == EnumMeasInterval.TwoCursors)
+            if (this.IntervalSettings.MeasInterval == EnumMeasInterval.DefinedInterval)
             {
                 string strCurNo = this.IntervalSettings.AttachedXTool == EnumAttachedXTool.A ? " A" : " B";
                 strCurNo += "[" + this.IntervalSettings.BeginCursor.ToString() + ", " + this.IntervalSettings.EndCursor.ToString() + "]";

@@ -73,7 +73,7 @@ namespace MeterFramework.Gui
                 {
                     // A change that only touches the unit's children gets a Light refresh. Any
                     // other core change gets a Full one.
-                    InvalidatePropertyGrid(msg.CoreUnitChangedArgs.ChangeType != EnumCoreUnitChangeType.Children);
+                    InvalidatePropertyGrid(msg.CoreUnitChangedArgs.ChangeType != EnumCoreUnitChangeType.OutputsChanged);
                 }
                 //Изменен рабочий режим
                 if (msg.Value == EnumGuiUnitChangeType.StateChanged)
@@ -151,7 +151,13 @@ namespace MeterFramework.Gui
         private void RefreshPropertyGrid_Properties()
         {
             // GetType() is required, because System.Windows.Forms.PropertyGridInternal.GridView is private
-            object gridView = this._PropertyGrid.GetType().GetField("gridView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(this._PropertyGrid);
+            // Mono's PropertyGrid has no such field: there the whole grid is refreshed instead.
+            object gridView = this._PropertyGrid.GetType().GetField("gridView", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(this._PropertyGrid);
+            if (gridView == null)
+            {
+                this._PropertyGrid.Refresh();
+                return;
+            }
             gridView.GetType().GetMethod("Refresh", BindingFlags.Instance | BindingFlags.Public, null, CallingConventions.Any, new Type[0], null).Invoke(gridView, null);
         }
 
@@ -159,7 +165,8 @@ namespace MeterFramework.Gui
         {
             // DisplayHotCommands is private and takes no parameters. It re-evaluates the command
             // links shown under the grid.
-            this._PropertyGrid.GetType().GetMethod("DisplayHotCommands", BindingFlags.Instance | BindingFlags.NonPublic, null, CallingConventions.Any, new Type[0], null).Invoke(this._PropertyGrid, null);
+            // Mono's PropertyGrid has no such method, and nothing to re-evaluate.
+            this._PropertyGrid.GetType().GetMethod("DisplayHotCommands", BindingFlags.Instance | BindingFlags.NonPublic, null, CallingConventions.Any, new Type[0], null)?.Invoke(this._PropertyGrid, null);
         }
 
         protected void Connector_OnConnectionChanged(object sender)

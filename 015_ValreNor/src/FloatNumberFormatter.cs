@@ -217,6 +217,11 @@ namespace ValreNor
             return ToString(value, baseUnits, 3, 0);
         }
 
+        public static string ToString(double value)
+        {
+            return ToString(value, (string)null);
+        }
+
         public static string ToString(double value, string baseUnits, byte digits)
         {
             return ToString(value, baseUnits, digits, 0);

@@ -1,4 +1,3 @@
-using MeterFramework.Core.Messages;
 using System;
 using System.Runtime.InteropServices;
 using System.Xml;
@@ -20,7 +19,7 @@ namespace MeterFramework.Core
     [Guid("5CF974A2-85E9-4A07-8B18-FFAFA32BD5D0")]
     public class CoreVirtualDevice : CoreDevice, IOscDevice, ILogerDevice
     {
-        private VirtualDevice _Device;
+        private VirtualDevice.VirtualDevice _Device;
 
         private MeterMeasurer _MeterMeasurer;
         private OscillographicMeasurer _OscMeasurer;
@@ -65,7 +64,7 @@ namespace MeterFramework.Core
 
         private void DefaultInit()
         {
-            _Device = new VirtualDevice();
+            _Device = new VirtualDevice.VirtualDevice();
             SetOutputsCount(ChannelCount);
             _MeterMeasurer = new MeterMeasurer(this, 200);
             _OscMeasurer = new OscillographicMeasurer(this);
@@ -84,10 +83,10 @@ namespace MeterFramework.Core
 
         private void InitDescription()
         {
-            _Description.SetType("Виртуальное устройство", "Вирт. устр-во", EnumDeviceInterface.Virtual,
-                EnumSupportedModes.Oscill | EnumSupportedModes.Meas);
+            _Description.SetType("Виртуальное устройство", "Вирт. устр-во", EnumDeviceInterface.Emulation,
+                EnumSupportedModes.Oscillographic | EnumSupportedModes.Meter);
             _Description.ChannelCount = ChannelCount;
-            _Description.State = EnumSourceState.Connected;
+            _Description.State = EnumSourceState.Ready;
             _Description.HardVer = "0";
             _Description.FirmVer = "1";
         }
@@ -103,20 +102,20 @@ namespace MeterFramework.Core
             _SamplingTime.OnChange += () =>
                                       {
                                           _SamplingTimeBuffered.Public = _SamplingTime.Value;
-                                          EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.Settings);
+                                          EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
                                       };
             _DataSize.OnChange += () =>
                                   {
                                       _DataSizeBuffered.Public = _DataSize.Value;
-                                      EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.Settings);
+                                      EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
                                   };
 
 
-            var osc = GetTimeBaseSettings(EnumWorkingMode.Oscilloscope);
+            var osc = GetTimeBaseSettings(EnumWorkingMode.Frame);
             osc.SamplingTime = _SamplingTime;
             osc.DataSize = _DataSize;
 
-            var meas = GetTimeBaseSettings(EnumWorkingMode.Measure);
+            var meas = GetTimeBaseSettings(EnumWorkingMode.Continuous);
             // Logger mode only shares the sampling time; its data size is computed in
             // ILogerDevice.ApplySettings.
             meas.SamplingTime = _SamplingTime;
@@ -136,7 +135,7 @@ namespace MeterFramework.Core
                     return;
 
                 _Device.GeneratedSignal = value;
-                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.Settings);
+                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             }
         }
 
@@ -148,7 +147,7 @@ namespace MeterFramework.Core
                 if (AddNoise == value)
                     return;
                 _Device.AddNoise = value;
-                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.Settings);
+                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             }
         }
 
@@ -160,7 +159,7 @@ namespace MeterFramework.Core
                 if(NoiseToSignal == value)
                     return;
                 _Device.NoiseToSignal = value;
-                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.Settings);
+                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             }
         }
         #endregion
@@ -187,7 +186,7 @@ namespace MeterFramework.Core
                 // A frame replaces the previous one, unlike logger data which is appended.
                 Outputs[0].Signal.Clear();
                 BaseSignal.AddData(Outputs[0].Signal.Signal(0), offset, _SamplingTime.Value, array);
-                ProcessCoreMessage(EnumCoreMessage.UpdateOscData);
+                ProcessCoreMessage(EnumCoreMessage.NewData);
             }
             System.Threading.Thread.Sleep(0);
         }
@@ -216,7 +215,7 @@ namespace MeterFramework.Core
             var offset = desc.Time * 1E-10;
 
             BaseSignal.AddData(Outputs[0].Signal.Signal(0), offset, desc.SamplingTime, array);
-            ProcessCoreMessage(EnumCoreMessage.UpdateMeasData);
+            ProcessCoreMessage(EnumCoreMessage.AddData);
             System.Threading.Thread.Sleep(0);
         }
 
@@ -227,15 +226,15 @@ namespace MeterFramework.Core
 
         public override void Start()
         {
-            _Description.RunningState = EnumRunningState.Measuring;
+            _Description.RunningState = EnumRunningState.WaitReady;
             var measurer = (BaseMeasurer) _MeterMeasurer;
-            if (WorkingMode != EnumWorkingMode.Measure)
+            if (WorkingMode != EnumWorkingMode.Continuous)
             {
                 measurer = _OscMeasurer;
             }
             // Single oscilloscope runs once; other modes use ulong.MaxValue as an effectively
             // endless run count.
-            measurer.RunCount = WorkingMode == EnumWorkingMode.SingleOscilloscope ? 1 : unchecked((ulong)-1);
+            measurer.RunCount = WorkingMode == EnumWorkingMode.OneFrame ? 1 : unchecked((ulong)-1);
             measurer.StartMeasuring(OnMeasAction);
         }
 
@@ -439,6 +438,11 @@ namespace MeterFramework.Core
             _Device.ReadData(_DataBuffer);
             buffer = _DataBuffer;
         }
+
+        /// <summary>
+        /// The generator keeps no raw data file, so the logger records nothing to disk.
+        /// </summary>
+        MeasureInFile ILogerDevice.MeasureInFile => null;
 
         #region Сохранение состояния
         public override void SaveToXml(XmlNode destNode)

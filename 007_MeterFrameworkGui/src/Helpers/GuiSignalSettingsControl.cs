@@ -116,7 +116,7 @@ namespace MeterFramework.Gui.Helpers
             var postProc = _Connector.Instance.PostProcOn;
             // Smoothing uses its own icons and tooltip. Every other post-processing type shows the
             // filter icons.
-            if (_Connector.Instance.PostProcType == EnumPostProcType.Smooth)
+            if (_Connector.Instance.PostProcType == EnumPostProcType.Smoothing)
             {
                 _BtnFilter.Image = postProc ? GuiResources.SmothingOn_24px : GuiResources.SmothingOff_24px;
                 _ToolTip.SetToolTip(this._BtnFilter, "Сглаживание сигнала: " + ((postProc) ? "Вкл." : "Выкл."));
@@ -154,7 +154,7 @@ namespace MeterFramework.Gui.Helpers
 
         private void InternalUpdateEnabled()
         {
-            var enabled = _Connector.IsValid && _Connector.Instance.GetEnabledOfProperty();
+            var enabled = _Connector.IsValid && _Connector.Instance.GetEnabledOfProperty("Inversion");
             _BtnIcon.Enabled = enabled;
             _BtnInversion.Enabled = enabled;
         }
@@ -190,9 +190,9 @@ namespace MeterFramework.Gui.Helpers
                     return false;
                 var Measurement = _Connector.Instance.Measurement;
 
-                // Clicks are allowed while the measurement is in the Settings state, or in any
+                // Clicks are allowed while the measurement is in the Ready state, or in any
                 // mode other than Meter.
-                return Measurement.State == EnumMeasurementState.Settings ||
+                return Measurement.State == EnumMeasurementState.Ready ||
                        Measurement.MeasurementMode != EnumMeasurementMode.Meter;
             }
         }

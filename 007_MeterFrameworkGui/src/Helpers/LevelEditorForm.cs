@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using ValreNor;
-using BrireDex.FrontEnd;
 using BrireDex.Theme;
 
 namespace MeterFramework.Gui.Helpers

@@ -49,18 +49,18 @@ namespace MeterFramework.Gui.Helpers
 		/// </summary>
 		public EnumPostProcType PostProcType
 		{
-			get => _radioFilter.Checked ? EnumPostProcType.Filter : EnumPostProcType.Smooth;
+			get => _radioFilter.Checked ? EnumPostProcType.LPFilter : EnumPostProcType.Smoothing;
 			set
 			{
 				if (value == PostProcType)
 					return;
-				_radioFilter.Checked = value == EnumPostProcType.Filter;
+				_radioFilter.Checked = value == EnumPostProcType.LPFilter;
 			}
 		}
 
 		private void EnableControls()
 		{
-			var c = PostProcType == EnumPostProcType.Smooth;
+			var c = PostProcType == EnumPostProcType.Smoothing;
 			_labelSmothPower.Enabled = c;
 			_upDownSmoth.Enabled = c;
 			_labelFcut.Enabled = !c;

@@ -102,7 +102,7 @@ namespace MeterFramework.Gui.Mathematics
 
                 // Changes made to the existing function in place are announced so the core unit
                 // recomputes with the new cutoff.
-                CoreMath.ProcessCoreMessage(EnumCoreMessage.MathFunctionChanged);
+                CoreMath.ProcessCoreMessage(EnumCoreMessage.NewData);
             }
         }
 
@@ -125,7 +125,7 @@ namespace MeterFramework.Gui.Mathematics
 
                 _mathFunction.Fcut2 = fcut;
 
-                CoreMath.ProcessCoreMessage(EnumCoreMessage.MathFunctionChanged);
+                CoreMath.ProcessCoreMessage(EnumCoreMessage.NewData);
             }
         }
 
@@ -142,12 +142,12 @@ namespace MeterFramework.Gui.Mathematics
 
             set
             {
-                // Skipping equal values avoids a needless MathFunctionChanged notification.
+                // Skipping equal values avoids a needless NewData notification.
                 if (_mathFunction.Order == value)
                     return;
 
                 _mathFunction.Order = value;
-                CoreMath.ProcessCoreMessage(EnumCoreMessage.MathFunctionChanged);
+                CoreMath.ProcessCoreMessage(EnumCoreMessage.NewData);
             }
         }
 
@@ -171,7 +171,7 @@ namespace MeterFramework.Gui.Mathematics
                     return;
 
                 _mathFunction.Type = value;
-                CoreMath.ProcessCoreMessage(EnumCoreMessage.MathFunctionChanged);
+                CoreMath.ProcessCoreMessage(EnumCoreMessage.NewData);
             }
         }
 
@@ -225,7 +225,7 @@ namespace MeterFramework.Gui.Mathematics
 
             nd = XMLLib.GetXmlNode(src, "FilterType");
             if (nd != null)
-                this.FilterType = (EnumFilterType)XMLLib.NodeToEnum(nd, EnumFilterType.LowPass);
+                this.FilterType = (EnumFilterType)XMLLib.NodeToEnum(nd, EnumFilterType.Lowpass);
         }
     }
 }

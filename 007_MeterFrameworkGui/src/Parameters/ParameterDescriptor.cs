@@ -19,41 +19,41 @@ namespace MeterFramework.Gui.Parameters
         {
             _descriptors = new List<ParameterDescriptor>
             {
-                new ParameterDescriptor(EnumParameterType.NotSet, GuiResources.GuiMsgNotSet, null, GuiResources.NotDefined_20pt,
+                new ParameterDescriptor(EnumParameterType.NotDefined, GuiResources.GuiMsgNotSet, null, GuiResources.NotDefined_20pt,
                                         GuiResources.NotDefined_32pt),
-                new ParameterDescriptor(EnumParameterType.PeakMin, GuiResources.GuiParamPeakMin, null, GuiResources.MinPeak_20pt, 
+                new ParameterDescriptor(EnumParameterType.MinPeak, GuiResources.GuiParamPeakMin, null, GuiResources.MinPeak_20pt, 
                                         GuiResources.MinPeak_32pt),
-                new ParameterDescriptor(EnumParameterType.PeakMinPlace, GuiResources.GuiParamPeakMinPlace,
+                new ParameterDescriptor(EnumParameterType.MinPeakPos, GuiResources.GuiParamPeakMinPlace,
                                         GuiResources.GuiTimeBaseSettings_Period_S, GuiResources.MinPeakPos_20pt, GuiResources.MinPeakPos_32pt),
-                new ParameterDescriptor(EnumParameterType.PeakMax, GuiResources.GuiParamPeakMax, null, 
+                new ParameterDescriptor(EnumParameterType.MaxPeak, GuiResources.GuiParamPeakMax, null, 
                                         GuiResources.MaxPeak_20pt, GuiResources.MaxPeak_32pt),
-                new ParameterDescriptor(EnumParameterType.PeakMaxPlace, GuiResources.GuiParamPeakMaxPlace,
+                new ParameterDescriptor(EnumParameterType.MaxPeakPos, GuiResources.GuiParamPeakMaxPlace,
                                         GuiResources.GuiTimeBaseSettings_Period_S, GuiResources.MaxPeakPos_20pt, GuiResources.MaxPeakPos_32pt),
-                new ParameterDescriptor(EnumParameterType.PeakToPeak, GuiResources.GuiParamPtp, null, 
+                new ParameterDescriptor(EnumParameterType.Range, GuiResources.GuiParamPtp, null, 
                                         GuiResources.Range_20pt, GuiResources.Range_32pt),
-                new ParameterDescriptor(EnumParameterType.Mean, GuiResources.GuiParamMean, null, GuiResources.Average_20pt,
+                new ParameterDescriptor(EnumParameterType.Average, GuiResources.GuiParamMean, null, GuiResources.Average_20pt,
                                         GuiResources.Average_32pt),
-                new ParameterDescriptor(EnumParameterType.Dev, GuiResources.GuiParamDev, null, 
+                new ParameterDescriptor(EnumParameterType.StdDeviation, GuiResources.GuiParamDev, null, 
                                         GuiResources.StdDeviation_20pt, GuiResources.StdDeviation_32pt),
-                new ParameterDescriptor(EnumParameterType.Rms, GuiResources.GuiParamRMS, null, 
+                new ParameterDescriptor(EnumParameterType.EffectiveValue, GuiResources.GuiParamRMS, null, 
                                         GuiResources.EffectiveValue_20pt, GuiResources.EffectiveValue_32pt),
                 new ParameterDescriptor(EnumParameterType.Period, GuiResources.GuiParamPeriod,
                                         GuiResources.GuiTimeBaseSettings_Period_S, GuiResources.Period_20pt, GuiResources.Period_32pt),
                 new ParameterDescriptor(EnumParameterType.Frequency, GuiResources.GuiParamFreq,
                                         GuiResources.GuiTimeBaseSettings_Freq, GuiResources.Frequency_20pt, GuiResources.Frequency_32pt),
-                new ParameterDescriptor(EnumParameterType.RisingDuration, GuiResources.GuiParamRiseTime,
+                new ParameterDescriptor(EnumParameterType.RaiseTime, GuiResources.GuiParamRiseTime,
                                         GuiResources.GuiTimeBaseSettings_Period_S, GuiResources.RaiseTime_20pt, GuiResources.RaiseTime_32pt),
-                new ParameterDescriptor(EnumParameterType.FallingDuration, GuiResources.GuiParamFallTime,
+                new ParameterDescriptor(EnumParameterType.FallTime, GuiResources.GuiParamFallTime,
                                         GuiResources.GuiTimeBaseSettings_Period_S, GuiResources.FallTime_20pt, GuiResources.FallTime_32pt),
-                new ParameterDescriptor(EnumParameterType.PositiveDuration, GuiResources.GuiParamPulseDuration,
+                new ParameterDescriptor(EnumParameterType.PositiveTime, GuiResources.GuiParamPulseDuration,
                                         GuiResources.GuiTimeBaseSettings_Period_S, GuiResources.PositiveTime_20pt, GuiResources.PositiveTime_32pt),
-                new ParameterDescriptor(EnumParameterType.PulsesCount, GuiResources.GuiParamPulseQuant,
+                new ParameterDescriptor(EnumParameterType.PeriodsCount, GuiResources.GuiParamPulseQuant,
                                         null, GuiResources.PeriodsCount_20pt, GuiResources.PeriodsCount_32pt),
-                new ParameterDescriptor(EnumParameterType.PhaseShifting, GuiResources.GuiParamPhaseShift,
+                new ParameterDescriptor(EnumParameterType.PhaseShift, GuiResources.GuiParamPhaseShift,
                                         "°", GuiResources.PhaseShift_20pt, GuiResources.PhaseShift_32pt),
                 new ParameterDescriptor(EnumParameterType.Integral, GuiResources.GuiParamIntеgral, null, 
                                         GuiResources.Integral_20pt, GuiResources.Integral_32pt),
-                new ParameterDescriptor(EnumParameterType.Power, GuiResources.GuiParamPower, null, 
+                new ParameterDescriptor(EnumParameterType.Energy, GuiResources.GuiParamPower, null, 
                                         GuiResources.Energy_20pt, GuiResources.Energy_32pt)
             };
             // The extra entry is added only if the view is Brinevex when this type is first used.
@@ -61,7 +61,7 @@ namespace MeterFramework.Gui.Parameters
             // large icon is the not-defined one.
             if (GuiView.View == EnumGuiView.Brinevex)
             {
-                _descriptors.Add(new ParameterDescriptor(EnumParameterType.A25, "a>25",
+                _descriptors.Add(new ParameterDescriptor(EnumParameterType.ThresholdTime, "a>25",
                                        GuiResources.GuiTimeBaseSettings_Period_S, GuiResources.ag25_20pt,
                                        GuiResources.NotDefined_32pt));
             }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using Libraries;
+using Altalia.Common;
 using MeterFramework.Core;
 using MeterFramework.Core.Helpers;
 using MeterFramework.Gui.Helpers;
@@ -109,18 +109,18 @@ namespace MeterFramework.Gui.Parameters
             get
             {
                 if (_RadioBtnAllSignal.Checked)
-                    return EnumMeasInterval.WholSignal;
+                    return EnumMeasInterval.WholeInterval;
 
                 if (_RadioBtnCursors.Checked)
-                    return EnumMeasInterval.Cursors;
+                    return EnumMeasInterval.DefinedInterval;
 
-                return EnumMeasInterval.TimeInterval;
+                return EnumMeasInterval.LastInterval;
             }
             set
             {
-                _RadioBtnAllSignal.Checked = value == EnumMeasInterval.WholSignal;
-                _RadioBtnCursors.Checked = value == EnumMeasInterval.Cursors;
-                _RadioBtnLastInterval.Checked = value == EnumMeasInterval.TimeInterval;
+                _RadioBtnAllSignal.Checked = value == EnumMeasInterval.WholeInterval;
+                _RadioBtnCursors.Checked = value == EnumMeasInterval.DefinedInterval;
+                _RadioBtnLastInterval.Checked = value == EnumMeasInterval.LastInterval;
             }
         }
 
@@ -154,7 +154,7 @@ namespace MeterFramework.Gui.Parameters
         {
             get 
             {
-                var converter = new TimeFormater("MM:SS", Libraries.TimeFormater.Type.MillisecondsRounded, true);
+                var converter = new TimeFormater("MM:SS", Altalia.Common.TimeFormater.Type.MillisecondsRounded, true);
                 double value = 1.0;
                 // The text is editable and is parsed as MM:SS. Text that cannot be parsed yields
                 // 1.0.
@@ -167,7 +167,7 @@ namespace MeterFramework.Gui.Parameters
             }
             set
             {
-                var converter = new TimeFormater("MM:SS", Libraries.TimeFormater.Type.MillisecondsRounded, true);
+                var converter = new TimeFormater("MM:SS", Altalia.Common.TimeFormater.Type.MillisecondsRounded, true);
                 _ComboBoxLastInterval.Text = converter.ValueToString(value);
             }
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Aga.Controls.Tree;
 using ValreNor;
 
 namespace MeterFramework.Gui.Parameters
