@@ -2,9 +2,6 @@ using System;
 
 
 
-using ValreNor;
-using MeterFramework.Core;
-using MeterFramework.Core.ControlProtocols;
 
 namespace MeterFramework.SellaLio
 {
@@ -17,7 +14,7 @@ namespace MeterFramework.SellaLio
         /// Indexed by (byte)EnumAMDeviceType. DeviceType returns the first index whose PID matches,
         /// so a value listed more than once always maps to its lowest index.
         /// </summary>
-        private static UInt16[] _PIDs = { 0x0000, 0x0320, 0x0330, 0x0340, 0x0380, 0x0360, 0x0361, 0x0390, 0x0382, 0x0362, 0x0384, 0x0362, 0x0385, 0x0386, 0x0363, 0x0391, 0x0000 };
+        private static UInt16[] _PIDs = { 0x0000, 0x0320, 0x0330, 0x0340, 0x0380, 0x0360, 0x0361, 0x0390, 0x0382, 0x0362, 0x0384, 0x0362, 0x0385, 0x0386, 0x0363, 0x0391, 0x0362, 0x0363, 0x0000 };
 
         /// <summary>
         /// Evaluates Product ID for the device type and returns it as word 
@@ -33,7 +30,7 @@ namespace MeterFramework.SellaLio
         /// <returns></returns>
         public static EnumAMDeviceType DeviceType(UInt16 pid)
         {
-            // Only indices 1–15 are searched, so the entries at 0 and 16 are never returned.
+            // Only indices 1–15 are searched, so the entries at 0 and 16-18 are never returned.
             for (byte i = 1; i <= 15; i++)
             {
                 if (pid == _PIDs[i])

@@ -1,8 +1,5 @@
 using System.Runtime.InteropServices;
 using MeterFramework.SellaLio.Transport;
-using MeterFramework.Core;
-using MeterFramework.Core.Helpers;
-using MeterFramework.Gui;
 
 namespace MeterFramework.SellaLio
 {

@@ -1,6 +1,4 @@
-using System.Xml.Serialization;
 using MeterFramework.SellaLio.Transport;
-using MeterFramework.Core.Helpers;
 
 namespace MeterFramework.SellaLio
 {

@@ -1,5 +1,4 @@
 using MeterFramework.SellaLio.Transport;
-using MeterFramework.Core.Helpers;
 
 namespace MeterFramework.SellaLio
 {

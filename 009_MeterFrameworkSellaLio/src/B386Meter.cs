@@ -3,8 +3,6 @@ using System.Linq;
 using MeterFramework.SellaLio.ControlProtocols;
 using MeterFramework.SellaLio.Transport;
 using MeterFramework.Core.ControlProtocols;
-using ValreNor;
-using MeterFramework.Core.Tools;
 
 namespace MeterFramework.SellaLio
 {

@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
 using System.Threading;
 using System.Xml;
 using ValreNor;
-using ValreNor.NetLib;
+using static ValreNor.NetLib;
 using ValreNor.Xml;
 using ValreNor.Transport;
 using MeterFramework.SellaLio.Helpers;
@@ -152,7 +151,7 @@ namespace MeterFramework.SellaLio
 		private uint _CaptureID_Const;
 		private uint _CaptureID;
 		private bool _IsReady;
-		private volatile EnumCaptureMode _CaptureMode = EnumCaptureMode.PreCapture | EnumCaptureMode.TransferOff | EnumCaptureMode.ProgrammUnstop;
+		private volatile EnumCaptureMode _CaptureMode = EnumCaptureMode.CaptureAvailable | EnumCaptureMode.RecaptureAfterLostConnection | EnumCaptureMode.CaptureSame;
 		
 		private ulong _CurTick;
 		private ulong _LastStartTick;
@@ -167,7 +166,7 @@ namespace MeterFramework.SellaLio
 			_Transport = new FusedTransport(_protocols);
 			
 			transportTcpIp = _Transport.GetProtocol<TCPIPTransport>();
-			transportTcpIp.IPAddress = IPAddress.Parse("172.17.11.148");
+			transportTcpIp.IPAddress = DeviceAddress.Get("172.17.11.148");
 			transportTcpIp.Port = 26737;
 			transportTcpIp.Timeout = 500;
 
@@ -206,16 +205,16 @@ namespace MeterFramework.SellaLio
 		protected virtual void InitDescription()
 		{
 			_Description.ChannelCount = ChannelCount;
-			_Description.State = EnumSourceState.Reserved;
+			_Description.State = EnumSourceState.NotReady;
 			_Description.HardVer = "0";
 		}
 
 		void UpdateInfoInDescription(R14Register r14)
 		{
-			_Description.Interface = EnumDeviceInterface.Ethernet;
+			_Description.Interface = EnumDeviceInterface.Ethernet_TCPIP;
 
-			if (_Transport.CurrentTypeProtocol == TypeProtocol.FtdUsb2)
-				_Description.Interface = EnumDeviceInterface.FTDIUSB;
+			if (_Transport.CurrentTypeProtocol == TypeProtocol.USB2)
+				_Description.Interface = EnumDeviceInterface.USB;
 
 			_Description.Serial = r14.Serial.ToString();
 			_Description.FirmVer = r14.FPGAVersion.ToString();
@@ -249,12 +248,12 @@ namespace MeterFramework.SellaLio
 			_SamplingTimeLogger.Value = 1 / freqOfMeterMeasRepeat;
 			_SamplingTimeLoggerBuffered = new BufferedValue<double>(_SamplingTimeLogger.Value);
 			
-			var settingsOsc = GetTimeBaseSettings(EnumWorkingMode.Osc);
+			var settingsOsc = GetTimeBaseSettings(EnumWorkingMode.Frame);
 			settingsOsc.SamplingTime = _SamplingTimeOsc; //Периоды квантования
 			settingsOsc.DataSize = _DataSizeOsc; //Размеры массивов
 			settingsOsc.PrePostHist = _PrePostHistOsc; //Предыстория
 			
-			GetTimeBaseSettings(EnumWorkingMode.Logger).SamplingTime = _SamplingTimeLogger; // Период измерений
+			GetTimeBaseSettings(EnumWorkingMode.Continuous).SamplingTime = _SamplingTimeLogger; // Период измерений
 			
 			// Each setting change is copied into the Public side of its buffer. The device only
 			// sees it at the next ApplySettings, through Synchronize.
@@ -396,7 +395,7 @@ namespace MeterFramework.SellaLio
 		private void _SynchSettings_OnChange()
 		{
 			_SynchByPositiveEdge.Public = CurrentSynchSettings.Edge == EnumSynchEdge.Positive;
-			_SynchNormalMode.Public = CurrentSynchSettings.Mode == EnumSynchMode.Normal;
+			_SynchNormalMode.Public = CurrentSynchSettings.Mode == EnumSynchMode.Waiting;
 			
 			EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
 		}
@@ -435,7 +434,7 @@ namespace MeterFramework.SellaLio
 					BaseSignal.AddData(Outputs[ch].Signal.Signal(), startTime, samplingTime, buffer[ch]);
 				}
 				
-				ProcessCoreMessage(EnumCoreMessage.CapturedDataReady);
+				ProcessCoreMessage(EnumCoreMessage.NewData);
 			}
 	        
 	        Thread.Sleep(0);
@@ -464,19 +463,19 @@ namespace MeterFramework.SellaLio
 				BaseSignal.AddData(Outputs[ch].Signal.Signal(), startTime, samplingTime, buffer[ch]);
 			}
             
-			ProcessCoreMessage(EnumCoreMessage.MeasuredDataReady);
+			ProcessCoreMessage(EnumCoreMessage.AddData);
 			Thread.Sleep(0);
 		}
 		
 		public override void Start()
 		{
-			_Description.RunningState = EnumRunningState.Starting;
+			_Description.RunningState = EnumRunningState.WaitReady;
 			
-			// The Logger mode uses the meter measurer. Meter and Osc modes both use the
-			// oscillographic one, and Meter runs once while the others use -1.
-			var measurer = WorkingMode == EnumWorkingMode.Logger ? (BaseMeasurer)_MeterMeasurer : _OscMeasurer;
+			// The Continuous mode uses the meter measurer. OneFrame and Frame modes both use the
+			// oscillographic one, and OneFrame runs once while the others use -1.
+			var measurer = WorkingMode == EnumWorkingMode.Continuous ? (BaseMeasurer)_MeterMeasurer : _OscMeasurer;
 			
-			measurer.RunCount = WorkingMode == EnumWorkingMode.Meter ? 1 : -1;
+			measurer.RunCount = (ulong)(WorkingMode == EnumWorkingMode.OneFrame ? 1 : -1);
 
 			measurer.StartMeasuring(OnMeasAction);
 		}
@@ -492,14 +491,14 @@ namespace MeterFramework.SellaLio
 
 		protected override void OnStart()
 		{
-			_CaptureMode = EnumCaptureMode.PreCapture | EnumCaptureMode.TransferOff | EnumCaptureMode.ProgrammUnstop;
+			_CaptureMode = EnumCaptureMode.CaptureAvailable | EnumCaptureMode.RecaptureAfterLostConnection | EnumCaptureMode.CaptureSame;
 			base.OnStart();
 		}
 
 		protected override void OnStop()
 		{
 			base.OnStop();
-			_CaptureMode = EnumCaptureMode.PreCapture | EnumCaptureMode.ReCapture | EnumCaptureMode.TransferOff | EnumCaptureMode.ProgrammUnstop;
+			_CaptureMode = EnumCaptureMode.CaptureAvailable | EnumCaptureMode.RecaptureAfterSwitchOff | EnumCaptureMode.RecaptureAfterLostConnection | EnumCaptureMode.CaptureSame;
 
 		}
 
@@ -528,7 +527,7 @@ namespace MeterFramework.SellaLio
 
 			// The state is Ready only when ready, connected and captured together. A failed id
 			// query clears readiness.
-			_Description.State = IsReady ? EnumSourceState.Ready : EnumSourceState.Reserved;
+			_Description.State = IsReady ? EnumSourceState.Ready : EnumSourceState.NotReady;
 		}
 
 		public EnumCaptureMode CaptureMode
@@ -544,7 +543,7 @@ namespace MeterFramework.SellaLio
 			
 			// On USB, when no serial number is set or the set one is not connected, the first
 			// listed device is chosen.
-			if (_Transport.CurrentTransport.GetTypeProtocol() == TypeProtocol.FtdUsb2)
+			if (_Transport.CurrentTransport.GetTypeProtocol() == TypeProtocol.USB2)
 			{
 				var funUsb2 = _Transport.GetProtocol<FtdUsb2>();
 				funUsb2.DescriptionSeach = AMHelper.GetUsbDescription(_Device.DeviceType);
@@ -587,20 +586,20 @@ namespace MeterFramework.SellaLio
 			if (!IsCaptured)
 			{
 				if (info2.LockData == 0)
-					incomeCapturedMode = EnumCaptureMode.PreCapture;
+					incomeCapturedMode = EnumCaptureMode.CaptureAvailable;
 				else if (info2.LockData == _CaptureID_Const)
-					incomeCapturedMode = EnumCaptureMode.ProgrammUnstop;
+					incomeCapturedMode = EnumCaptureMode.CaptureSame;
 				else
-					incomeCapturedMode = EnumCaptureMode.WithoutAccess;
+					incomeCapturedMode = EnumCaptureMode.CaptureNotAvailable;
 			}
 			else
 			{
 				// When already captured, LockData 0 means the lock was lost. A different id means
 				// the lock has passed to someone else.
 				if (info2.LockData == 0)
-					incomeCapturedMode = EnumCaptureMode.ReCapture;
+					incomeCapturedMode = EnumCaptureMode.RecaptureAfterSwitchOff;
 				else
-					incomeCapturedMode = info2.LockData == _CaptureID ? EnumCaptureMode.TransferOff : EnumCaptureMode.TransferOn;
+					incomeCapturedMode = info2.LockData == _CaptureID ? EnumCaptureMode.RecaptureAfterLostConnection : EnumCaptureMode.RecaptureNotAvailable;
 			}
 				
 				
@@ -653,8 +652,8 @@ namespace MeterFramework.SellaLio
 				_Transport.CurrentTransport.Disconnect();
 
 			_CaptureID = 0;
-			_Description.State = EnumSourceState.Reserved;
-			EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.CaptureParametersChanged);
+			_Description.State = EnumSourceState.NotReady;
+			EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.StateChanged);
 		}
 
 		protected virtual void BeforeRelease(bool isReady)

@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
 using ValreNor;
-using ValreNor.Xml;
 using MeterFramework.Core;
 using ValreNor.Transport;
 
@@ -37,7 +36,7 @@ namespace MeterFramework.SellaLio
 			public byte Offset;
 		}
 
-		public CoreB360ADCS(CoreScheme scheme) : base(scheme, TypeProtocol.UART)
+		public CoreB360ADCS(CoreScheme scheme) : base(scheme, TypeProtocol.TCP)
 		{
 			
 		}
@@ -56,7 +55,7 @@ namespace MeterFramework.SellaLio
 
 		protected override void InitDescription()
 		{
-			_Description.SetType("АЦП B360-S", "B360-S", Core.Helpers.EnumDeviceInterface.UART,Core.Helpers.EnumSupportedModes.Oscilloscope_Logger);
+			_Description.SetType("АЦП B360-S", "B360-S", Core.Helpers.EnumDeviceInterface.RS232,Core.Helpers.EnumSupportedModes.All);
 			base.InitDescription();
 		}
 
@@ -69,7 +68,7 @@ namespace MeterFramework.SellaLio
 		{
 			if (_SensorsType[ch].Public == value) return;
 			_SensorsType[ch].Public = value;
-			EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.OutputChanged);
+			EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.OutputsSettingsChanged);
             Outputs[ch].DefUnits = Properties.Resources.Units_V;
             // Range10mV displays 0 to 0.01 V; every other type displays 0 to 0.04 V.
             Outputs[ch].SetMinMax(0, (value == EnumB360SSensorType.Range10mV)? 0.01 : 0.04);

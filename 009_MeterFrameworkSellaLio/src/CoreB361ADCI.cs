@@ -1,7 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using ValreNor;
-using ValreNor.Xml;
 using MeterFramework.Core;
 using ValreNor.Transport;
 
@@ -13,7 +11,7 @@ namespace MeterFramework.SellaLio
         #region OldCore
         protected B361ADCI _SpecDevice;
 
-		public CoreB361ADCI(CoreScheme scheme) : base(scheme, TypeProtocol.UART)
+		public CoreB361ADCI(CoreScheme scheme) : base(scheme, TypeProtocol.TCP)
 		{
 			
 		}
@@ -32,7 +30,7 @@ namespace MeterFramework.SellaLio
 
 		protected override void InitDescription()
 		{
-			_Description.SetType("АЦП B360-I", "B360-I", Core.Helpers.EnumDeviceInterface.UART,Core.Helpers.EnumSupportedModes.Oscilloscope_Logger);
+			_Description.SetType("АЦП B360-I", "B360-I", Core.Helpers.EnumDeviceInterface.RS232,Core.Helpers.EnumSupportedModes.All);
 			base.InitDescription();
 		}
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 using System.Xml;
 using System.Runtime.InteropServices;
 
@@ -36,7 +35,7 @@ namespace MeterFramework.SellaLio
 		/// </summary>
 		private BufferedArray<EnumB362SensorType> _SensorsType = new BufferedArray<EnumB362SensorType>(4, EnumB362SensorType.Range10mV);
 
-		public CoreB362(CoreScheme scheme) : base(scheme, TypeProtocol.UART)
+		public CoreB362(CoreScheme scheme) : base(scheme, TypeProtocol.TCP)
 		{
 		}
 
@@ -48,7 +47,7 @@ namespace MeterFramework.SellaLio
 
 		protected override void InitDescription()
 		{
-			_Description.SetType("АЦП B362", "B362", Core.Helpers.EnumDeviceInterface.UART,Core.Helpers.EnumSupportedModes.Oscilloscope_Logger);
+			_Description.SetType("АЦП B362", "B362", Core.Helpers.EnumDeviceInterface.RS232,Core.Helpers.EnumSupportedModes.All);
 			base.InitDescription();
 		}
 
@@ -99,7 +98,7 @@ namespace MeterFramework.SellaLio
 			// nothing.
 			if (_SensorsType[ch].Public == value) return;
 			_SensorsType[ch].Public = value;
-			EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.OutputChanged);
+			EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.OutputsSettingsChanged);
 		    // The display maximum follows the sensor type, e.g. 10/1000.0 gives a 0 to 0.01 V
 		    // span.
 		    Outputs[ch].SetMinMax(0, _maxvalues[(int)value]);

@@ -1,15 +1,13 @@
 using System;
-using System.Net;
 using System.Runtime.InteropServices;
 using ValreNor.Transport;
 using MeterFramework.Core;
-using MeterFramework.Core.Exceptions;
 using MeterFramework.Core.Helpers;
 
 
 namespace MeterFramework.SellaLio
 {
-    [Guid("D93366DE-D9B7-4185-8355-F5714D6E97C7")]
+    [Guid("D30F456C-D4CD-487A-BD33-C9EAD2F9F72C")]
     public class CoreB363ADCS : CoreB360ADCS
     {
         /// <summary>
@@ -17,10 +15,10 @@ namespace MeterFramework.SellaLio
         /// a caller.
         /// </summary>
         public CoreB363ADCS(CoreScheme scheme) :
-            base(scheme, TypeProtocol.Udp, TypeProtocol.Http)
+            base(scheme, TypeProtocol.UDP, TypeProtocol.TCP)
         {
             // Overrides the base default address after the base constructor has run.
-            transportTcpIp.IPAddress = IPAddress.Parse("10.128.11.205");
+            transportTcpIp.IPAddress = DeviceAddress.Get("10.128.11.205");
         }
 
 
@@ -36,7 +34,7 @@ namespace MeterFramework.SellaLio
         protected override void InitDescription()
         {
             base.InitDescription();
-            this._Description.SetType("АЦП B363", "B363", EnumDeviceInterface.Ethernet, EnumSupportedModes.TimeStamp | EnumSupportedModes.PCCycle);
+            this._Description.SetType("АЦП B363", "B363", EnumDeviceInterface.Ethernet_TCPIP, EnumSupportedModes.All);
         }
     }
 }

@@ -1,4 +1,3 @@
-using System.Net;
 using System.Runtime.InteropServices;
 using ValreNor.Transport;
 using MeterFramework.SellaLio.Properties;
@@ -13,10 +12,10 @@ namespace MeterFramework.SellaLio
         /// <summary> Конструктор для использования в нативных проектах </summary>
         /// <param name="scheme"> параметр к которому привязано устройство (для нативных проектов возможно введение потоконезависимого класса) </param>
         public CoreB363Alm2(CoreScheme scheme) :
-            base(scheme, new TypeProtocol[] { TypeProtocol.Serial, TypeProtocol.Tcp })
+            base(scheme, new TypeProtocol[] { TypeProtocol.USB2, TypeProtocol.TCP })
         {
             // Default address used when the device is reached over TCP.
-            transportTcpIp.IPAddress = IPAddress.Parse("10.128.11.207");
+            transportTcpIp.IPAddress = DeviceAddress.Get("10.128.11.207");
         }
 
         protected override void CreateSpecDevice()
@@ -29,7 +28,7 @@ namespace MeterFramework.SellaLio
         protected override void InitDescription()
         {
             base.InitDescription();
-            _Description.SetType("АЦП B363", "B363", EnumDeviceInterface.Ethernet, EnumSupportedModes.Both);
+            _Description.SetType("АЦП B363", "B363", EnumDeviceInterface.Ethernet_TCPIP, EnumSupportedModes.All);
         }
 
         protected override void InitChannelSettings()

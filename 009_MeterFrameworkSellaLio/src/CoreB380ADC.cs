@@ -30,7 +30,7 @@ namespace MeterFramework.SellaLio
 		private BufferedArray<double> _ChRangesBuffered = new BufferedArray<double>(4, _ChRangesList[0]);
 		private BufferedArray<EnumB380ChannelMode> _ChModes = new BufferedArray<EnumB380ChannelMode>(4, EnumB380ChannelMode.ADC);
 
-		public CoreB380ADC(CoreScheme scheme) : base(scheme, TypeProtocol.UART)
+		public CoreB380ADC(CoreScheme scheme) : base(scheme, TypeProtocol.TCP)
 		{
 			
 		}
@@ -48,7 +48,7 @@ namespace MeterFramework.SellaLio
 
 		protected override void InitDescription()
 		{
-			_Description.SetType("АЦП B380", "B380", Core.Helpers.EnumDeviceInterface.UART,Core.Helpers.EnumSupportedModes.Oscilloscope_Logger);
+			_Description.SetType("АЦП B380", "B380", Core.Helpers.EnumDeviceInterface.RS232,Core.Helpers.EnumSupportedModes.All);
 			base.InitDescription();
 		}
 
@@ -93,7 +93,7 @@ namespace MeterFramework.SellaLio
 		{
 			if (_ChModes[ch].Public == value) return;
 			_ChModes[ch].Public = value;
-			EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.OutputChanged);
+			EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.OutputsSettingsChanged);
 		}
 
 		public override int CurrentRange(int ch)

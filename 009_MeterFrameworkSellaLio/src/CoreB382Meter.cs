@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
 using System.Runtime.InteropServices;
 using System.Xml;
 using ValreNor;
@@ -38,9 +37,14 @@ namespace MeterFramework.SellaLio
         protected MeterMeasurer _MeterMeasurer;
         protected OscillographicMeasurer _OscMeasurer;
         #endregion
+        /// <summary>
+        /// Without protocols (a measurement reopened from its file) Ethernet and the USB virtual COM port are used.
+        /// </summary>
         public CoreB382Meter(CoreScheme scheme, params TypeProtocol[] proto)
             : base(scheme)
         {
+            if (proto.Length == 0)
+                proto = new[] { TypeProtocol.TCP, TypeProtocol.FTDI };
             _supportProtocols = new TypeProtocol[proto.Length];
             proto.CopyTo(_supportProtocols, 0);
             DefaultInit();
@@ -75,7 +79,7 @@ namespace MeterFramework.SellaLio
 
             _Transport = new FusedTransport(_supportProtocols);
             transportTcpIp = _Transport.GetProtocol<TCPIPTransport>();
-            transportTcpIp.IPAddress = IPAddress.Parse("10.128.11.141");
+            transportTcpIp.IPAddress = DeviceAddress.Get("10.128.11.141");
             transportTcpIp.Port = 26737;
             transportTcpIp.Timeout = 500;
             NetworkSettings = new TCPIPCoreNetworkSettings(transportTcpIp, this);
@@ -101,7 +105,7 @@ namespace MeterFramework.SellaLio
         public TCPIPCoreNetworkSettings NetworkSettings { get; private set; }
         private void InitDescription()
         {
-            _Description.SetType("Мультиметр B382", "B382", EnumDeviceInterface.TCPIP, EnumSupportedModes.FusedModels);
+            _Description.SetType("Мультиметр B382", "B382", EnumDeviceInterface.Ethernet_TCPIP, EnumSupportedModes.All);
             _Description.ChannelCount = 4;
             _Description.State = EnumSourceState.NotReady;
             _Description.HardVer = "0";
@@ -114,12 +118,12 @@ namespace MeterFramework.SellaLio
             {
                 name = "B385";
             }
-            EnumDeviceInterface typeConnect = EnumDeviceInterface.TCPIP;
-            if (_Transport.CurrentTransport.GetTypeProtocol() == TypeProtocol.USB)
+            EnumDeviceInterface typeConnect = EnumDeviceInterface.Ethernet_TCPIP;
+            if (_Transport.CurrentTransport.GetTypeProtocol() == TypeProtocol.USB2)
             {
                 typeConnect = EnumDeviceInterface.USB;
             }
-            _Description.SetType("Мультиметр " + name, name, typeConnect, EnumSupportedModes.FusedModels);
+            _Description.SetType("Мультиметр " + name, name, typeConnect, EnumSupportedModes.All);
             _Description.Serial = r14.Serial.ToString();
             _Description.FirmVer = r14.FPGAVersion.ToString();
         }
@@ -160,34 +164,34 @@ namespace MeterFramework.SellaLio
             _SamplingTimeLoggerBuffered = new BufferedValue<double>(_SamplingTimeLogger.Value);
             #endregion
 
-            CoreTimeBaseSettings s = GetTimeBaseSettings(EnumWorkingMode.OSC);
+            CoreTimeBaseSettings s = GetTimeBaseSettings(EnumWorkingMode.OneFrame);
             s.SamplingTime = _SamplingTimeOsc;
             s.DataSize = _DataSizeOsc;
             s.PrePostHist = _PrePostHistOsc;
 
-            GetTimeBaseSettings(EnumWorkingMode.LOGGER).SamplingTime = _SamplingTimeLogger;
+            GetTimeBaseSettings(EnumWorkingMode.Continuous).SamplingTime = _SamplingTimeLogger;
 
             _SamplingTimeOsc.OnChange += () =>
             {
                 _SamplingTimeOscBuffered.Public = _SamplingTimeOsc.Value;
-                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.TimeBaseConfig);
+                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             };
 
             _DataSizeOsc.OnChange += () =>
             {
                 _DataSizeOscBuffered.Public = _DataSizeOsc.Value;
-                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.TimeBaseConfig);
+                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             };
 
             _PrePostHistOsc.OnChange += () =>
             {
                 _PrePostHistOscBuffered.Public = _PrePostHistOsc.Value;
-                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.TimeBaseConfig);
+                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             };
             _SamplingTimeLogger.OnChange += () =>
             {
                 _SamplingTimeLoggerBuffered.Public = _SamplingTimeLogger.Value;
-                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.TimeBaseConfig);
+                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             };
         }
 
@@ -253,14 +257,14 @@ namespace MeterFramework.SellaLio
             _SynchLevel.OnChange += () =>
             {
                 _SynchLevelBuffered.Public = (ushort)_SynchLevel.Code;
-                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.TimeBaseConfig);
+                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
 
             };
 
             _SynchSource.OnChange += () =>
             {
                 _SynchSourceBuffered.Public = (byte)_SynchSource.Code;
-                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.TimeBaseConfig);
+                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             };
 
             CurrentSynchSettings.OnModeAndEdgeChange += _SynchSettings_OnChange;
@@ -268,9 +272,9 @@ namespace MeterFramework.SellaLio
 
         private void _SynchSettings_OnChange()
         {
-            _SynchByPositiveEdge.Public = CurrentSynchSettings.Edge == EnumSynchEdge.Ascending;
-            _SynchNormalMode.Public = CurrentSynchSettings.Mode == EnumSynchMode.Normal;
-            EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.TimeBaseConfig);
+            _SynchByPositiveEdge.Public = CurrentSynchSettings.Edge == EnumSynchEdge.Positive;
+            _SynchNormalMode.Public = CurrentSynchSettings.Mode == EnumSynchMode.Waiting;
+            EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
         }
 
         #endregion
@@ -291,7 +295,7 @@ namespace MeterFramework.SellaLio
                 return;
             }
             _EnabledChannels[ch].Public = value;
-            EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.ChanelConfig);
+            EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.OutputsCountChanged);
         }
 
         SettingsAsListOfCodes<double>[] _ChRanges = new SettingsAsListOfCodes<double>[ChannelCount];
@@ -406,7 +410,7 @@ namespace MeterFramework.SellaLio
         private uint _CaptureID;
         private bool _IsReady;
 
-        private volatile EnumCaptureMode _CaptureMode = EnumCaptureMode.Deaf | EnumCaptureMode.ConfCaptured | EnumCaptureMode.Normal;
+        private volatile EnumCaptureMode _CaptureMode = EnumCaptureMode.CaptureAvailable | EnumCaptureMode.RecaptureAfterLostConnection | EnumCaptureMode.CaptureSame;
         public EnumCaptureMode CaptureMode
         {
             get
@@ -424,7 +428,7 @@ namespace MeterFramework.SellaLio
         {
             _IsReady = false;
 
-            if (_Transport.CurrentTransport.GetTypeProtocol() == TypeProtocol.USB)
+            if (_Transport.CurrentTransport.GetTypeProtocol() == TypeProtocol.USB2)
             {
                 FtdUsb2 ft = _Transport.GetProtocol<FtdUsb2>();
 
@@ -469,26 +473,26 @@ namespace MeterFramework.SellaLio
             {
                 if (r6.LockData == 0)
                 {
-                    captureMode = EnumCaptureMode.Deaf;
+                    captureMode = EnumCaptureMode.CaptureAvailable;
                 }
                 else if (r6.LockData == _CaptureID_Const)
                 { 
-                    captureMode = EnumCaptureMode.Normal;
+                    captureMode = EnumCaptureMode.CaptureSame;
                 }
                 else
                 {
-                    captureMode = EnumCaptureMode.Uncapture;
+                    captureMode = EnumCaptureMode.CaptureNotAvailable;
                 }
             }
             else
             {
                 if (r6.LockData == 0)
                 {
-                    captureMode = EnumCaptureMode.Lost;
+                    captureMode = EnumCaptureMode.RecaptureAfterSwitchOff;
                 }
                 else
                 {
-                    captureMode = r6.LockData == _CaptureID ? EnumCaptureMode.ConfCaptured : EnumCaptureMode.AnotherCapturedo;
+                    captureMode = r6.LockData == _CaptureID ? EnumCaptureMode.RecaptureAfterLostConnection : EnumCaptureMode.RecaptureNotAvailable;
                 }
             }
             // Every capture state must be allowed by CaptureMode, otherwise capture is refused;
@@ -537,7 +541,7 @@ namespace MeterFramework.SellaLio
             }
             _CaptureID = 0;
             _Description.State = EnumSourceState.NotReady;
-            EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.Working);
+            EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.StateChanged);
         }
 
         private void BeforeRelease(bool isReady)
@@ -580,7 +584,7 @@ namespace MeterFramework.SellaLio
                         BaseSignal.AddData(Outputs[ch].Signal.Signal(0), time, deltaT,  chan[ch]);
                     }
                 }
-                ProcessCoreMessage(EnumCoreMessage.DataReady);
+                ProcessCoreMessage(EnumCoreMessage.NewData);
             }
             System.Threading.Thread.Sleep(0);
         }
@@ -610,7 +614,7 @@ namespace MeterFramework.SellaLio
                 }
                 BaseSignal.AddData(Outputs[ch].Signal.Signal(0), time, deltaT, chan[ch]);
             }
-            ProcessCoreMessage(EnumCoreMessage.SignalNonrecordable);
+            ProcessCoreMessage(EnumCoreMessage.AddData);
             System.Threading.Thread.Sleep(0);
         }
         #endregion
@@ -668,14 +672,14 @@ namespace MeterFramework.SellaLio
         #region Работа
         public override void Start()
         {
-            _Description.RunningState = EnumRunningState.Start;
+            _Description.RunningState = EnumRunningState.WaitReady;
             BaseMeasurer measurer = _MeterMeasurer;
-            if (WorkingMode != EnumWorkingMode.LOGGER)
+            if (WorkingMode != EnumWorkingMode.Continuous)
             {
                 measurer = _OscMeasurer;
             }
             // OSC runs once; other modes get ulong.MaxValue from -1, so they run until stopped.
-            measurer.RunCount = (ulong)(WorkingMode == EnumWorkingMode.OSC ? 1 : -1);
+            measurer.RunCount = (ulong)(WorkingMode == EnumWorkingMode.OneFrame ? 1 : -1);
             measurer.StartMeasuring(OnMeasAction);
         }
         public override void Stop()
@@ -692,13 +696,13 @@ namespace MeterFramework.SellaLio
 
         protected override void OnStart()
         {
-            _CaptureMode = EnumCaptureMode.Deaf | EnumCaptureMode.ConfCaptured | EnumCaptureMode.Lost | EnumCaptureMode.Normal;
+            _CaptureMode = EnumCaptureMode.CaptureAvailable | EnumCaptureMode.RecaptureAfterLostConnection | EnumCaptureMode.RecaptureAfterSwitchOff | EnumCaptureMode.CaptureSame;
             base.OnStart();
         }
         protected override void OnStop()
         {
             base.OnStop();
-            _CaptureMode = EnumCaptureMode.Deaf | EnumCaptureMode.ConfCaptured | EnumCaptureMode.Lost | EnumCaptureMode.Normal;
+            _CaptureMode = EnumCaptureMode.CaptureAvailable | EnumCaptureMode.RecaptureAfterLostConnection | EnumCaptureMode.RecaptureAfterSwitchOff | EnumCaptureMode.CaptureSame;
         }
         #endregion
         #endregion
@@ -793,7 +797,7 @@ namespace MeterFramework.SellaLio
             {
                 // Range 0.002 selects P400mV and any other value P2000mV, for current channels 2
                 // and 3 only.
-                _Device.SetChRange(_ChRangesBuffered[2].Protected == _ChRangesList[0] ? EnumB382ChRange.P400mV : EnumB382ChRange.P2000mV, _ChRangesBuffered[3].Protected == _ChRangesList[0] ? EnumB382ChRange.P400mV : EnumB382ChRange.P2000mV);
+                _Device.SetChRange(_ChRangesBuffered[2].Protected == _ChRangesList[0] ? EnumB382ChRange.I_2mA : EnumB382ChRange.I_2A, _ChRangesBuffered[3].Protected == _ChRangesList[0] ? EnumB382ChRange.I_2mA : EnumB382ChRange.I_2A);
             }
         }
         bool IOscDevice.SettingsIsChanged => CheckOscSettings();
@@ -899,6 +903,11 @@ namespace MeterFramework.SellaLio
         #endregion
 
         #region ILogerDevice
+        public MeasureInFile MeasureInFile
+        {
+            get { throw new NotSupportedException(); }
+        }
+
         void ILogerDevice.Init()
         {
             if (!IsReady)

@@ -1,9 +1,5 @@
 using ValreNor;
-using ValreNor.BitConverter;
-using ValreNor.Exceptions;
-using ValreNor.Extensions;
 using ValreNor.Transport;
-using BrireDex.Controls;
 using MeterFramework.SellaLio.Helpers;
 using MeterFramework.SellaLio.Properties;
 using MeterFramework.SellaLio.Transport;
@@ -14,11 +10,13 @@ using MeterFramework.Core.Signal;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 
 namespace MeterFramework.SellaLio
 {
+    [Guid("BA6E3138-FD73-43C1-AA85-0A4B293978E6")]
     public class CoreB386ADC : CoreDevice, ICapturedDevice, IOscDevice, ILogerDevice, IMeasureInFileHelper
     {
         internal class FrameDataDescriptor : DataDescriptor
@@ -34,8 +32,8 @@ namespace MeterFramework.SellaLio
 
         private TypeProtocol[] supportedProtocols = new TypeProtocol[]
         {
-            TypeProtocol.Ethernet,
-            TypeProtocol.FTDI3,
+            TypeProtocol.UDP,
+            TypeProtocol.USB3,
         };
 
         public FusedCoreSettings FusedSettings { get; private set; }
@@ -130,7 +128,7 @@ namespace MeterFramework.SellaLio
             _SynchLevel.OnGetCode += _SynchLevel_OnGetCode;
             _SynchLevel.Value = 0;
 
-            CurrentSynchSettings.FilterLP = LowPassFilter.LP2500Hz;
+            CurrentSynchSettings.FilterLP = LowPassFilter.Off;
 
             _SynchLevel.OnChange += delegate
             {
@@ -138,13 +136,13 @@ namespace MeterFramework.SellaLio
                 // through Synchronize. The event tells the core that hardware settings need to be
                 // reapplied.
                 _SynchLevelBuffered.Public = (ushort)_SynchLevel.Code;
-                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.HighPriority);
+                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             };
 
             _SynchSource.OnChange += delegate
             {
                 _SynchSourceBuffered.Public = (Byte)_SynchSource.Code;
-                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.HighPriority);
+                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             };
 
             CurrentSynchSettings.OnModeAndEdgeChange += _SynchSettings_OnChange;
@@ -154,14 +152,13 @@ namespace MeterFramework.SellaLio
         private void _SynchSettings_OnChange()
         {
             _SynchByPositiveEdge.Public = CurrentSynchSettings.Edge == EnumSynchEdge.Positive;
-            _SynchNormalMode.Public = CurrentSynchSettings.Mode == EnumSynchMode.Normal;
-            // The trigger filter is switched on only for low-pass settings other than No and
-            // LP2500Hz. ApplyOscSettings passes it to the device as 10 or 0.
+            _SynchNormalMode.Public = CurrentSynchSettings.Mode == EnumSynchMode.Waiting;
+            // The trigger filter is switched on only while the low-pass filter is on.
+            // ApplyOscSettings passes it to the device as 10 or 0.
             _FilteredValue.Public =
-                CurrentSynchSettings.FilterLP != LowPassFilter.No &&
-                CurrentSynchSettings.FilterLP != LowPassFilter.LP2500Hz;
+                CurrentSynchSettings.FilterLP != LowPassFilter.Off;
 
-            EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.HighPriority);
+            EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
         }
 
         private double _SynchLevel_OnGetValue(uint code)
@@ -192,9 +189,9 @@ namespace MeterFramework.SellaLio
         #region Initializing steps.
         protected void InitDescription()
         {
-            _Description.SetType(Resources.Str_ADC + " B386", "B386", EnumDeviceInterface.Ethernet, EnumSupportedModes.Oscillograph | EnumSupportedModes.Logger);
+            _Description.SetType(Resources.Str_ADC + " B386", "B386", EnumDeviceInterface.Ethernet_UDP, EnumSupportedModes.Oscillographic | EnumSupportedModes.Meter);
             _Description.ChannelCount = ChannelCount;
-            _Description.State = EnumSourceState.UnKnow;
+            _Description.State = EnumSourceState.NotReady;
             _Description.HardVer = "0";
         }
 
@@ -253,7 +250,7 @@ namespace MeterFramework.SellaLio
                     Outputs[ch].Signal.Clear();
                     BaseSignal.AddData(Outputs[ch].Signal.Signal(0), firsttime, samplingTime, arr[ch]);
                 }
-                ProcessCoreMessage(EnumCoreMessage.OnDataRedy);
+                ProcessCoreMessage(EnumCoreMessage.NewData);
             }
             // чтобы интрефейсная часть отрисовала
             Thread.Sleep(0);
@@ -287,7 +284,7 @@ namespace MeterFramework.SellaLio
             // by the sample count, so the next GetDataInfo continues after this chunk.
             _MeterDataDesc.Time += (UInt64)(arr[0].Length * _MeterDataDesc.SamplingTime / 1e-10);
             _MeterDataDesc.Start += arr[0].Length;
-            ProcessCoreMessage(EnumCoreMessage.OnDataAdded);
+            ProcessCoreMessage(EnumCoreMessage.AddData);
             Thread.Sleep(0);
         }
         #endregion
@@ -313,7 +310,7 @@ namespace MeterFramework.SellaLio
             _transport = new FusedTransport(supportedProtocols);
             transportTcpIp = _transport.GetProtocol<UDPTransport>();
 
-            transportTcpIp.IPAddress = System.Net.IPAddress.Parse("172.17.11.169");
+            transportTcpIp.IPAddress = DeviceAddress.Get("172.17.11.169");
             transportTcpIp.Port = 26737;
             // Each instance gets its own local UDP port, 50000 plus a static counter, so several
             // devices can coexist in one process.
@@ -372,34 +369,34 @@ namespace MeterFramework.SellaLio
             _SamplingTimeLoggerBuffered = new BufferedValue<double>(_SamplingTimeLogger.Value);
 
 
-            var osc = GetTimeBaseSettings(EnumWorkingMode.Normal);
+            var osc = GetTimeBaseSettings(EnumWorkingMode.Frame);
             osc.SamplingTime = _SamplingTimeOsc;
             osc.DataSize = _DataSizeOsc;
             osc.PrePostHist = _PrePostHistOsc;
 
-            var log = GetTimeBaseSettings(EnumWorkingMode.Loger);
+            var log = GetTimeBaseSettings(EnumWorkingMode.Continuous);
             log.SamplingTime = _SamplingTimeLogger;
 
             _SamplingTimeOsc.OnChange += delegate
             {
                 _SamplingTimeOscBuffered.Public = _SamplingTimeOsc.Value;
-                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.HighPriority);
+                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             };
             _DataSizeOsc.OnChange += delegate
             {
                 _DataSizeOscBuffered.Public = _DataSizeOsc.Value;
-                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.HighPriority);
+                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             };
             _PrePostHistOsc.OnChange += delegate
             {
                 _PrePostHistOscBuffered.Public = _PrePostHistOsc.Value;
-                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.HighPriority);
+                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             };
 
             _SamplingTimeLogger.OnChange += delegate
             {
                 _SamplingTimeLoggerBuffered.Public = _SamplingTimeLogger.Value;
-                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.HighPriority);
+                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             };
         }
         #endregion
@@ -433,7 +430,7 @@ namespace MeterFramework.SellaLio
             get { return _CaptureMode; }
             set { _CaptureMode = value; }
         }
-        volatile EnumCaptureMode _CaptureMode = EnumCaptureMode.Meashuring;
+        volatile EnumCaptureMode _CaptureMode = EnumCaptureMode.RecaptureAfterLostConnection;
 
         public void Refresh()
         {
@@ -441,13 +438,13 @@ namespace MeterFramework.SellaLio
 
             _Description.State = IsReady
                 ? EnumSourceState.Ready
-                : EnumSourceState.UnKnow;
+                : EnumSourceState.NotReady;
         }
 
         public void Capture()
         {
             _IsReady = false;
-            if (_transport.CurrentTypeProtocol.Equals(TypeProtocol.FTDI3))
+            if (_transport.CurrentTypeProtocol.Equals(TypeProtocol.USB3))
             {
                 // перед открытием устанавливаем серийный номер, только в случае когда найден девайс
                 // т.е. позволяем одно открытое устройство в системе.
@@ -505,8 +502,8 @@ namespace MeterFramework.SellaLio
 
             _CaptureID = 0;
 
-            _Description.State = EnumSourceState.UnKnow;
-            base.EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.Captured);
+            _Description.State = EnumSourceState.NotReady;
+            base.EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.StateChanged);
         }
         #endregion
 
@@ -545,7 +542,7 @@ namespace MeterFramework.SellaLio
             // SynchronizeAll moves Public values into Protected. Everything below reads Protected,
             // so it sees one consistent snapshot.
             var isChannelModeHasChanged = _EnabledChannels.SynchronizeAll();
-            var isLogerMode = WorkingMode == EnumWorkingMode.Loger;
+            var isLogerMode = WorkingMode == EnumWorkingMode.Continuous;
             if (isChannelModeHasChanged || forceAll)
             {
                 Byte activeChCount = 0;
@@ -559,7 +556,7 @@ namespace MeterFramework.SellaLio
             }
 
             // включить логгер
-            _SpecDevice.SetLoggerEnable(WorkingMode == EnumWorkingMode.Loger);
+            _SpecDevice.SetLoggerEnable(WorkingMode == EnumWorkingMode.Continuous);
             _SpecDevice.DataEmulation(false);
 
             var chnagedDataSize = _DataSizeOscBuffered.Synchronize();
@@ -575,7 +572,7 @@ namespace MeterFramework.SellaLio
             {
                 // Pre-history applies only in oscilloscope mode. In logger mode, 0 is written to
                 // the device.
-                var hist = (uint)(WorkingMode != EnumWorkingMode.Loger ? _PrePostHistOscBuffered.Protected : 0);
+                var hist = (uint)(WorkingMode != EnumWorkingMode.Continuous ? _PrePostHistOscBuffered.Protected : 0);
                 _SpecDevice.SetPreHist(hist);
             }
 
@@ -720,31 +717,31 @@ namespace MeterFramework.SellaLio
                 return;
 
             _EnabledChannels[ch].Public = value;
-            base.EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.DirtyHardwareSettings);
+            base.EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.OutputsCountChanged);
         }
 
         protected override void OnStart()
         {
-            _CaptureMode = EnumCaptureMode.Meashuring;
+            _CaptureMode = EnumCaptureMode.RecaptureAfterLostConnection;
             base.OnStart();
         }
         protected override void OnStop()
         {
             base.OnStop();
-            _CaptureMode = EnumCaptureMode.Waiting;
+            _CaptureMode = EnumCaptureMode.CaptureAny;
         }
 
         public override void Start()
         {
-            _Description.RunningState = EnumRunningState.AwaitingData;
+            _Description.RunningState = EnumRunningState.WaitReady;
             var measurer = _OscMeasurer as BaseMeasurer;
 
-            if (WorkingMode == EnumWorkingMode.Loger)
+            if (WorkingMode == EnumWorkingMode.Continuous)
                 measurer = _MeterMeasurer as BaseMeasurer;
 
             // In Single mode the measurer runs once. Otherwise, -1 cast to UInt64 gives the
             // largest count, so it runs until stopped.
-            measurer.RunCount = (UInt64)(WorkingMode == EnumWorkingMode.Single ? 1 : -1);
+            measurer.RunCount = (UInt64)(WorkingMode == EnumWorkingMode.OneFrame ? 1 : -1);
             measurer.StartMeasuring(OnMeasAction);
         }
 

@@ -2,7 +2,7 @@ using ValreNor;
 using ValreNor.Network;
 using ValreNor.Transport;
 using ValreNor.Xml;
-using Libraries.Signals;
+using Altalia.Signals;
 using MeterFramework.SellaLio.Helpers;
 using MeterFramework.SellaLio.Transport;
 using MeterFramework.Core;
@@ -10,7 +10,6 @@ using MeterFramework.Core.Devices;
 using MeterFramework.Core.Helpers;
 using MeterFramework.Core.Signal;
 using System;
-using System.Net;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Xml;
@@ -50,7 +49,7 @@ namespace MeterFramework.SellaLio
         protected uint _CaptureID_Const;
         private uint _CaptureID;
         private bool _IsReady;
-        private volatile EnumCaptureMode _CaptureMode = EnumCaptureMode.Lock_Free | EnumCaptureMode.Unlock_ThisDevice | EnumCaptureMode.Lock_ThisFusedDevice;
+        private volatile EnumCaptureMode _CaptureMode = EnumCaptureMode.CaptureAvailable | EnumCaptureMode.RecaptureAfterLostConnection | EnumCaptureMode.CaptureSame;
 
         private ulong _CurTick;
         private ulong _LastStartTick;
@@ -89,10 +88,10 @@ namespace MeterFramework.SellaLio
         protected virtual void DefaultInit()
         {
             _Transport = new FusedTransport(
-                TypeProtocol.TCPIP, TypeProtocol.USB);
+                TypeProtocol.TCP, TypeProtocol.USB2);
             transportTcpIp = _Transport.GetProtocol<TCPIPTransport>();
 
-            transportTcpIp.IPAddress = IPAddress.Parse("10.128.11.159"); //установить ip адрес по умолчанию
+            transportTcpIp.IPAddress = DeviceAddress.Get("10.128.11.159"); //установить ip адрес по умолчанию
             transportTcpIp.Port = 26737;
             transportTcpIp.Timeout = 500;
 
@@ -128,11 +127,11 @@ namespace MeterFramework.SellaLio
 
         protected virtual void InitDescription()
         {
-            _Description.SetType("Измеритель температуры B390", "B390", EnumDeviceInterface.TCPIP,
-                EnumSupportedModes.Osc | EnumSupportedModes.Logger);
+            _Description.SetType("Измеритель температуры B390", "B390", EnumDeviceInterface.Ethernet_TCPIP,
+                EnumSupportedModes.Oscillographic | EnumSupportedModes.Meter);
 
             _Description.ChannelCount = ChannelCount;
-            _Description.State = EnumSourceState.None;
+            _Description.State = EnumSourceState.NotReady;
             _Description.HardVer = "0";
         }
 
@@ -152,13 +151,13 @@ namespace MeterFramework.SellaLio
 
         private int GetMaxChannelSize()
         {
-            return _Transport.CurrentTypeProtocol== TypeProtocol.USB ? 13 : 32;
+            return _Transport.CurrentTypeProtocol== TypeProtocol.USB2 ? 13 : 32;
         }
 
         private int GetDefaultChannelSize()
         {
             // USB defaults to DataCount (10) points. The range of 2..13 allows this.
-            return _Transport.CurrentTypeProtocol == TypeProtocol.USB ? DataCount : 30;
+            return _Transport.CurrentTypeProtocol == TypeProtocol.USB2 ? DataCount : 30;
         }
 
         private int GetAllChannelDataSize()
@@ -183,27 +182,27 @@ namespace MeterFramework.SellaLio
             _SamplingTimeLoggerBuffered = new BufferedValue<double>(_SamplingTimeLogger.Value);
 
             //назначаем настройки таймбаз
-            var settings_Osc = GetTimeBaseSettings(EnumWorkingMode.Osc);
+            var settings_Osc = GetTimeBaseSettings(EnumWorkingMode.Frame);
             settings_Osc.SamplingTime = _SamplingTimeOsc;
             settings_Osc.DataSize = _DataSizeOsc;
 
-            GetTimeBaseSettings(EnumWorkingMode.Logger).SamplingTime = _SamplingTimeLogger;
+            GetTimeBaseSettings(EnumWorkingMode.Continuous).SamplingTime = _SamplingTimeLogger;
 
             // Сохранение настроек
             _SamplingTimeOsc.OnChange += () => 
             {
                 _SamplingTimeOscBuffered.Public = _SamplingTimeOsc.Value;
-                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.CurrentCoreTimeBaseSettings);
+                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             };
             _DataSizeOsc.OnChange += () =>
             {
                 _DataSizeOscBuffered.Public = _DataSizeOsc.Value;
-                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.CurrentCoreTimeBaseSettings);
+                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             };
             _SamplingTimeLogger.OnChange += () =>
             {
                 _SamplingTimeLoggerBuffered.Public = _SamplingTimeLogger.Value;
-                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.CurrentCoreTimeBaseSettings);
+                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             };
         }
 
@@ -235,7 +234,7 @@ namespace MeterFramework.SellaLio
             _SensorsType[ch].Public = value;
 
             //вызываем событие
-            EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.CoreOutputsSettings);
+            EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.OutputsSettingsChanged);
         }
         #endregion
 
@@ -292,7 +291,7 @@ namespace MeterFramework.SellaLio
                     BaseSignal.AddData(Outputs[ch].Signal.Signal(), start, dT, tmp[ch]);
                 }
 
-                ProcessCoreMessage(EnumCoreMessage.UpdateFull);
+                ProcessCoreMessage(EnumCoreMessage.NewData);
             }
             Thread.Sleep(0);
         }
@@ -336,7 +335,7 @@ namespace MeterFramework.SellaLio
                     tmp[ch]);
             }
 
-            ProcessCoreMessage(EnumCoreMessage.UpdateNewData);
+            ProcessCoreMessage(EnumCoreMessage.AddData);
             Thread.Sleep(0);
         }
 
@@ -354,14 +353,14 @@ namespace MeterFramework.SellaLio
 
         public override void Start()
         {
-            _Description.RunningState = EnumRunningState.Measuring;
+            _Description.RunningState = EnumRunningState.WaitReady;
             // Every mode except Logger uses the oscilloscope measurer.
             BaseMeasurer device =
-                (WorkingMode != EnumWorkingMode.Logger) ?
+                (WorkingMode != EnumWorkingMode.Continuous) ?
                     (BaseMeasurer)_OscMeasurer :
                     (BaseMeasurer)_MeterMeasurer;
-            // Osc_1 runs a single frame. Any other mode casts -1 to ulong, giving ulong.MaxValue.
-            device.RunCount = (ulong)(WorkingMode == EnumWorkingMode.Osc_1 ? 1 : -1);
+            // OneFrame runs a single frame. Any other mode casts -1 to ulong, giving ulong.MaxValue.
+            device.RunCount = (ulong)(WorkingMode == EnumWorkingMode.OneFrame ? 1 : -1);
 
             device.StartMeasuring(OnMeasAction);
         }
@@ -379,7 +378,7 @@ namespace MeterFramework.SellaLio
 
         protected override void OnStart()
         {
-            _CaptureMode = EnumCaptureMode.Lock_Free | EnumCaptureMode.Unlock_ThisDevice | EnumCaptureMode.Lock_ThisFusedDevice;
+            _CaptureMode = EnumCaptureMode.CaptureAvailable | EnumCaptureMode.RecaptureAfterLostConnection | EnumCaptureMode.CaptureSame;
             base.OnStart();
         }
 
@@ -389,7 +388,7 @@ namespace MeterFramework.SellaLio
 
             // After a stop, Unlock_Free is also accepted, so a device whose lock was cleared
             // externally can still be re-captured.
-            _CaptureMode = EnumCaptureMode.Lock_Free | EnumCaptureMode.Unlock_Free | EnumCaptureMode.Unlock_ThisDevice | EnumCaptureMode.Lock_ThisFusedDevice;
+            _CaptureMode = EnumCaptureMode.CaptureAvailable | EnumCaptureMode.RecaptureAfterSwitchOff | EnumCaptureMode.RecaptureAfterLostConnection | EnumCaptureMode.CaptureSame;
         }
 
         #region xml
@@ -482,7 +481,7 @@ namespace MeterFramework.SellaLio
                 }
             }
 
-            _Description.State = IsReady ? EnumSourceState.Ok : EnumSourceState.None;
+            _Description.State = IsReady ? EnumSourceState.Ready : EnumSourceState.NotReady;
         }
 
         public EnumCaptureMode CaptureMode
@@ -515,20 +514,20 @@ namespace MeterFramework.SellaLio
             if (!IsCaptured)
             {
                 if (r6.LockData == 0)
-                    curLockMode = EnumCaptureMode.Lock_Free;
+                    curLockMode = EnumCaptureMode.CaptureAvailable;
                 else if (r6.LockData == _CaptureID_Const)
-                    curLockMode = EnumCaptureMode.Lock_ThisFusedDevice;
+                    curLockMode = EnumCaptureMode.CaptureSame;
                 else
-                    curLockMode = EnumCaptureMode.Lock_Busy;
+                    curLockMode = EnumCaptureMode.CaptureNotAvailable;
             }
             else
             {
                 if (r6.LockData == 0)
-                    curLockMode = EnumCaptureMode.Unlock_Free;
+                    curLockMode = EnumCaptureMode.RecaptureAfterSwitchOff;
                 else if (r6.LockData == _CaptureID)
-                    curLockMode = EnumCaptureMode.Unlock_ThisDevice;
+                    curLockMode = EnumCaptureMode.RecaptureAfterLostConnection;
                 else
-                    curLockMode = EnumCaptureMode.Unlock_Busy;
+                    curLockMode = EnumCaptureMode.RecaptureNotAvailable;
             }
 
             // Capture proceeds only if the current CaptureMode contains the flag for the lock
@@ -567,8 +566,8 @@ namespace MeterFramework.SellaLio
                 _Transport.CurrentTransport.Disconnect();
 
             _CaptureID = 0;
-            _Description.State = EnumSourceState.None;
-            EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.CaptureStateChanged);
+            _Description.State = EnumSourceState.NotReady;
+            EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.StateChanged);
         }
 
         #endregion        

@@ -3,12 +3,8 @@ using System.IO.Ports;
 using System.Runtime.InteropServices;
 
 using ValreNor;
-using ValreNor.Units;
-using ValreNor.DataTypes;
 using ValreNor.Transport;
-using ValreNor.Devices;
 
-using MeterFramework.Core;
 using MeterFramework.Core.Devices;
 using MeterFramework.Core.Helpers;
 
@@ -35,12 +31,12 @@ namespace MeterFramework.SellaLio
         {
             // The fused transport is created first because the TCP/IP and serial settings below
             // are both taken from it with GetProtocol.
-            _Transport = new FusedTransport(TypeProtocol.COMPORT, TypeProtocol.ETHERNET);
+            _Transport = new FusedTransport(TypeProtocol.FTDI, TypeProtocol.TCP);
             transportTcpIp = _Transport.GetProtocol<TCPIPTransport>();
 
             // Default network endpoint and a 500 ms timeout; NetworkSettings wraps this same
             // transport object, so later edits to the settings reach it.
-            transportTcpIp.IPAddress = System.Net.IPAddress.Parse("10.128.11.159");
+            transportTcpIp.IPAddress = DeviceAddress.Get("10.128.11.159");
             transportTcpIp.Port = 26737;
             transportTcpIp.Timeout = 500;
             NetworkSettings = new TCPIPCoreNetworkSettings(transportTcpIp, this);
@@ -95,8 +91,8 @@ namespace MeterFramework.SellaLio
             base.InitDescription();
             _Description.SetType
                 ("Измеритель температуры B391", "B391",
-                EnumDeviceInterface.UART,
-                EnumSupportedModes.None | EnumSupportedModes.IP4 | EnumSupportedModes.Event);
+                EnumDeviceInterface.RS232,
+                EnumSupportedModes.All);
         }
 
         protected override void UpdateInfoInDescription(R14Register r14)
@@ -104,13 +100,13 @@ namespace MeterFramework.SellaLio
             base.UpdateInfoInDescription(r14);
             // Once the device reports R14, the interface reflects which protocol is active:
             // ETHERNET shows as TCPIP, anything else as UART.
-            _Description.Interface = _Transport.CurrentTypeProtocol == TypeProtocol.ETHERNET ? EnumDeviceInterface.TCPIP : EnumDeviceInterface.UART;
+            _Description.Interface = _Transport.CurrentTypeProtocol == TypeProtocol.TCP ? EnumDeviceInterface.Ethernet_TCPIP : EnumDeviceInterface.RS232;
             InitTimeBaseSettings();
         }
 
         protected override void UpdateTypeInterface()
         {
-            _Description.Interface = _Transport.CurrentTypeProtocol == TypeProtocol.ETHERNET ? EnumDeviceInterface.TCPIP : EnumDeviceInterface.UART;
+            _Description.Interface = _Transport.CurrentTypeProtocol == TypeProtocol.TCP ? EnumDeviceInterface.Ethernet_TCPIP : EnumDeviceInterface.RS232;
         }
 
         /// <summary>
@@ -118,7 +114,7 @@ namespace MeterFramework.SellaLio
         /// </summary>
         public override void Refresh()
         {
-            _Description.State = IsReady ? EnumSourceState.Normal : EnumSourceState.NotInit;
+            _Description.State = IsReady ? EnumSourceState.Ready : EnumSourceState.NotReady;
         }
     }
 }

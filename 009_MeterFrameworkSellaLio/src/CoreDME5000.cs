@@ -35,7 +35,7 @@ namespace MeterFramework.SellaLio
         /// Volatile because it is written by OnStart, OnStop and the capturer, which can run on
         /// different threads.
         /// </summary>
-        private volatile EnumCaptureMode _CaptureMode = EnumCaptureMode.All;
+        private volatile EnumCaptureMode _CaptureMode = EnumCaptureMode.CaptureOrRecaptureAll;
         private SettingsAsValue<double> _SamplingTime;
         private SettingsAsValue<int> _DataSizeOsc;
 
@@ -119,7 +119,7 @@ namespace MeterFramework.SellaLio
 
         private void InitDescription()
         {
-            _Description.SetType("Лазерный дальномер DME5000", "Дальномер DME5000", EnumDeviceInterface.RS232, EnumSupportedModes.OscMode | EnumSupportedModes.MeterMode);
+            _Description.SetType("Лазерный дальномер DME5000", "Дальномер DME5000", EnumDeviceInterface.RS232, EnumSupportedModes.Oscillographic | EnumSupportedModes.Meter);
             _Description.ChannelCount = ChannelCount;
             // The state stays Error until Refresh sees a captured, connected port.
             _Description.State = EnumSourceState.Error;
@@ -139,20 +139,20 @@ namespace MeterFramework.SellaLio
             _DataSizeOsc.Value = 1000;
             _Device.DataSize = _DataSizeOsc.Value;
 
-            CoreTimeBaseSettings settings = GetTimeBaseSettings(EnumWorkingMode.Osc);
+            CoreTimeBaseSettings settings = GetTimeBaseSettings(EnumWorkingMode.Frame);
             settings.SamplingTime = _SamplingTime;
             settings.DataSize = _DataSizeOsc;
 
             // Meter mode shares the same sampling-time object, so both modes always use one
             // period.
-            settings = GetTimeBaseSettings(EnumWorkingMode.Meter);
+            settings = GetTimeBaseSettings(EnumWorkingMode.Continuous);
             settings.SamplingTime = _SamplingTime;
 
             // A size change goes to the device at once, and listeners are told so the GUI redraws.
             _DataSizeOsc.OnChange += () =>
                 {
                     _Device.DataSize = _DataSizeOsc.Value;
-                    EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.LocalSettingsMetrology);
+                    EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
                 };
         }
 
@@ -204,8 +204,8 @@ namespace MeterFramework.SellaLio
                 Outputs[0].Signal.Clear();
                 Outputs[1].Signal.Clear();
 
-                Libraries.Signals.ISignalFreeTime S_sig = Outputs[0].Signal.Signal(0);
-                Libraries.Signals.ISignalFreeTime V_sig = Outputs[1].Signal.Signal(0);
+                Altalia.Signals.ISignalFreeTime S_sig = Outputs[0].Signal.Signal(0);
+                Altalia.Signals.ISignalFreeTime V_sig = Outputs[1].Signal.Signal(0);
 
                 // Smoothing factor per sample. With dt = 0.002 s and 5 Hz, alpha = exp(-0.0628),
                 // about 0.939, so each new sample weighs about 6%.
@@ -218,20 +218,20 @@ namespace MeterFramework.SellaLio
                     if (S_sig.PointsCnt < 1)
                     {
                         _lastPos = osc_data[i];
-                        S_sig.AddSamples(new Libraries.Signals.DataSample(time_first_sample + i * time_between_samples, osc_data[i]));
+                        S_sig.AddSamples(new Altalia.Signals.DataSample(time_first_sample + i * time_between_samples, osc_data[i]));
                     }
                     else
                     {
                         float F_osc = (float)(alpha * _lastPos + (1 - alpha) * osc_data[i]);
-                        S_sig.AddSamples(new Libraries.Signals.DataSample(time_first_sample + i * time_between_samples, F_osc));
+                        S_sig.AddSamples(new Altalia.Signals.DataSample(time_first_sample + i * time_between_samples, F_osc));
                         // Velocity is the change of the filtered position over one sample period,
                         // in m/s.
-                        V_sig.AddSamples(new Libraries.Signals.DataSample(time_first_sample + i * time_between_samples, (float)((F_osc - _lastPos) / time_between_samples)));
+                        V_sig.AddSamples(new Altalia.Signals.DataSample(time_first_sample + i * time_between_samples, (float)((F_osc - _lastPos) / time_between_samples)));
                         _lastPos = F_osc;
                     }
                 }
 
-                ProcessCoreMessage(EnumCoreMessage.NeedRightZoom);
+                ProcessCoreMessage(EnumCoreMessage.NewData);
             }
 
             Thread.Sleep(0);
@@ -256,15 +256,15 @@ namespace MeterFramework.SellaLio
             time_first_sample = (double)desc.Time * 1e-10;
             float[] meter_data = (float[])data;
 
-            Libraries.Signals.ISignalFreeTime S_sig = Outputs[0].Signal.Signal(0);
-            Libraries.Signals.ISignalFreeTime V_sig = Outputs[1].Signal.Signal(0);
+            Altalia.Signals.ISignalFreeTime S_sig = Outputs[0].Signal.Signal(0);
+            Altalia.Signals.ISignalFreeTime V_sig = Outputs[1].Signal.Signal(0);
 
             for (int i = 0; i < meter_data.Length; i++)
             {
                 if (S_sig.PointsCnt < 1)
                 {
                     _lastPos = meter_data[i];
-                    S_sig.AddSamples(new Libraries.Signals.DataSample(time_first_sample + i * time_between_samples, meter_data[i]));
+                    S_sig.AddSamples(new Altalia.Signals.DataSample(time_first_sample + i * time_between_samples, meter_data[i]));
                 }
                 else
                 {
@@ -273,14 +273,14 @@ namespace MeterFramework.SellaLio
                     if (S_sig.PointsCnt % 10 == 0)
                     {
                         float newval = meter_data[i];
-                        V_sig.AddSamples(new Libraries.Signals.DataSample(time_first_sample + i * time_between_samples, (float)((newval - _lastPos) / (time_between_samples * 10))));
+                        V_sig.AddSamples(new Altalia.Signals.DataSample(time_first_sample + i * time_between_samples, (float)((newval - _lastPos) / (time_between_samples * 10))));
                         _lastPos = newval;
                     }
-                    S_sig.AddSamples(new Libraries.Signals.DataSample(time_first_sample + i * time_between_samples, meter_data[i]));
+                    S_sig.AddSamples(new Altalia.Signals.DataSample(time_first_sample + i * time_between_samples, meter_data[i]));
                 }
                 
             }
-            ProcessCoreMessage(EnumCoreMessage.NeedAutoZoom);
+            ProcessCoreMessage(EnumCoreMessage.AddData);
             Thread.Sleep(0);
         }
 
@@ -290,15 +290,15 @@ namespace MeterFramework.SellaLio
 
         public override void Start()
         {
-            _Description.RunningState = EnumRunningState.Starting;
+            _Description.RunningState = EnumRunningState.WaitReady;
             BaseMeasurer measurer = _MeterMeasurer;
-            if (WorkingMode != EnumWorkingMode.Meter)
+            if (WorkingMode != EnumWorkingMode.Continuous)
             {
                 measurer = _OscMeasurer;
             }
             // -1 cast to ulong gives ulong.MaxValue, which means run without end. A single
             // oscillogram uses 1.
-            measurer.RunCount = (ulong)(WorkingMode == EnumWorkingMode.OscSingle ? 1 : -1);
+            measurer.RunCount = (ulong)(WorkingMode == EnumWorkingMode.OneFrame ? 1 : -1);
             measurer.StartMeasuring(OnMeasAction);
         }
 
@@ -317,14 +317,14 @@ namespace MeterFramework.SellaLio
         protected override void OnStart()
         {
             // Every start and stop goes back to capturing everything.
-            _CaptureMode = EnumCaptureMode.All;
+            _CaptureMode = EnumCaptureMode.CaptureOrRecaptureAll;
             base.OnStart();
         }
 
         protected override void OnStop()
         {
             base.OnStop();
-            _CaptureMode = EnumCaptureMode.All;
+            _CaptureMode = EnumCaptureMode.CaptureOrRecaptureAll;
         }
 
         #endregion
@@ -358,7 +358,7 @@ namespace MeterFramework.SellaLio
 
         public void Refresh()
         {
-            _Description.State = IsReady ? EnumSourceState.OK : EnumSourceState.Error;
+            _Description.State = IsReady ? EnumSourceState.Ready : EnumSourceState.Error;
         }
 
         public EnumCaptureMode CaptureMode

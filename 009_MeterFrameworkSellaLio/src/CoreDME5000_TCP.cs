@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
-using Libraries.Signals;
+using Altalia.Signals;
 using ValreNor;
-using ValreNor.Serial;
 using ValreNor.Transport;
-using FTD2XX_NET;
 using MeterFramework.Core;
 using MeterFramework.Core.Devices;
 using MeterFramework.Core.Helpers;
@@ -56,7 +53,7 @@ namespace MeterFramework.SellaLio
         private void DefaultInit()
         {
             _Transport = new TCPIPTransport();
-            _Transport.IPAddress = System.Net.IPAddress.Parse("10.128.11.213");
+            _Transport.IPAddress = DeviceAddress.Get("10.128.11.213");
             _Transport.Port = 25000;
             _Transport.Timeout = 500;
                 NetworkSettings = new TCPIPCoreNetworkSettings(_Transport, this);
@@ -86,12 +83,12 @@ namespace MeterFramework.SellaLio
         {
             _Description.SetType("Лазерный дальномер DME5000",
                 "Дальномер DME5000",
-                Core.Helpers.EnumDeviceInterface.Ethernet,
-                EnumSupportedModes.Meter | EnumSupportedModes.Osc);
+                Core.Helpers.EnumDeviceInterface.Ethernet_TCPIP,
+                EnumSupportedModes.Meter | EnumSupportedModes.Oscillographic);
 
             _Description.ChannelCount = 2;
 
-            _Description.State = EnumSourceState.Undefined;
+            _Description.State = EnumSourceState.NotReady;
             _Description.HardVer = "0";
         }
         private void InitTimeBaseSettings()
@@ -106,17 +103,17 @@ namespace MeterFramework.SellaLio
             _DataSizeOsc.Value = 1000;
             _Device.DataSize = _DataSizeOsc.Value;
 
-            var t = GetTimeBaseSettings(EnumWorkingMode.Osc);
+            var t = GetTimeBaseSettings(EnumWorkingMode.Frame);
             t.SamplingTime = _SamplingTime;
             t.DataSize = _DataSizeOsc;
 
-            var T = GetTimeBaseSettings(EnumWorkingMode.Meter);
+            var T = GetTimeBaseSettings(EnumWorkingMode.Continuous);
             T.SamplingTime = _SamplingTime;
 
             _DataSizeOsc.OnChange += delegate
             {
                 _Device.DataSize = _DataSizeOsc.Value;
-                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.PointsCnt);
+                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             };
         }
         private void InitOutputsUnits()
@@ -178,7 +175,7 @@ namespace MeterFramework.SellaLio
                     }
                 }
 
-                ProcessCoreMessage(EnumCoreMessage.MsgOscNewData);
+                ProcessCoreMessage(EnumCoreMessage.NewData);
             }
 
             Thread.Sleep(0);
@@ -223,7 +220,7 @@ namespace MeterFramework.SellaLio
 
             }
 
-            ProcessCoreMessage(EnumCoreMessage.MsgMeterNewData);
+            ProcessCoreMessage(EnumCoreMessage.AddData);
 
             Thread.Sleep(0);
         }
@@ -231,22 +228,22 @@ namespace MeterFramework.SellaLio
 
         public override void Start()
         {
-            _Description.RunningState = EnumRunningState.Starting;
+            _Description.RunningState = EnumRunningState.WaitReady;
 
-            var t = _MeterMeasurer;
-            // Every mode other than Meter, including OnceOsc, uses the oscillographic measurer.
-            if (WorkingMode != EnumWorkingMode.Meter)
+            BaseMeasurer t = _MeterMeasurer;
+            // Every mode other than Continuous, including OneFrame, uses the oscillographic measurer.
+            if (WorkingMode != EnumWorkingMode.Continuous)
             {
                 t = _OscMeasurer;
             }
 
-            if (WorkingMode == EnumWorkingMode.OnceOsc)
+            if (WorkingMode == EnumWorkingMode.OneFrame)
             {
                 t.RunCount = 1;
             }
             else
             {
-                // All bits set requests an effectively unlimited number of runs; only OnceOsc runs
+                // All bits set requests an effectively unlimited number of runs; only OneFrame runs
                 // a single capture.
                 t.RunCount = 0xffffffffffffffff;
             }
@@ -262,13 +259,13 @@ namespace MeterFramework.SellaLio
 
         protected override void OnStart()
         {
-            _CaptureMode = EnumCaptureMode.All;
+            _CaptureMode = EnumCaptureMode.CaptureOrRecaptureAll;
             base.OnStart();
         }
         protected override void OnStop()
         {
             base.OnStop();
-            _CaptureMode = EnumCaptureMode.All;
+            _CaptureMode = EnumCaptureMode.CaptureOrRecaptureAll;
         }
 
     #region Device capturing...
@@ -284,10 +281,10 @@ namespace MeterFramework.SellaLio
 
         public void Refresh()
         {
-            _Description.State = (IsReady) ? EnumSourceState.Running : EnumSourceState.Undefined;
+            _Description.State = (IsReady) ? EnumSourceState.Ready : EnumSourceState.NotReady;
         }
 
-        volatile EnumCaptureMode _CaptureMode = EnumCaptureMode.All;
+        volatile EnumCaptureMode _CaptureMode = EnumCaptureMode.CaptureOrRecaptureAll;
         public EnumCaptureMode CaptureMode { get { return _CaptureMode; } set { _CaptureMode = value; } }
 
         public void Capture()
@@ -303,7 +300,7 @@ namespace MeterFramework.SellaLio
                 _Transport.Disconnect();
             }
 
-            _Description.State = EnumSourceState.Undefined;
+            _Description.State = EnumSourceState.NotReady;
         }
 
         #endregion
@@ -517,7 +514,7 @@ namespace MeterFramework.SellaLio
 
 
         bool _IsCaptured = true;
-        volatile MeterFramework.Core.Devices.EnumCaptureMode _CaptureMode = MeterFramework.Core.Devices.EnumCaptureMode.All;
+        volatile MeterFramework.Core.Devices.EnumCaptureMode _CaptureMode = MeterFramework.Core.Devices.EnumCaptureMode.CaptureOrRecaptureAll;
         public DME5000(ITransport transport)
         {
             if (transport == null)

@@ -5,11 +5,7 @@ using ValreNor.Transport;
 using MeterFramework.Core;
 using MeterFramework.Core.Devices;
 using MeterFramework.Core.Helpers;
-using MeterFramework.Core.Verificators;
 using System.Runtime.InteropServices;
-using System.Net;
-using System.Windows.Forms;
-using MeterFramework.Gui;
 namespace MeterFramework.SellaLio
 {
     [Guid("6FED61D4-9364-4C9E-A764-709C32BA0385")]
@@ -48,7 +44,7 @@ namespace MeterFramework.SellaLio
         {
 
             _Transport = new TCPIPTransport();
-            _Transport.IPAddress = IPAddress.Parse("10.128.11.2");
+            _Transport.IPAddress = DeviceAddress.Get("10.128.11.2");
             _Transport.Port = 5000;
             _Transport.Timeout = 600;
 
@@ -79,11 +75,11 @@ namespace MeterFramework.SellaLio
         private void InitDescription()
         {
             _Description.SetType("Измеритель температуры OptoCon", "OptoCon",
-                      EnumDeviceInterface.Transport,
-                      EnumSupportedModes.CustomMode | EnumSupportedModes.LogMode);
+                      EnumDeviceInterface.Ethernet_TCPIP,
+                      EnumSupportedModes.Oscillographic | EnumSupportedModes.Meter);
             _Description.ChannelCount = ChannelCount;
             // The device reports Failure until Refresh finds it captured and connected.
-            _Description.State = EnumSourceState.Failure;
+            _Description.State = EnumSourceState.NotReady;
             _Description.HardVer = "0";
         }
         public TCPIPCoreNetworkSettings NetworkSettings { get; private set; }
@@ -107,11 +103,11 @@ namespace MeterFramework.SellaLio
             _Device.SamplingTime = _SamplingTimeLogger.Value;
 
 
-            CoreTimeBaseSettings tbOscmode = GetTimeBaseSettings(EnumWorkingMode.OS);
+            CoreTimeBaseSettings tbOscmode = GetTimeBaseSettings(EnumWorkingMode.Frame);
             tbOscmode.SamplingTime = _SamplingTimeOsc;
             tbOscmode.DataSize = _DataSizeOsc;
 
-            GetTimeBaseSettings(EnumWorkingMode.CL).SamplingTime = _SamplingTimeLogger;
+            GetTimeBaseSettings(EnumWorkingMode.Continuous).SamplingTime = _SamplingTimeLogger;
 
 
             // Each setting change is pushed to the device and reported as a time change so
@@ -119,19 +115,19 @@ namespace MeterFramework.SellaLio
             _SamplingTimeOsc.OnChange += delegate
             {
                 _Device.SamplingTime = _SamplingTimeOsc.Value;
-                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.TimeChanged);
+                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             };
 
             _DataSizeOsc.OnChange += delegate
             {
                 _Device.DataSize = _DataSizeOsc.Value;
-                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.TimeChanged);
+                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             };
 
             _SamplingTimeLogger.OnChange += delegate
             {
                 _Device.SamplingTime = _SamplingTimeLogger.Value;
-                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.TimeChanged);
+                EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             };
 
         }
@@ -165,11 +161,11 @@ namespace MeterFramework.SellaLio
                 OptoConReply[] buffer = (OptoConReply[])data;
                 for (int i = 0; i < buffer.Length; i++)
                 {
-                    Outputs[0].Signal.Signal(0).AddSamples(new Libraries.Signals.DataSample(offset + i * t, buffer[i].T1));
-                    Outputs[1].Signal.Signal(0).AddSamples(new Libraries.Signals.DataSample(offset + i * t, buffer[i].T2));
+                    Outputs[0].Signal.Signal(0).AddSamples(new Altalia.Signals.DataSample(offset + i * t, buffer[i].T1));
+                    Outputs[1].Signal.Signal(0).AddSamples(new Altalia.Signals.DataSample(offset + i * t, buffer[i].T2));
                 }
 
-                ProcessCoreMessage(EnumCoreMessage.OSData);
+                ProcessCoreMessage(EnumCoreMessage.NewData);
             }
             System.Threading.Thread.Sleep(0);
         }
@@ -198,24 +194,24 @@ namespace MeterFramework.SellaLio
                 if (_avgSize[0] > 1)
                 {
                     _avgCache1.Enqueue(buffer[i].T1);
-                    Outputs[0].Signal.Signal(0).AddSamples(new Libraries.Signals.DataSample(offset + i * t, _avgCache1.Average()));
+                    Outputs[0].Signal.Signal(0).AddSamples(new Altalia.Signals.DataSample(offset + i * t, _avgCache1.Average()));
                 }
                 else
                 {
-                    Outputs[0].Signal.Signal(0).AddSamples(new Libraries.Signals.DataSample(offset + i * t, buffer[i].T1));
+                    Outputs[0].Signal.Signal(0).AddSamples(new Altalia.Signals.DataSample(offset + i * t, buffer[i].T1));
                 }
 
                 if (_avgSize[1] > 1)
                 {
                     _avgCache2.Enqueue(buffer[i].T2);
-                    Outputs[1].Signal.Signal(0).AddSamples(new Libraries.Signals.DataSample(offset + i * t, _avgCache2.Average()));
+                    Outputs[1].Signal.Signal(0).AddSamples(new Altalia.Signals.DataSample(offset + i * t, _avgCache2.Average()));
                 }
                 else
                 {
-                    Outputs[1].Signal.Signal(0).AddSamples(new Libraries.Signals.DataSample(offset + i * t, buffer[i].T2));
+                    Outputs[1].Signal.Signal(0).AddSamples(new Altalia.Signals.DataSample(offset + i * t, buffer[i].T2));
                 }
             }
-            ProcessCoreMessage(EnumCoreMessage.StorageData);
+            ProcessCoreMessage(EnumCoreMessage.AddData);
             System.Threading.Thread.Sleep(0);
         }
         /// <summary>
@@ -223,15 +219,15 @@ namespace MeterFramework.SellaLio
         /// </summary>
         public override void Start()
         {
-            _Description.RunningState = EnumRunningState.Starting;
+            _Description.RunningState = EnumRunningState.WaitReady;
 
             BaseMeasurer Measurer = _MeterMeasurer;
-            if (WorkingMode != EnumWorkingMode.LogMode)
+            if (WorkingMode != EnumWorkingMode.Continuous)
                 Measurer = _OscMeasurer;
 
-            // In C#, -1 cast to ulong becomes ulong.MaxValue, so every mode except MeterMode gets
-            // the largest possible run count. MeterMode runs once.
-            Measurer.RunCount = (ulong)(WorkingMode == EnumWorkingMode.MeterMode ? 1 : -1);
+            // In C#, -1 cast to ulong becomes ulong.MaxValue, so every mode except OneFrame gets
+            // the largest possible run count. OneFrame runs once.
+            Measurer.RunCount = (ulong)(WorkingMode == EnumWorkingMode.OneFrame ? 1 : -1);
             Measurer.StartMeasuring(OnMeasAction);
         }
         public override void Stop()
@@ -251,13 +247,13 @@ namespace MeterFramework.SellaLio
                 _avgCache1.Size = _avgSize[0];
             if (_avgSize[1] > 1)
                 _avgCache2.Size = _avgSize[1];
-            _CaptureMode = EnumCaptureMode.Unknown;
+            _CaptureMode = EnumCaptureMode.CaptureOrRecaptureAll;
             base.OnStart();
         }
         protected override void OnStop()
         {
             base.OnStop();
-            _CaptureMode = EnumCaptureMode.Unknown;
+            _CaptureMode = EnumCaptureMode.CaptureOrRecaptureAll;
         }
         public bool IsCaptured { get { return IsConnected; } }
         public bool IsConnected
@@ -270,10 +266,10 @@ namespace MeterFramework.SellaLio
         public bool IsReady { get { return _IsReady && IsConnected && IsCaptured; } }
         public void Refresh()
         {
-            _Description.State = IsReady ? EnumSourceState.Ready : EnumSourceState.Failure;
+            _Description.State = IsReady ? EnumSourceState.Ready : EnumSourceState.NotReady;
         }
 
-        private volatile EnumCaptureMode _CaptureMode = EnumCaptureMode.Unknown;
+        private volatile EnumCaptureMode _CaptureMode = EnumCaptureMode.CaptureOrRecaptureAll;
         public EnumCaptureMode CaptureMode
         {
             get { return _CaptureMode; }
@@ -294,7 +290,7 @@ namespace MeterFramework.SellaLio
         {
             if (IsConnected)
                 _Transport.Disconnect();
-            _Description.State = EnumSourceState.Failure;
+            _Description.State = EnumSourceState.NotReady;
         }
     }
 }

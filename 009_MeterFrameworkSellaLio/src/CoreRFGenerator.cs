@@ -1,10 +1,8 @@
-using ValreNor;
 using ValreNor.Transport;
 using MeterFramework.Core;
 using MeterFramework.Core.Devices;
 using MeterFramework.Core.Helpers;
 using System;
-using System.Net;
 using System.Runtime.InteropServices;
 using System.Threading;
 
@@ -31,7 +29,7 @@ namespace MeterFramework.SellaLio
 
 		private SettingsAsValue<double>							_SamplingTimeLogger;
 
-		private volatile EnumCaptureMode						_CaptureMode = EnumCaptureMode.All;
+		private volatile EnumCaptureMode						_CaptureMode = EnumCaptureMode.CaptureOrRecaptureAll;
 		#endregion
 		//конструктор
 		public CoreRFGenerator(CoreScheme scheme) : base(scheme)
@@ -67,7 +65,7 @@ namespace MeterFramework.SellaLio
 		private void DefaultInit()
 		{
 			_Transport = new TCPIPTransport();
-			_Transport.IPAddress = IPAddress.Parse("10.128.11.3");
+			_Transport.IPAddress = DeviceAddress.Get("10.128.11.3");
 			_Transport.Port = 5000;
 			_Transport.Timeout = 600;
 
@@ -97,9 +95,9 @@ namespace MeterFramework.SellaLio
 		private void InitDescription()
 		{
 			// The type claims a USB interface, but all traffic goes through the TCP/IP transport.
-			_Description.SetType("Генератор ВЧ", "Генератор ВЧ", EnumDeviceInterface.USB, (EnumSupportedModes)(Core.EnumWorkingMode.Logger | Core.EnumWorkingMode.Oscilloscope));
+			_Description.SetType("Генератор ВЧ", "Генератор ВЧ", EnumDeviceInterface.USB, EnumSupportedModes.All);
 			_Description.ChannelCount = ChannelCount;
-			_Description.State = EnumSourceState.Reserved;
+			_Description.State = EnumSourceState.NotReady;
 			_Description.HardVer = "0";
 		}
 
@@ -131,13 +129,12 @@ namespace MeterFramework.SellaLio
 			_SamplingTimeLogger.Value = 0.5;
 			_Device.SamplingTime = _SamplingTimeLogger.Value;
 
-			// The oscilloscope settings are registered under the Recorder mode entry, not under
-			// Oscilloscope.
-			CoreTimeBaseSettings oscSet    = this.GetTimeBaseSettings(EnumWorkingMode.Recorder);
+			// The oscilloscope settings are registered under the Frame mode entry.
+			CoreTimeBaseSettings oscSet    = this.GetTimeBaseSettings(EnumWorkingMode.Frame);
 			oscSet.SamplingTime            = _SamplingTimeOsc;
 			oscSet.DataSize                = _DataSizeOsc;
 
-			CoreTimeBaseSettings logSet    = this.GetTimeBaseSettings(EnumWorkingMode.Logger);
+			CoreTimeBaseSettings logSet    = this.GetTimeBaseSettings(EnumWorkingMode.Continuous);
 			logSet.SamplingTime            = _SamplingTimeLogger;
 
 			// Each change is pushed straight to the device and then announced, so the UI and saved
@@ -145,19 +142,19 @@ namespace MeterFramework.SellaLio
 			_SamplingTimeOsc.OnChange += () =>
 			{
 				_Device.SamplingTime = _SamplingTimeOsc.Value;
-				this.EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.Settings);
+				this.EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
 			};
 
 			_DataSizeOsc.OnChange += () =>
 			{
 				_Device.DataSize = _DataSizeOsc.Value;
-				this.EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.Settings);
+				this.EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
 			};
 
 			_SamplingTimeLogger.OnChange += () =>
 			{
 				_Device.SamplingTime = _SamplingTimeLogger.Value;
-				this.EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.Settings);
+				this.EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
 			};
 		}
 
@@ -210,14 +207,14 @@ namespace MeterFramework.SellaLio
 				// all five outputs.
 				for(int ch = 0; ch < res.Length; ch++)
 				{
-					this.Outputs[0].Signal.Signal(0).AddSamples(new Libraries.Signals.DataSample(time + ch * deltaTime, res[ch].RequestedPower));
-					this.Outputs[1].Signal.Signal(0).AddSamples(new Libraries.Signals.DataSample(time + ch * deltaTime, res[ch].ForwardPower));
-					this.Outputs[2].Signal.Signal(0).AddSamples(new Libraries.Signals.DataSample(time + ch * deltaTime, res[ch].ReflectedPower));
-					this.Outputs[3].Signal.Signal(0).AddSamples(new Libraries.Signals.DataSample(time + ch * deltaTime, res[ch].LoadPower));
-					this.Outputs[4].Signal.Signal(0).AddSamples(new Libraries.Signals.DataSample(time + ch * deltaTime, res[ch].Temperature));
+					this.Outputs[0].Signal.Signal(0).AddSamples(new Altalia.Signals.DataSample(time + ch * deltaTime, res[ch].RequestedPower));
+					this.Outputs[1].Signal.Signal(0).AddSamples(new Altalia.Signals.DataSample(time + ch * deltaTime, res[ch].ForwardPower));
+					this.Outputs[2].Signal.Signal(0).AddSamples(new Altalia.Signals.DataSample(time + ch * deltaTime, res[ch].ReflectedPower));
+					this.Outputs[3].Signal.Signal(0).AddSamples(new Altalia.Signals.DataSample(time + ch * deltaTime, res[ch].LoadPower));
+					this.Outputs[4].Signal.Signal(0).AddSamples(new Altalia.Signals.DataSample(time + ch * deltaTime, res[ch].Temperature));
 				}
 
-				ProcessCoreMessage(EnumCoreMessage.DataReady);
+				ProcessCoreMessage(EnumCoreMessage.NewData);
 			}
 			// Yields the thread after the lock is released so other waiting threads get a turn.
 			Thread.Sleep(0);
@@ -241,33 +238,33 @@ namespace MeterFramework.SellaLio
 
 			for(int ch = 0; ch < res.Length; ch++)
 			{
-				this.Outputs[0].Signal.Signal(0).AddSamples(new Libraries.Signals.DataSample(time + ch * deltaTime, res[ch].RequestedPower));
-				this.Outputs[1].Signal.Signal(0).AddSamples(new Libraries.Signals.DataSample(time + ch * deltaTime, res[ch].ForwardPower));
-				this.Outputs[2].Signal.Signal(0).AddSamples(new Libraries.Signals.DataSample(time + ch * deltaTime, res[ch].ReflectedPower));
-				this.Outputs[3].Signal.Signal(0).AddSamples(new Libraries.Signals.DataSample(time + ch * deltaTime, res[ch].LoadPower));
-				this.Outputs[4].Signal.Signal(0).AddSamples(new Libraries.Signals.DataSample(time + ch * deltaTime, res[ch].Temperature));
+				this.Outputs[0].Signal.Signal(0).AddSamples(new Altalia.Signals.DataSample(time + ch * deltaTime, res[ch].RequestedPower));
+				this.Outputs[1].Signal.Signal(0).AddSamples(new Altalia.Signals.DataSample(time + ch * deltaTime, res[ch].ForwardPower));
+				this.Outputs[2].Signal.Signal(0).AddSamples(new Altalia.Signals.DataSample(time + ch * deltaTime, res[ch].ReflectedPower));
+				this.Outputs[3].Signal.Signal(0).AddSamples(new Altalia.Signals.DataSample(time + ch * deltaTime, res[ch].LoadPower));
+				this.Outputs[4].Signal.Signal(0).AddSamples(new Altalia.Signals.DataSample(time + ch * deltaTime, res[ch].Temperature));
 			}
 
-			ProcessCoreMessage(EnumCoreMessage.DataReadyAndSaved);
+			ProcessCoreMessage(EnumCoreMessage.AddData);
 			Thread.Sleep(0);
 		}
 
 		public override void Start()
 		{
-			_Description.RunningState = Core.Helpers.EnumRunningState.Starting;
+			_Description.RunningState = Core.Helpers.EnumRunningState.WaitReady;
 
 			// Only Logger mode uses the meter poller. Every other mode runs the oscillographic
 			// measurer.
 			BaseMeasurer deviceMeasurer = _MeterMeasurer;
 
-			if(this.WorkingMode != EnumWorkingMode.Logger)
+			if(this.WorkingMode != EnumWorkingMode.Continuous)
 			{
 				deviceMeasurer = _OscMeasurer;
 			}
 
-			// Only Oscilloscope mode takes a single frame. Any other mode, including Recorder,
+			// Only OneFrame mode takes a single frame. Any other mode, including Frame,
 			// repeats up to UInt64.MaxValue runs, which is effectively until stopped.
-			deviceMeasurer.RunCount = (this.WorkingMode == EnumWorkingMode.Oscilloscope) ? 1UL : UInt64.MaxValue;
+			deviceMeasurer.RunCount = (this.WorkingMode == EnumWorkingMode.OneFrame) ? 1UL : UInt64.MaxValue;
 
 			deviceMeasurer.StartMeasuring(this.OnMeasAction);
 		}
@@ -291,14 +288,14 @@ namespace MeterFramework.SellaLio
 		/// </summary>
 		protected override void OnStart()
 		{
-			_CaptureMode = EnumCaptureMode.All;
+			_CaptureMode = EnumCaptureMode.CaptureOrRecaptureAll;
 			base.OnStart();
 		}
 
 		protected override void OnStop()
 		{
 			base.OnStop();
-			_CaptureMode = EnumCaptureMode.All;
+			_CaptureMode = EnumCaptureMode.CaptureOrRecaptureAll;
 		}
 
 		#region private fields
@@ -313,7 +310,7 @@ namespace MeterFramework.SellaLio
 		public bool IsReady { get { return _IsReady && this.IsConnected && this.IsCaptured; } }
 		public void Refresh()
 		{
-			_Description.State = IsReady ? EnumSourceState.Ok : EnumSourceState.Reserved;
+			_Description.State = IsReady ? EnumSourceState.Ready : EnumSourceState.NotReady;
 		}
 		public EnumCaptureMode CaptureMode
 		{
@@ -339,7 +336,7 @@ namespace MeterFramework.SellaLio
 				_Transport.Disconnect();
 			}
 
-			_Description.State = EnumSourceState.Reserved;
+			_Description.State = EnumSourceState.NotReady;
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Drawing;
+using System.Runtime.InteropServices;
 using ValreNor.Transport;
 using MeterFramework.Core.Helpers;
 using MeterFramework.Gui;
@@ -7,6 +8,7 @@ using MeterFramework.Gui;
 
 namespace MeterFramework.SellaLio
 {
+    [Guid("686E53D5-88E7-4DB2-9813-EF837DF2C219")]
     public class GuiB362ICP : GuiADCBase
     {
         public GuiB362ICP(GuiMeasurement measurement, CoreB362ICP adc)

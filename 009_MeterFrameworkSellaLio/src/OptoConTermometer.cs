@@ -116,7 +116,7 @@ namespace MeterFramework.SellaLio
         {
         }
 
-        private volatile EnumCaptureMode _CaptureMode = EnumCaptureMode.Unknown;
+        private volatile EnumCaptureMode _CaptureMode = EnumCaptureMode.CaptureOrRecaptureAll;
         public EnumCaptureMode CaptureMode
         {
             get { return _CaptureMode; }

@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Concurrent;
-using System.Linq;
 using System.Text;
 
 using System.Threading;
@@ -25,7 +23,7 @@ namespace MeterFramework.SellaLio
         private     BufferedValue<double>       _SamplingTime = new BufferedValue<double>(1);
         private     BufferedValue<int>          _DataSize = new BufferedValue<int>(10);
         private     bool                        _IsCaptured = true;
-        private     volatile EnumCaptureMode    _CaptureMode = EnumCaptureMode.All;
+        private     volatile EnumCaptureMode    _CaptureMode = EnumCaptureMode.CaptureOrRecaptureAll;
         private     DataDescriptor              _DataDescriptor;
         private     DeviceState[]               _DataBuffer = new DeviceState[0];
 

@@ -57,7 +57,7 @@ namespace MeterFramework.SellaLio
 		byte[] _ReadBuffer = new byte[0x27];
 		byte[] _ReadCMD = new byte[] { 78 };
 		// режим фиксации
-		volatile EnumCaptureMode _CaptureMode = EnumCaptureMode.Continuous;
+		volatile EnumCaptureMode _CaptureMode = EnumCaptureMode.CaptureOrRecaptureAll;
 
 		// считанные данные
 		RLCMeterE722Reply[] _DataBuffer = new RLCMeterE722Reply[0];
@@ -238,7 +238,7 @@ namespace MeterFramework.SellaLio
 
 			// In Lite mode the cache holds exactly one frame of DataSize readings. Other modes
 			// buffer up to 10000 readings for streaming.
-			if (_Mode == EnumWorkMode.Lite)
+			if (_Mode == EnumWorkMode.Oscillograph)
 				_Cache.Size = _DataSize.Protected;
 			else
 				_Cache.Size = 10000;

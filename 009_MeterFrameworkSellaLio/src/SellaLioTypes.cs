@@ -6,7 +6,7 @@ namespace MeterFramework.SellaLio
     public enum EnumAMDeviceType : byte
     {
         /// <summary>
-        /// The underlying type is byte. Codes run contiguously from 0x00 to 0x10.
+        /// The underlying type is byte. Codes run contiguously from 0x00 to 0x12.
         /// </summary>
         No = 0x00,
         B320_Oscilloscope = 0x01,        
@@ -24,10 +24,12 @@ namespace MeterFramework.SellaLio
         B386_ADC = 0x0D,
         B363_Alm2 = 0x0E,
         B391_Termo = 0x0F,
+        B362_ICP = 0x10,
+        B363_Strain = 0x11,
         /// <summary>
         /// Unknown comes right after the last device code.
         /// </summary>
-        Unknown = 0x10
+        Unknown = 0x12
     };
 
     public enum EnumB362SensorType

@@ -164,7 +164,15 @@ namespace FtdiD3xxNet
             // A 64-bit process can load only the 64-bit driver, so the file name follows
             // IntPtr.Size. If loading fails, hFTD3XXDLL stays zero and every public method returns
             // FT_OTHER_ERROR without calling the driver.
-            hFTD3XXDLL = LoadLibrary(IntPtr.Size == 8 ? "FTD3xx64.dll" : "FTD3XX.dll");
+            try
+            {
+                hFTD3XXDLL = LoadLibrary(IntPtr.Size == 8 ? "FTD3xx64.dll" : "FTD3XX.dll");
+            }
+            catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
+            {
+                // No kernel32 (Mono on Linux): no D3XX library, so no devices.
+                return;
+            }
             if (hFTD3XXDLL != IntPtr.Zero)
             {
                 FindFunctionPointers();
@@ -180,6 +188,8 @@ namespace FtdiD3xxNet
         {
             // This releases the module loaded in the constructor. Any delegate built from its
             // pointers becomes invalid after this runs.
+            if (hFTD3XXDLL == IntPtr.Zero)
+                return;
             FreeLibrary(hFTD3XXDLL);
             hFTD3XXDLL = IntPtr.Zero;
         }

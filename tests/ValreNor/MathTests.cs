@@ -4,7 +4,7 @@ using ValreNor;
 using ValreNor.Math;
 using Xunit;
 
-namespace MeterFramework.Tests.ValreNor
+namespace MeterFramework.Tests.Utilities
 {
 	public class MathTests
 	{

@@ -4,7 +4,7 @@ using System.Threading;
 using ValreNor.Transport;
 using Xunit;
 
-namespace MeterFramework.Tests.ValreNor
+namespace MeterFramework.Tests.Utilities
 {
 	public class TCPIPTransportTests
 	{

@@ -2,7 +2,7 @@ using System.IO;
 using ValreNor.Xml;
 using Xunit;
 
-namespace MeterFramework.Tests.ValreNor
+namespace MeterFramework.Tests.Utilities
 {
 	public class XMLLibTests
 	{

@@ -12,6 +12,7 @@ namespace MeterFramework.Core.Helpers
         BuiltIn         =   4,
         Emulation       =   5,
         Data            =   6,
+        Undefined       =   7,
     }
 
     public enum EnumSourceState

@@ -33,7 +33,7 @@ namespace MeterFramework.SellaLio.ControlProtocols
         {
             // UDP uses a byte-escaped header with a packet index and waits for an acknowledgement.
             // Other links use a fixed 8-byte header and read no reply.
-            if (_transport.CurrentTypeProtocol.Equals(TypeProtocol.Udp))
+            if (_transport.CurrentTypeProtocol.Equals(TypeProtocol.UDP))
             {
                 // установка адреса первого регистра чтения/записи
                 lock (_transport.CurrentTransport.Locker)
@@ -83,7 +83,7 @@ namespace MeterFramework.SellaLio.ControlProtocols
         /// <returns></returns>
         public void SendAndRead(Register<UInt32> register)
         {
-            if (_transport.CurrentTypeProtocol.Equals(TypeProtocol.Udp))
+            if (_transport.CurrentTypeProtocol.Equals(TypeProtocol.UDP))
             {
 
                 lock (_transport.CurrentTransport.Locker)
@@ -110,7 +110,7 @@ namespace MeterFramework.SellaLio.ControlProtocols
                             throw new IOException("Ошибка записи/чтения данных");
                         }
 
-                        if (count < 4 && answer[0] != 192)
+                        if (count < 4 || answer[0] != 192)
                             throw new IOException("Ошибка записи/чтения данных");
 
                         // Each datagram starts with a 4-byte header that is not data. A full
@@ -152,7 +152,7 @@ namespace MeterFramework.SellaLio.ControlProtocols
         {
             // Returns a byte count, not a word count. The non-FTD3XX path reads in chunks under
             // the transport locker.
-            if (_transport.CurrentTypeProtocol != TypeProtocol.FTD3XX)
+            if (_transport.CurrentTypeProtocol != TypeProtocol.USB3)
             {
                 return ReciveData(register, countToSend);
             }
@@ -177,7 +177,7 @@ namespace MeterFramework.SellaLio.ControlProtocols
         public int SendData2(Register<UInt32> register, int countToSend, out byte[] buffer)
         {
             buffer = new byte[countToSend * 4];
-            if (_transport.CurrentTypeProtocol != TypeProtocol.FTD3XX)
+            if (_transport.CurrentTypeProtocol != TypeProtocol.USB3)
             {
                 int pos = 0;
 
@@ -283,7 +283,7 @@ namespace MeterFramework.SellaLio.ControlProtocols
                     continue;
                 }
 
-                if (count < 4 && _answer[0] != 192)
+                if (count < 4 || _answer[0] != 192)
                     return pos;
                 count -= 4;
                 System.Buffer.BlockCopy(_answer, 4, answer, pos, count);
@@ -303,7 +303,7 @@ namespace MeterFramework.SellaLio.ControlProtocols
         public int SendData3(Register<UInt32> register, int countToSend, Register<UInt32> pointer, out byte[] buffer)
         {
             buffer = new byte[countToSend * 4];
-            if (_transport.CurrentTypeProtocol != TypeProtocol.FTD3XX)
+            if (_transport.CurrentTypeProtocol != TypeProtocol.USB3)
             {
                 int pos = 0;
 

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using MeterFramework.SellaLio.Transport;
 using MeterFramework.Core;
@@ -100,7 +99,7 @@ namespace MeterFramework.SellaLio.Helpers
                 _transport.CurrentTypeProtocol = value;
                 // The event is raised after the switch, so handlers already see the new current
                 // transport, which is disconnected.
-                _device.EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.Connection);
+                _device.EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
 
             }
         }
@@ -134,14 +133,14 @@ namespace MeterFramework.SellaLio.Helpers
                     deviceInterface = EnumDeviceInterface.USB;
                     break;
                 case TypeProtocol.TCP:
-                    deviceInterface = EnumDeviceInterface.NetworkTCP;
+                    deviceInterface = EnumDeviceInterface.Ethernet_TCPIP;
                     break;
                 case TypeProtocol.UDP:
-                    deviceInterface = EnumDeviceInterface.NetworkUDP;
+                    deviceInterface = EnumDeviceInterface.Ethernet_UDP;
                     break;
                 case TypeProtocol.SerialPort:
                 case TypeProtocol.FTDI:
-                    deviceInterface = EnumDeviceInterface.UART;
+                    deviceInterface = EnumDeviceInterface.RS232;
                     break;
             }
 

@@ -79,7 +79,7 @@ namespace MeterFramework.SellaLio.Helpers
                 _selectedUsb = value;                
                 // The event is raised after the new serial number is stored, so handlers read the
                 // new value.
-                _device.EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.UsbAdapterChanged);
+                _device.EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             }
         }
 

@@ -77,7 +77,7 @@ namespace MeterFramework.SellaLio.Helpers
             {
                 _selectedUsb = value;                
                 // The event is raised after the new value is stored, so handlers see it.
-                _device.EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.UsbAdapterChanged);
+                _device.EmitOnCoreUnitChangedEvent(EnumCoreUnitChangeType.SettingsChanged);
             }
         }
 

@@ -1,5 +1,4 @@
 using ValreNor.Transport;
-using MeterFramework.Core;
 
 namespace MeterFramework.SellaLio.Transport
 {

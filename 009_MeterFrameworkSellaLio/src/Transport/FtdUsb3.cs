@@ -1,6 +1,5 @@
 using System;
 using ValreNor.Transport;
-using FtdiD3xxNet;
 using System.Collections.Generic;
 using System.IO;
 
