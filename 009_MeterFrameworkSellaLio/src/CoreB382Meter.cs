@@ -91,6 +91,8 @@ namespace MeterFramework.SellaLio
             _OscMeasurer = new OscillographicMeasurer(this);
             _MeterMeasurer.OnDataReady += ProcessMeterData;
             _OscMeasurer.OnDataReady += ProcessOscData;
+            _MeterMeasurer.OnRunningStateChanged += SetRunningState;
+            _OscMeasurer.OnRunningStateChanged += SetRunningState;
             InitDescription();
             InitChannelSettings();
             InitSynchSettings();

@@ -7,12 +7,10 @@ using MeterFramework.Gui;
 using ValreNor;
 using System.Drawing;
 using MeterFramework.Gui.Helpers;
-using MeterFramework.Gui.Helpers.TypeDescriptors;
 using MeterFramework.SellaLio.Helpers;
 using MeterFramework.Gui.Localization;
 
 using GuiX = MeterFramework.SellaLio;
-using MeterFramework.Gui.Dialogs;
 
 namespace MeterFramework.SellaLio
 {
@@ -179,13 +177,13 @@ namespace MeterFramework.SellaLio
                 {
                     // Any ColorState not listed here adds no indicator, so the icon is the plain
                     // base image.
-                    case EnumColorState.Good:
+                    case EnumColorState.Green:
                         yield return MeterFramework.Gui.GuiUnitWithName._GreenPointPainter;
                         break;
-                    case EnumColorState.Warning:
+                    case EnumColorState.Orange:
                         yield return MeterFramework.Gui.GuiUnitWithName._OrangePointPainter;
                         break;
-                    case EnumColorState.Bad:
+                    case EnumColorState.Red:
                         yield return MeterFramework.Gui.GuiUnitWithName._RedPointPainter;
                         break;
                 }

@@ -6,12 +6,9 @@ using MeterFramework.Gui;
 using ValreNor.Transport;
 using MeterFramework.Core;
 using MeterFramework.Gui.Localization;
-using MeterFramework.Gui.Helpers.TypeDescriptors;
-using MeterFramework.Gui.Dialogs;
 using MeterFramework.SellaLio.Helpers;
 
 using GuiXX = MeterFramework.SellaLio;
-using MeterFramework.Gui.Dialogs.Helpers;
 
 namespace MeterFramework.SellaLio
 {

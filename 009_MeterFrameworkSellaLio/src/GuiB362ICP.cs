@@ -18,11 +18,11 @@ namespace MeterFramework.SellaLio
         }
 
         /// <summary>
-        /// Uses UDP and HTTP, matching the protocols the strain module fixes in its own
+        /// Uses UDP and TCP, matching the protocols the strain module fixes in its own
         /// constructor.
         /// </summary>
         public GuiB362ICP(GuiMeasurement measurement)
-            : this(measurement, new CoreB362ICP(measurement.CoreScheme, TypeProtocol.Udp, TypeProtocol.Http))
+            : this(measurement, new CoreB362ICP(measurement.CoreScheme, TypeProtocol.UDP, TypeProtocol.TCP))
         {}
 
         [Browsable(false)]

@@ -1,5 +1,4 @@
 using System;
-using FTD2XX_NET;
 using MeterFramework.Core;
 using MeterFramework.Gui;
 using System.Runtime.InteropServices;

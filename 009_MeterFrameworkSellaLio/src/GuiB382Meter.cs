@@ -2,7 +2,6 @@ using System;
 using MeterFramework.Core;
 using MeterFramework.Gui;
 using MeterFramework.Gui.Helpers;
-using MeterFramework.Gui.Helpers.TypeDescriptors;
 using System.ComponentModel;
 using System.Xml;
 using System.Runtime.InteropServices;
@@ -72,8 +71,9 @@ namespace MeterFramework.SellaLio
             : this(measurement, 
                 new CoreB382Meter(measurement.CoreScheme, 
                     new ValreNor.Transport.TypeProtocol[] {
-                        ValreNor.Transport.TypeProtocol.Ftdi,
-                        ValreNor.Transport.TypeProtocol.Serial }))
+                        ValreNor.Transport.TypeProtocol.FTDI,
+                        ValreNor.Transport.TypeProtocol.USB2,
+                        ValreNor.Transport.TypeProtocol.TCP }))
         {
         }
 

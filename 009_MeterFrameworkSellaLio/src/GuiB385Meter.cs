@@ -26,7 +26,7 @@ namespace MeterFramework.SellaLio
         }
 
         public GuiB385Meter(MeterFramework.Gui.GuiMeasurement measurement)
-            : this(measurement, new CoreB382Meter(measurement.CoreScheme, TypeProtocol.COMPORT, TypeProtocol.TCPIP))
+            : this(measurement, new CoreB382Meter(measurement.CoreScheme, TypeProtocol.FTDI, TypeProtocol.TCP))
         {
         }
 

@@ -1,4 +1,3 @@
-using ValreNor.DataTypes;
 using MeterFramework.Gui;
 using MeterFramework.Core;
 using System.Runtime.InteropServices;

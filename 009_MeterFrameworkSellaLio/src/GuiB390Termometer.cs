@@ -10,13 +10,10 @@ using System;
 using System.Xml;
 using System.Collections.Generic;
 using MeterFramework.Gui.Localization;
-using MeterFramework.Gui.Helpers.TypeDescriptors;
-using MeterFramework.Gui.Dialogs;
 using MeterFramework.SellaLio.Helpers;
 using System.Drawing;
 
 using GuiXX = MeterFramework.SellaLio;
-using MeterFramework.Gui.Dialogs.Helpers;
 
 namespace MeterFramework.SellaLio
 {
@@ -182,13 +179,13 @@ namespace MeterFramework.SellaLio
                 // Superimpose state indicator
                 switch (Description.ColorState)
                 {
-                    case EnumColorState.Good:
+                    case EnumColorState.Green:
                         yield return MeterFramework.Gui.GuiUnitWithName._GreenPointPainter;
                         break;
-                    case EnumColorState.Warning:
+                    case EnumColorState.Orange:
                         yield return MeterFramework.Gui.GuiUnitWithName._OrangePointPainter;
                         break;
-                    case EnumColorState.Bad:
+                    case EnumColorState.Red:
                         yield return MeterFramework.Gui.GuiUnitWithName._RedPointPainter;
                         break;
                 }

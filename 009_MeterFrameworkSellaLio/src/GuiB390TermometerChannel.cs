@@ -2,11 +2,9 @@ using GuiX = MeterFramework.SellaLio.Properties;
 using MeterFramework.Gui;
 using MeterFramework.Core;
 using ValreNor.Transport;
-using ValreNor.Transport.SOLROZO;
 using System.Runtime.InteropServices;
 using System.ComponentModel;
 using MeterFramework.Gui.Localization;
-using MeterFramework.Gui.Helpers.TypeDescriptors;
 
 using GuiXX = MeterFramework.SellaLio;
 

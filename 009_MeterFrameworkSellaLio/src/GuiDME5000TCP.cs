@@ -114,8 +114,8 @@ namespace MeterFramework.SellaLio
                 switch (Description.ColorState)
                 {
                     case EnumColorState.Normal: yield return _GreenPointPainter; break;
-                    case EnumColorState.Warning: yield return _OrangePointPainter; break;
-                    case EnumColorState.Error: yield return _RedPointPainter; break;
+                    case EnumColorState.Orange: yield return _OrangePointPainter; break;
+                    case EnumColorState.Red: yield return _RedPointPainter; break;
                 }
             }
         }

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 using MeterFramework.Gui;
 using MeterFramework.Core;
 using MeterFramework.Core.Helpers;
-using Libraries.Signals;
+using Altalia.Signals;
 
 namespace MeterFramework.SellaLio
 {

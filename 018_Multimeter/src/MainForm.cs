@@ -13,7 +13,7 @@ using MeterFramework.Core.Helpers;
 using MeterFramework.Core;
 using System.Net;
 using Multimeter.Properties;
-using Libraries.Signals;
+using Altalia.Signals;
 using MeterFramework.Core.Signal;
 
 namespace Multimeter
@@ -107,8 +107,9 @@ namespace Multimeter
             _menuItemSetZeroV1.Tag = _boxV1;
             _menuItemSetZeroV2.Tag = _boxV2;
 
-            // Falls back to an empty list when no recent templates are stored.
-            _RecentTemplates = settings.RecentTemplates ?? new RecentFilesSettings();
+            // Falls back to an empty list when no recent templates are stored; the new list goes into
+            // the settings, so it is saved on exit.
+            _RecentTemplates = settings.RecentTemplates ?? (settings.RecentTemplates = new RecentFilesSettings());
 
             CurrentMeasurement.OnGuiUnitChanged += CurrentMeasurement_OnGuiUnitChanged;
 
@@ -120,8 +121,8 @@ namespace Multimeter
             new Floaty(_dockingContainer.DockingInterface, _boxA2.Control, _boxA2.Grip).FixedSize = false;
 
             // тип подключения
-            _menuItemConnectionType.Items.Add(TypeProtocol.TAsyncTcp);
-            _menuItemConnectionType.Items.Add(TypeProtocol.TVCPCom);
+            _menuItemConnectionType.Items.Add(TypeProtocol.TCP);
+            _menuItemConnectionType.Items.Add(TypeProtocol.FTDI);
             // настроить ToolStripComboBox
             _menuItemConnectionType.SelectedIndex = 0;
             // определяем событие форматирования
@@ -138,11 +139,11 @@ namespace Multimeter
             // its default text.
             switch ((TypeProtocol)e.ListItem)
             {
-                case TypeProtocol.TAsyncTcp:
+                case TypeProtocol.TCP:
                     e.Value = @"Ethernet";
                     break;
 
-                case TypeProtocol.TVCPCom:
+                case TypeProtocol.FTDI:
                     e.Value = @"USB";
                     break;
             }
@@ -173,7 +174,7 @@ namespace Multimeter
         {
             // Reacts only to option changes raised by the current multimeter. Other sources and
             // other change types are ignored.
-            if (ReferenceEquals(msg.Source, CurrentMeasurement.Instance.Multimeter) && msg.Value == EnumGuiUnitChangeType.OptionsChanged)
+            if (ReferenceEquals(msg.Source, CurrentMeasurement.Instance.Multimeter) && msg.Value == EnumGuiUnitChangeType.SettingsChanged)
             {
                 DisplayState();
             }
@@ -186,8 +187,8 @@ namespace Multimeter
         public string GetWorkspace()
         {
             // Personal is the user's Documents folder.
-            var workspace = Environment.GetFolderPath(Environment.SpecialFolder.Personal) +
-                @"\Multimeter workspace";
+            var workspace = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal),
+                @"Multimeter workspace");
             return workspace;
         }
 
@@ -504,7 +505,7 @@ namespace Multimeter
             // The measurement must exist before ApplyUserSettings selects the connection type,
             // because that handler reaches the device only while the measurement is valid.
             CreateNewMeasurement();
-            CurrentMeasurement.Instance.MeasurementMode = EnumMeasurementMode.Normal;
+            CurrentMeasurement.Instance.MeasurementMode = EnumMeasurementMode.Oscilloscope;
             ApplyUserSettings();
             _menuItem6digitA.Visible = true;
             // The text boxes now hold the loaded settings; this pushes them to the device, and
@@ -545,10 +546,11 @@ namespace Multimeter
             settings.A1Range_Code = _boxA1.ActiveRange;
             settings.A2Range_Code = _boxA2.ActiveRange;
 
-            settings.A1ZPos = _dockingContainer.Controls.GetChildIndex(_boxA1);
-            settings.A2ZPos = _dockingContainer.Controls.GetChildIndex(_boxA2);
-            settings.V1ZPos = _dockingContainer.Controls.GetChildIndex(_boxV1);
-            settings.V2ZPos = _dockingContainer.Controls.GetChildIndex(_boxV2);
+            // A box floating out of the container has no index there and is stored as -1.
+            settings.A1ZPos = _dockingContainer.Controls.GetChildIndex(_boxA1, false);
+            settings.A2ZPos = _dockingContainer.Controls.GetChildIndex(_boxA2, false);
+            settings.V1ZPos = _dockingContainer.Controls.GetChildIndex(_boxV1, false);
+            settings.V2ZPos = _dockingContainer.Controls.GetChildIndex(_boxV2, false);
 
             Settings.Default.Save();
         }
@@ -594,11 +596,16 @@ namespace Multimeter
             SetMenuDigitA(digitCnt);
 
             // Each SetChildIndex shifts the other boxes. The call order here, together with the
-            // read order in SaveUserSettings, decides which z-order is restored.
-            _dockingContainer.Controls.SetChildIndex(_boxA1, settings.A1ZPos);
-            _dockingContainer.Controls.SetChildIndex(_boxA2, settings.A2ZPos);
-            _dockingContainer.Controls.SetChildIndex(_boxV1, settings.V1ZPos);
-            _dockingContainer.Controls.SetChildIndex(_boxV2, settings.V2ZPos);
+            // read order in SaveUserSettings, decides which z-order is restored. A box stored as
+            // -1 (floating when saved) keeps its place.
+            if (settings.A1ZPos >= 0)
+                _dockingContainer.Controls.SetChildIndex(_boxA1, settings.A1ZPos);
+            if (settings.A2ZPos >= 0)
+                _dockingContainer.Controls.SetChildIndex(_boxA2, settings.A2ZPos);
+            if (settings.V1ZPos >= 0)
+                _dockingContainer.Controls.SetChildIndex(_boxV1, settings.V1ZPos);
+            if (settings.V2ZPos >= 0)
+                _dockingContainer.Controls.SetChildIndex(_boxV2, settings.V2ZPos);
 
             _boxA1.ActiveRange = settings.A1Range_Code;
             _boxA2.ActiveRange = settings.A2Range_Code;
@@ -688,7 +695,7 @@ namespace Multimeter
 
             var desk = CurrentMeasurement.Instance.Multimeter.Description;
             // проверяем описание
-            if (desk.State != EnumSourceState.SrcOk)
+            if (desk.State != EnumSourceState.Ready)
             {
                 DisplayNaN();
                 Text = Resources.MainForm_MultimeterIsNotConnected;
@@ -730,7 +737,7 @@ namespace Multimeter
 
             // проверяем описание
             var desk = CurrentMeasurement.Instance.Multimeter.Description;
-            if (desk.State != EnumSourceState.SrcOk)
+            if (desk.State != EnumSourceState.Ready)
             {
                 return string.Empty;
             }
@@ -1129,7 +1136,7 @@ namespace Multimeter
                 CurrentMeasurement.Instance.Multimeter.CoreDevice.FusedSettings.TypeProtocol = (TypeProtocol)_menuItemConnectionType.SelectedItem;
             }
             // если тип подключения USB, то запрещаем IP-меню
-            _menuItemNetAddress.Enabled = (TypeProtocol)_menuItemConnectionType.SelectedItem != TypeProtocol.TVCPCom;
+            _menuItemNetAddress.Enabled = (TypeProtocol)_menuItemConnectionType.SelectedItem != TypeProtocol.FTDI;
         }
 
         #endregion

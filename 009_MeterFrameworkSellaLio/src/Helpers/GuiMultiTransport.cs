@@ -26,9 +26,10 @@ namespace MeterFramework.SellaLio.Helpers
             // Settings are not copied: every property below reads and writes through to this
             // FusedCoreSettings object.
             _settings = settings;
-            // The network wrapper is built once here, so the NetworkSettings getter always returns
+            // The network wrapper is built once here (none without TCP or UDP), so the NetworkSettings getter returns
             // the same instance.
-            _NetworkSettings = new GuiNetworkSettings(settings.NetworkSettings);
+            if (settings.NetworkSettings != null)
+                _NetworkSettings = new GuiNetworkSettings(settings.NetworkSettings);
         }
 
 
@@ -84,7 +85,7 @@ namespace MeterFramework.SellaLio.Helpers
             // visible. Each link-specific group is hidden unless its protocol is the current one.
             if (propertyName.Equals("NetworkSettings"))
             {
-                if (_settings.TypeProtocol != TypeProtocol.Tcp && _settings.TypeProtocol != TypeProtocol.Udp)
+                if (_settings.TypeProtocol != TypeProtocol.TCP && _settings.TypeProtocol != TypeProtocol.UDP)
                     return false;
             }
 
@@ -92,13 +93,13 @@ namespace MeterFramework.SellaLio.Helpers
             {
                 // The adapter selector is shown for both the USB2 (FTD2XX) and USB3 (FTD3XX)
                 // adapters.
-                if (_settings.TypeProtocol != TypeProtocol.FTD2XX && _settings.TypeProtocol != TypeProtocol.FTD3XX)
+                if (_settings.TypeProtocol != TypeProtocol.USB2 && _settings.TypeProtocol != TypeProtocol.USB3)
                     return false;
             }
 
             if (propertyName.Equals("ComPort"))
             {
-                if (_settings.TypeProtocol != TypeProtocol.ComPort)
+                if (_settings.TypeProtocol != TypeProtocol.FTDI)
                     return false;
             }
 
