@@ -10,7 +10,7 @@ using System.Windows.Forms;
 using ValreNor;
 using ValreNor.IO;
 using BrireDex.Theme;
-using Libraries;
+using Altalia.Common;
 using MeterFramework.Core;
 using MeterFramework.Gui;
 using MeterFramework.Gui.Helpers;
@@ -24,7 +24,7 @@ namespace MeterFramework.App
     /// Главная форма интерфейса пользователя. Реализует простое меню и панель инструментов.
     /// Главная форма отображает перечень источников сигнала в виде иерархического списка.
     /// </summary>
-    public partial class FormMain : Form
+    public abstract partial class FormMain : Form
     {
         /// <summary>
         /// Основные настройки приложения
@@ -122,6 +122,11 @@ namespace MeterFramework.App
         /// Локализация параметров темы
         /// </summary>
         protected virtual ThemeLocalization ThemeLocalizationInstance => ThemeLocalization;
+
+        /// <summary>
+        /// Настройки приложения производного класса. Должны содержать ключи, которые читает и пишет базовый класс
+        /// </summary>
+        protected abstract ApplicationSettingsBase BaseAppSettings { get; }
 
         /// <summary>
         /// Сохранить настройки базового класса
@@ -501,7 +506,7 @@ namespace MeterFramework.App
         /// <param name="saveAs"></param>
         private void SaveMeasurement(bool saveAs)
         {
-            // Saving is allowed only for an existing measurement in StoppedEnded. The menu items
+            // Saving is allowed only for an existing measurement in Ready. The menu items
             // are disabled otherwise, but the check here covers direct calls such as
             // CheckOnChangesAndSave.
             if (!CurrentMeasurement.IsValid)
@@ -510,7 +515,7 @@ namespace MeterFramework.App
             }
 
             // Если измерение выполняется, то возвращаемся
-            if (CurrentMeasurement.Instance.State != EnumMeasurementState.StoppedEnded)
+            if (CurrentMeasurement.Instance.State != EnumMeasurementState.Ready)
             {
                 return;
             }
@@ -570,7 +575,7 @@ namespace MeterFramework.App
             }
 
             // Если измерение выполняется, то возвращаемся
-            if (CurrentMeasurement.Instance.State != EnumMeasurementState.StoppedEnded)
+            if (CurrentMeasurement.Instance.State != EnumMeasurementState.Ready)
             {
                 return;
             }
@@ -622,7 +627,7 @@ namespace MeterFramework.App
                 // original theme is restored after the dialog whatever the result.
                 ThemeV3 tempSavedTheme = guiGraph.GraphPanel.Theme;
                 guiGraph.GraphPanel.Theme = PrintTheme;
-                formSelectReportTemplate.ReportTemplateDir = Application.StartupPath + "\\ReportTemplates";
+                formSelectReportTemplate.ReportTemplateDir = Path.Combine(Application.StartupPath, "ReportTemplates");
                 // The handler is attached only for the dialog's lifetime, so the print theme
                 // editor opened from the dialog runs with the graph already in the print theme.
                 formSelectReportTemplate.OnNeedPrintThemeEdit += _MenuItemColorPrintTheme_Click;
@@ -769,7 +774,7 @@ namespace MeterFramework.App
             }
 
             // Если измерение уже в процессе выполнения, то возвращаемся
-            if (CurrentMeasurement.Instance.State != EnumMeasurementState.StoppedEnded)
+            if (CurrentMeasurement.Instance.State != EnumMeasurementState.Ready)
             {
                 return;
             }
@@ -792,7 +797,7 @@ namespace MeterFramework.App
             }
 
             // Если измерение еще не выполняется, то возвращаемся
-            if (CurrentMeasurement.Instance.State == EnumMeasurementState.StoppedEnded)
+            if (CurrentMeasurement.Instance.State == EnumMeasurementState.Ready)
             {
                 return;
             }
@@ -803,7 +808,7 @@ namespace MeterFramework.App
             // state.
             switch (CurrentMeasurement.Instance.State)
             {
-                case EnumMeasurementState.StartedRunning:
+                case EnumMeasurementState.Running:
                     {
                         CurrentMeasurement.Instance.Stop();
                         break;
@@ -951,6 +956,11 @@ namespace MeterFramework.App
         {
             ShowAboutDialog();
         }
+
+        /// <summary>
+        /// Отображает окно "О программе"
+        /// </summary>
+        protected abstract void ShowAboutDialog();
         #endregion
 
         #region Дефолтные диалоги Windows
@@ -1161,9 +1171,9 @@ namespace MeterFramework.App
         {
             get
             {
-                // Stopping and every other state except StoppedEnded count as running, so editing
+                // Stopping and every other state except Ready count as running, so editing
                 // and saving stay disabled until the measurement has fully ended.
-                return (MeasurementIsExist && (_CurrentMeasurement.Instance.State != EnumMeasurementState.StoppedEnded));
+                return (MeasurementIsExist && (_CurrentMeasurement.Instance.State != EnumMeasurementState.Ready));
             }
         }
 
@@ -1510,10 +1520,13 @@ namespace MeterFramework.App
             // Ищем закладку
 
             GuiGraph res = null;
+            // DockPanelSuite refreshes ActiveDocument from Win32 focus hooks, which Mono lacks, so
+            // the shown tab of the document pane is read instead; with the hooks both are the same.
+            IDockContent activeDocument = _DockPanel.ActiveDocumentPane?.ActiveContent;
 
             try
             {
-                if (_DockPanel.ActiveDocument != null)
+                if (activeDocument != null)
                 {
                     if (CurrentMeasurement.IsValid)
                     {
@@ -1521,7 +1534,7 @@ namespace MeterFramework.App
                         {
                             // A graph matches only if its panel is visible and its built-in panel
                             // is the active document.
-                            if (!guiGraph.GraphPanel.IsHidden && guiGraph.BuiltInPanel == _DockPanel.ActiveDocument)
+                            if (!guiGraph.GraphPanel.IsHidden && guiGraph.BuiltInPanel == activeDocument)
                             {
                                 res = guiGraph;
                                 break;
@@ -1563,7 +1576,7 @@ namespace MeterFramework.App
             // measurement itself, not from its child units.
             if (msg.SourceUnit == CurrentMeasurement.Instance)
             {
-                if (msg.Value == EnumGuiUnitChangeType.Changed)
+                if (msg.Value == EnumGuiUnitChangeType.MeasChanged)
                 {
                     UpdateUI();
                     return;
@@ -1577,13 +1590,13 @@ namespace MeterFramework.App
             }
 
             // Start, stop and selection changes refresh the UI whatever unit sends them.
-            if (msg.Value == EnumGuiUnitChangeType.StartMeasurement || msg.Value == EnumGuiUnitChangeType.StopMeasurement)
+            if (msg.Value == EnumGuiUnitChangeType.AfterStart || msg.Value == EnumGuiUnitChangeType.AfterStop)
             {
                 UpdateUI();
                 return;
             }
 
-            if (msg.Value == EnumGuiUnitChangeType.SelectedChanged)
+            if (msg.Value == EnumGuiUnitChangeType.Selected)
             {
                 UpdateUI();
                 return;
@@ -1612,7 +1625,7 @@ namespace MeterFramework.App
             }
 
             // и завершено ли оно?
-            if (_CurrentMeasurement.Instance.State != EnumMeasurementState.StoppedEnded)
+            if (_CurrentMeasurement.Instance.State != EnumMeasurementState.Ready)
             {
                 // A running measurement always aborts the caller, without asking.
                 return false;
@@ -1649,7 +1662,7 @@ namespace MeterFramework.App
                 return true;
             }
 
-            if (_CurrentMeasurement.Instance.State == EnumMeasurementState.StoppedEnded)
+            if (_CurrentMeasurement.Instance.State == EnumMeasurementState.Ready)
             {
                 return true;
             }
@@ -1663,9 +1676,9 @@ namespace MeterFramework.App
                 CurrentMeasurement.Instance.Stop();
 
                 // The UI thread is blocked for up to 100 × 25 ms = 2.5 s here. The method returns
-                // true after that even if the state is still not StoppedEnded, so callers that
+                // true after that even if the state is still not Ready, so callers that
                 // need a stopped measurement check the state again.
-                for (int i = 0; i < 100 && CurrentMeasurement.Instance.State != EnumMeasurementState.StoppedEnded; i++)
+                for (int i = 0; i < 100 && CurrentMeasurement.Instance.State != EnumMeasurementState.Ready; i++)
                 {
                     System.Threading.Thread.Sleep(25);
                 }
@@ -1775,7 +1788,7 @@ namespace MeterFramework.App
             }
             // For example, WorkSpace "D:\Data" and AppNameInvariant "App" give "D:\Data\App
             // workspace".
-            workspace = workspace + @"\" + AppNameInvariant + @" workspace";
+            workspace = Path.Combine(workspace, AppNameInvariant + @" workspace");
             return workspace;
         }
 
@@ -1836,6 +1849,19 @@ namespace MeterFramework.App
                 CurrentMeasurement.Dispose();
             }
         }
+
+        /// <summary>
+        /// Создает измерение производного класса в указанной рабочей папке
+        /// </summary>
+        /// <param name="workSpace">Рабочая папка</param>
+        protected abstract GuiMeasurement CreateNewMeasurement(string workSpace);
+
+        /// <summary>
+        /// Создает измерение производного класса из файла измерения или по файлу шаблона
+        /// </summary>
+        /// <param name="fileName">Имя файла</param>
+        /// <param name="isTemplate">true - файл является шаблоном</param>
+        protected abstract GuiMeasurement CreateNewMeasurementByFile(string fileName, bool isTemplate);
 
         /// <summary>
         /// Создать новое измерение по шаблону
@@ -2243,7 +2269,7 @@ namespace MeterFramework.App
                     bool postProcOn = selectedOutput.PostProcOn;
                     // Moving-average post-processing shows smoothing icons. Every other type shows
                     // filter icons.
-                    if (selectedOutput.PostProcType == EnumPostProcType.moving_average)
+                    if (selectedOutput.PostProcType == EnumPostProcType.Smoothing)
                     {
                         _toolBtnPostProc.Image = postProcOn ? Properties.Resources.SmothingOn_24px : Properties.Resources.SmothingOff_24px;
                         _toolBtnPostProc.ToolTipText = "Сглаживание: " + (postProcOn ? "Вкл." : "Выкл.");
@@ -2302,7 +2328,7 @@ namespace MeterFramework.App
                 };
 
                 form.Theme = Theme.NodeByPath<ThemeV3>("DropDownPanels");
-                form.DockTo(_toolBtnPostProc.Owner.RectangleToScreen(_toolBtnPostProc.Bounds), Orientation.Horizontal, EnumCorner.BottomLeft);
+                form.DockTo(_toolBtnPostProc.Owner.RectangleToScreen(_toolBtnPostProc.Bounds), Orientation.Horizontal, EnumCorner.LeftBottom);
                 form.OnApplySettings += (object obj, EventArgs args) =>
                 {
                     selectedOutput.PostProcOn = form.PostEnabled;

@@ -3,11 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using ValreNor;
-using Libraries.Signals;
+using Altalia.Signals;
 using MeterFramework.SellaLio;
 using MeterFramework.Core;
 using MeterFramework.Gui;
-using MeterFramework.VirtualDevices;
 
 namespace Meter
 {
@@ -59,11 +58,15 @@ namespace Meter
                 Properties.Resources.Osc3Measurement_CreateGuiCommands__SellaLio1_Add_ADC_B360S ?? ""));
             Sources.Commands.Add(new GuiCmdAddDevice<GuiB390Termometer>(this,
                 Properties.Resources.Osc3Measurement_CreateGuiCommands__SellaLio1_Add_ADC_B390 ?? ""));
+
+            Signals.Commands.Add(new GuiCmdAction(this, "Импортировать данные регистратора (*.dat)...", ImportPALTUS));
         }
 
         public override Form MainForm => Program.MainForm;
 
         public override WeifenLuo.WinFormsUI.Docking.DockPanel DockPanel => Program.MainForm.DockPanel;
+
+        public override GuiGraph ActiveGraph => Program.MainForm.GetActiveGuiGraph();
 
         public override void ShowPropertiesPanel(Control source) { Program.MainForm.ShowPropertiesPanel(source); }
 

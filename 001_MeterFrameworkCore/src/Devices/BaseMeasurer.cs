@@ -80,29 +80,34 @@ namespace MeterFramework.Core.Devices
         }
         public void StopMeasuring()
         {
+            Thread thread;
             lock (_RunLock)
             {
                 if (_thread == null) { return; }
+                thread = _thread;
                 _RunFlag = false;
                 Monitor.PulseAll(_RunLock);
             }
-            // Called outside the lock, because the thread takes _RunLock on exit. Waits at most
-            // 500 ms, so the thread may still be running on return.
-            _thread.Join(500);
+            // Called outside the lock, because the thread takes _RunLock on exit (and clears
+            // _thread, so the local copy is joined). Waits at most 500 ms, so the thread may
+            // still be running on return.
+            thread.Join(500);
         }
         /// <summary>
         /// Only acts after StopMeasuring has cleared _RunFlag, and ends the drain phase early.
         /// </summary>
         public void AbortStopping()
         {
+            Thread thread;
             lock (_RunLock)
             {
                 if (_thread == null) { return; }
                 if (_RunFlag) { return; }
+                thread = _thread;
                 _StoppingFlag = false;
                 Monitor.PulseAll(_RunLock);
             }
-            _thread.Join(500);
+            thread.Join(500);
         }
 
         protected readonly object _RunLock = new object();
