@@ -48,6 +48,7 @@ namespace MeterFramework.Gui.Parameters
             this._panel.Dock = System.Windows.Forms.DockStyle.Fill;
             this._panel.Location = new System.Drawing.Point(0, 0);
             this._panel.Margin = new System.Windows.Forms.Padding(0);
+            this._panel.ContextMenuStrip = this._ContextMenu;
             this._panel.Name = "_panel";
             this._panel.Size = new System.Drawing.Size(276, 442);
             this._panel.TabIndex = 0;
@@ -85,12 +86,14 @@ namespace MeterFramework.Gui.Parameters
             this._MenuItemHorizontal.Name = "_MenuItemHorizontal";
             this._MenuItemHorizontal.Size = new System.Drawing.Size(303, 22);
             this._MenuItemHorizontal.Text = "Расположить параметры по горизонтали";
+            this._MenuItemHorizontal.Click += new System.EventHandler(this._MenuItemHorizontal_Click);
             // 
             // _MenuItemVertical
             // 
             this._MenuItemVertical.Name = "_MenuItemVertical";
             this._MenuItemVertical.Size = new System.Drawing.Size(303, 22);
             this._MenuItemVertical.Text = "Расположить параметры по вертикали";
+            this._MenuItemVertical.Click += new System.EventHandler(this._MenuItemVertical_Click);
             // 
             // ParametersPanel
             // 
