@@ -423,6 +423,7 @@ namespace Altalia.GraphComponent.Graph.Axes.MeasTools
             // 
             // _listView
             // 
+            _listView.Columns.Add(string.Empty, 108);
             _listView.Dock = System.Windows.Forms.DockStyle.Fill;
             _listView.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.None;
             _listView.HideSelection = false;
