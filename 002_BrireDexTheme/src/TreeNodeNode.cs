@@ -54,13 +54,10 @@ namespace BrireDex.Theme
             set
             {
                 // Renaming moves the source node to the new id in its parent group, so the theme keeps the
-                // name; the caption then shows the id. An empty or used id throws ArgumentException before
-                // anything changes. The root has no parent group and changes only its caption.
+                // name; the caption then shows the id. The root has no parent group and changes only its caption.
                 TreeNodeNode parent = Parent as TreeNodeNode;
                 if (parent != null && value != _id)
                 {
-                    if (parent.SourceNode.Contains(value))
-                        throw new ArgumentException(value + ": this name is already used");
                     parent.SourceNode.Add(value, _SourceNode);
                     parent.SourceNode.Remove(_id);
                 }

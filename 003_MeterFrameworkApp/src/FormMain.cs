@@ -1572,7 +1572,7 @@ namespace MeterFramework.App
 
         protected void CurrentMeasurement_OnGuiUnitChanged(object sender, GuiMessage msg)
         {
-            // Changed, ConfirmChanges and Resetting refresh the UI only when they come from the
+            // MeasChanged, ConfirmChanges and Resetting refresh the UI only when they come from the
             // measurement itself, not from its child units.
             if (msg.SourceUnit == CurrentMeasurement.Instance)
             {

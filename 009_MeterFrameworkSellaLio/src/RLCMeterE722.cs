@@ -236,7 +236,7 @@ namespace MeterFramework.SellaLio
 			// очищаем кэш
 			_Cache.Clear();
 
-			// In Lite mode the cache holds exactly one frame of DataSize readings. Other modes
+			// In Oscillograph mode the cache holds exactly one frame of DataSize readings. Other modes
 			// buffer up to 10000 readings for streaming.
 			if (_Mode == EnumWorkMode.Oscillograph)
 				_Cache.Size = _DataSize.Protected;

@@ -191,7 +191,7 @@ namespace Multimeter
         /// The text of a reading: NaN as dashes, infinities as overflow, else the number with
         /// <paramref name="digits"/> digits in all, e.g. 12.3456 with 5 digits gives "12.346".
         /// </summary>
-        public static string FormatValue(double value, int digits)
+        private static string FormatValue(double value, int digits)
         {
             if (double.IsNaN(value))
                 return new string('-', Math.Max(1, digits));

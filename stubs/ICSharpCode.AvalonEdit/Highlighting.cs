@@ -22,7 +22,6 @@ namespace ICSharpCode.AvalonEdit.Highlighting
     public class HighlightingManager : IHighlightingDefinitionReferenceResolver
     {
         private readonly Dictionary<string, IHighlightingDefinition> _byName = new Dictionary<string, IHighlightingDefinition>();
-        private readonly Dictionary<string, IHighlightingDefinition> _byExtension = new Dictionary<string, IHighlightingDefinition>(StringComparer.OrdinalIgnoreCase);
 
         public static HighlightingManager Instance { get; } = new HighlightingManager();
 
@@ -34,8 +33,6 @@ namespace ICSharpCode.AvalonEdit.Highlighting
             {
                 if (name != null)
                     _byName[name] = highlighting;
-                foreach (var extension in extensions ?? new string[0])
-                    _byExtension[extension] = highlighting;
             }
         }
 
@@ -43,12 +40,6 @@ namespace ICSharpCode.AvalonEdit.Highlighting
         {
             lock (this)
                 return _byName.TryGetValue(name, out var definition) ? definition : null;
-        }
-
-        public IHighlightingDefinition GetDefinitionByExtension(string extension)
-        {
-            lock (this)
-                return _byExtension.TryGetValue(extension, out var definition) ? definition : null;
         }
     }
 

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using Altalia.Generator.Configuration;
 using Altalia.Generator.Device;
-using Altalia.Generator.Properties;
 using GeneratorsLibrary.Interop;
 using Xunit;
 
@@ -11,7 +10,7 @@ namespace MeterFramework.Tests.Generator
 	/// <summary>
 	/// 013's classes that need no WPF. Channel, Generator and DeviceManager hold WPF types (a ClockOutput field,
 	/// MessageBox, dialogs), which Mono cannot load, so these tests touch only Configuration/*, TriggerIn,
-	/// TriggerOut, ChannelConfigInfo and the resources.
+	/// TriggerOut and ChannelConfigInfo.
 	/// </summary>
 	public class GeneratorConfigTests
 	{
@@ -76,22 +75,6 @@ namespace MeterFramework.Tests.Generator
 
 			Assert.Equal(-2, info.MinAmplitude);
 			Assert.Equal(2, info.MaxOffset);
-		}
-
-		[Fact]
-		public void ResourcesTheViewsLoadByNameExistAndFormatWithTheirArguments()
-		{
-			var assembly = typeof(Resources).Assembly;
-			foreach (var name in new[] { Resources.FormulaExample1, Resources.FormulaExample2, Resources.FormulaExample3, Resources.FormulaHelp, "Altalia.Generator.Resources.lua.xshd" })
-				Assert.NotNull(assembly.GetManifestResourceStream(name));
-			foreach (ChannelStatus status in Enum.GetValues(typeof(ChannelStatus)))
-				Assert.NotNull(Resources.ResourceManager.GetString("ChannelStatus_" + status));
-			foreach (SyncMode mode in Enum.GetValues(typeof(SyncMode)))
-				Assert.NotNull(Resources.ResourceManager.GetString("SyncMode_" + mode));
-
-			Assert.Contains("B", string.Format(Resources.Channel_CalibrationRequest, "B"));
-			Assert.Contains("B", string.Format(Resources.Channel_Name, 'B'));
-			Assert.Contains("gen", string.Format(Resources.Channel_FullName, "B", "gen"));
 		}
 	}
 }

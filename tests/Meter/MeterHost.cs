@@ -20,14 +20,18 @@ namespace Meter.Tests
 	{
 		public static readonly string Dir = Path.Combine(Path.GetTempPath(), "meter-tests");
 
-		public static FormMain Start(string file = null, Action<FormStartupWindow> onStartup = null)
+		/// <summary>Starts Meter; fresh clears what the last run kept (workspace, recent files, layout).</summary>
+		public static FormMain Start(string file = null, Action<FormStartupWindow> onStartup = null, bool fresh = true)
 		{
 			Directory.CreateDirectory(Dir);
 			var st = Properties.Settings.Default;
-			st.Global = new BaseGlobalSettings { WorkSpace = Dir };
-			st.RecentMeasurements = null;
-			st.DockSettings = "";
-			st.FormMain_WindowState = FormWindowState.Normal;
+			if (fresh)
+			{
+				st.Global = new BaseGlobalSettings { WorkSpace = Dir };
+				st.RecentMeasurements = null;
+				st.DockSettings = "";
+				st.FormMain_WindowState = FormWindowState.Normal;
+			}
 			if (onStartup != null)
 				WhenShown(onStartup);
 			var form = new FormMain { FileToOpen = file };
@@ -38,9 +42,9 @@ namespace Meter.Tests
 		}
 
 		/// <summary>Starts with the startup window's New button.</summary>
-		public static FormMain StartNew()
+		public static FormMain StartNew(bool fresh = true)
 		{
-			return Start(null, w => ((Button)w.Controls["_BtnNew"]).PerformClick());
+			return Start(null, w => ((Button)w.Controls["_BtnNew"]).PerformClick(), fresh);
 		}
 
 		public static bool Pump(Func<bool> done, int ms = 10000)
@@ -84,6 +88,16 @@ namespace Meter.Tests
 		{
 			WhenShown<Form>(f => f.GetType().Name.Contains("MessageBox"), f =>
 				f.Controls.OfType<Button>().First(b => b.DialogResult == result || b.Text == result.ToString()).PerformClick());
+		}
+
+		/// <summary>Types the path into the next file dialog (Mono's own) and confirms it.</summary>
+		public static void AnswerFile(string path)
+		{
+			WhenShown<Form>(f => f.GetType().Name == "DialogForm", f =>
+			{
+				f.Controls.OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+				f.Controls.OfType<Button>().Single(b => b.Text == "Save" || b.Text == "Open").PerformClick();
+			});
 		}
 
 		static void WhenShown<T>(Func<T, bool> match, Action<T> action) where T : Form

@@ -1,9 +1,12 @@
 using System;
 using System.ComponentModel;
 using System.IO;
+using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using DocumentFormat.OpenXml.Packaging;
 using System.Windows.Forms;
+using BrireDex.Theme;
 using MeterFramework.App;
 using MeterFramework.Core.Signal;
 using MeterFramework.Gui;
@@ -117,6 +120,118 @@ namespace Meter.Tests
 			var samples = Enumerable.Range(0, (int)math.Signal.PointsCnt).Select(i => BaseSignal.GetSample(math.Signal, i).Value);
 			Assert.True(samples.All(v => v >= 0));
 			Assert.NotEqual("--", parameter.Value);
+			MeterHost.Close(form);
+		}
+
+		[Fact]
+		public void SignalSavedToATextFileHoldsItsSamples()
+		{
+			string txt = Path.Combine(MeterHost.Dir, "signal.txt");
+			File.Delete(txt);
+			var form = MeterHost.StartNew();
+			var output = MeterHost.AddVirtualDevice(form);
+			MeterHost.Acquire(form, output);
+
+			MeterHost.AnswerFile(txt);
+			output.Commands.OfType<SaveSignalToTxtFile>().Single().Execute();
+
+			var lines = File.ReadAllLines(txt);
+			Assert.Equal(output.Signal.PointsCnt, lines.Length);
+			var last = BaseSignal.GetLastSample(output.Signal);
+			Assert.Equal(last.Time + "\t" + last.Value, lines.Last());
+			MeterHost.Close(form);
+		}
+
+		[Fact]
+		public void ValueSetThroughThePropertyGridReachesTheUnit()
+		{
+			var form = MeterHost.StartNew();
+			var device = (GuiVirtualDevice)MeterHost.AddVirtualDevice(form);
+			form.CurrentMeasurement.Instance.SelectedGuiUnit = device;
+			form.ShowPropertiesPanel(null);
+			var grid = form.PropertiesPanel.PropertyGrid;
+			MeterHost.Pump(() => grid.SelectedObject == device);
+
+			// The grid asks for the browsable properties; their names come from the resources.
+			var property = TypeDescriptor.GetProperties(grid.SelectedObject, new Attribute[] { BrowsableAttribute.Yes })["AddNoise"];
+			Assert.NotEqual("AddNoise", property.DisplayName);
+			property.SetValue(grid.SelectedObject, true);
+			Assert.True(((MeterFramework.Core.CoreVirtualDevice)device.CoreUnit).AddNoise);
+			MeterHost.Close(form);
+		}
+
+		[Fact]
+		public void PostProcessingButtonSmoothsTheSelectedSignal()
+		{
+			var form = MeterHost.StartNew();
+			var output = MeterHost.AddVirtualDevice(form);
+			MeterHost.Acquire(form, output);
+			var raw = Enumerable.Range(0, (int)output.Signal.PointsCnt).Select(i => BaseSignal.GetSample(output.Signal, i).Value).ToArray();
+			form.CurrentMeasurement.Instance.SelectedGuiUnit = output;
+			var button = (ToolStripButton)typeof(MeterFramework.App.FormMain).GetField("_toolBtnPostProc", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+			MeterHost.Pump(() => button.Enabled);
+
+			button.PerformClick();
+
+			Assert.True(output.PostProcOn);
+			MeterHost.Pump(() => output.Signal.PointsCnt > 0, 5000);
+			var smoothed = Enumerable.Range(0, (int)output.Signal.PointsCnt).Select(i => BaseSignal.GetSample(output.Signal, i).Value).ToArray();
+			Assert.NotEmpty(smoothed);
+			Assert.NotEqual(raw.Take(smoothed.Length), smoothed);
+			MeterHost.Close(form);
+		}
+
+		[Fact]
+		public void LoggerFileImportsItsAccelerationAndTemperature()
+		{
+			// Two headerless 128-byte frames: x = 32896 (9.815 m/s² with the default calibration), temperature 25.25.
+			var frame = new byte[128];
+			frame[0] = frame[1] = 0xF0;
+			frame[127] = 0x0F;
+			frame[2] = 50;
+			frame[4] = 8;
+			for (int i = 0; i < 20; i++)
+				frame[6 + i * 6] = frame[7 + i * 6] = 0x80;
+			string dat = Path.Combine(MeterHost.Dir, "logger.dat");
+			File.WriteAllBytes(dat, frame.Concat(frame).ToArray());
+			var form = MeterHost.StartNew();
+			var meas = form.CurrentMeasurement.Instance;
+
+			MeterHost.AnswerFile(dat);
+			meas.Signals.Commands.OfType<GuiCmdAction>().Single().Execute();
+
+			var imported = meas.Signals.Get<GuiImportedSignal>(false, false).ToDictionary(s => s.Name);
+			Assert.Equal(new[] { "ax", "ay", "az", "T" }, imported.Keys);
+			var ax = imported["ax"].Signal;
+			Assert.Equal(40, ax.PointsCnt);
+			Assert.Equal(9.815, BaseSignal.GetSample(ax, 39).Value, 3);
+			Assert.Equal(0.039, BaseSignal.GetSample(ax, 39).Time, 6);
+			Assert.Equal(25.25, BaseSignal.GetSample(imported["T"].Signal, 0).Value, 3);
+			Assert.Contains(imported["ax"], form.GetActiveGuiGraph().Inputs.Select(i => i.Output));
+			MeterHost.Close(form);
+		}
+
+		[Fact]
+		public void WindowRecentFilesLayoutAndThemeComeBackAtTheNextStart()
+		{
+			string m = Path.Combine(MeterHost.Dir, "kept.m3m");
+			File.Delete(m);
+			var form = MeterHost.StartNew();
+			form.Bounds = new Rectangle(40, 30, 900, 650);
+			MeterHost.AnswerFile(m);
+			MeterHost.Click(form, "_MenuItemSaveMeasurementAs");
+			MeterHost.Click(form, "_MenuItemShowPropertiesPanel");
+			var state = form.PropertiesPanel.DockState;
+			var theme = (ThemeV3)form.Theme.Clone();
+			theme.NodeByPath<ThemeColorV3>("DockPanels/Tab/ForeColor").Color = Color.FromArgb(1, 2, 3);
+			form.Theme = theme;
+			MeterHost.Close(form);
+
+			form = MeterHost.StartNew(false);
+			Assert.Equal(new Rectangle(40, 30, 900, 650), form.Bounds);
+			Assert.Equal(m, form.RecentMeasurements.List.First());
+			Assert.Equal(state, form.PropertiesPanel.DockState);
+			Assert.Equal(Color.FromArgb(1, 2, 3), form.Theme.NodeByPath<ThemeColorV3>("DockPanels/Tab/ForeColor").Color);
 			MeterHost.Close(form);
 		}
 

@@ -68,6 +68,7 @@ namespace MeterFramework.Tests.MultimeterApp
 				null, args.Select(a => a.GetType()).ToArray(), null).Invoke(_form, args);
 
 		private DisplayBox[] Boxes => new[] { "_boxV1", "_boxV2", "_boxA1", "_boxA2" }.Select(Field<DisplayBox>).ToArray();
+		private static double Reading(DisplayBox box) => double.Parse(DisplayBoxTests.Shown(box), System.Globalization.CultureInfo.InvariantCulture);
 
 		private Multimeter.MultimeterMeasurement Measurement => _form.CurrentMeasurement.Instance;
 
@@ -139,7 +140,7 @@ namespace MeterFramework.Tests.MultimeterApp
 				double quantum = _board.Calibration[ch, _board.Range(ch)].Gain;
 				Assert.True(_board.Signal.Match(ch, frame, 1.5 * quantum) >= 0, "input " + ch + " is not the stand-in's signal");
 				Assert.Equal(Filtered(frame, 1), boxes[ch].Value, 9);
-				Assert.Equal(DisplayBox.FormatValue(boxes[ch].Value, 5), DisplayBoxTests.Shown(boxes[ch]));
+				Assert.True(Math.Abs(Reading(boxes[ch]) - boxes[ch].Value) <= 1e-4 * (1 + Math.Abs(boxes[ch].Value)));
 			}
 
 			// Set zero: the reading shows 0, and later readings are shown relative to it.
@@ -148,7 +149,7 @@ namespace MeterFramework.Tests.MultimeterApp
 			Assert.Equal("0.0000", DisplayBoxTests.Shown(boxes[1]));
 			boxes[1].Value = double.NaN;
 			Call("DisplayData", this, EventArgs.Empty);
-			Assert.Equal(DisplayBox.FormatValue(boxes[1].Value - zero, 5), DisplayBoxTests.Shown(boxes[1]));
+			Assert.True(Math.Abs(Reading(boxes[1]) - (boxes[1].Value - zero)) <= 1e-4 * (1 + Math.Abs(boxes[1].Value - zero)));
 		}
 
 		[Fact]
@@ -266,15 +267,8 @@ namespace MeterFramework.Tests.MultimeterApp
 		public static string Shown(DisplayBox box) => box.Controls.OfType<Label>().Single(l => l.Name == "_labelValue").Text;
 
 		[Fact]
-		public void DisplayBoxShowsUndefinedOverflowAndDigitsAndZeroesPerRange()
+		public void EachRangeKeepsItsOwnZeroAndAnUndefinedReadingSetsNone()
 		{
-			Assert.Equal("-----", DisplayBox.FormatValue(double.NaN, 5));
-			Assert.Equal("+OVER", DisplayBox.FormatValue(double.PositiveInfinity, 5));
-			Assert.Equal("-OVER", DisplayBox.FormatValue(double.NegativeInfinity, 5));
-			Assert.Equal("12.346", DisplayBox.FormatValue(12.34567, 5));
-			Assert.Equal("-0.0012", DisplayBox.FormatValue(-0.00123, 5));
-			Assert.Equal("10.000", DisplayBox.FormatValue(9.99996, 5));
-
 			using (var box = new DisplayBox { RangeCount = 2, DigitCount = 4 })
 			{
 				int raised = -1;

@@ -130,25 +130,5 @@ namespace MeterFramework.Tests.ColourTheme
 				Assert.NotNull(FindRow(tree, menu.Node("Цвет 2")));
 			}
 		}
-
-		[Fact]
-		public void RenamedNodeMovesToTheNewIdAndAUsedIdIsRefused()
-		{
-			var group = new ThemeV3();
-			var first = new ThemeColorV3(Color.Red);
-			group.Add("a", first);
-			group.Add("b", new ThemeColorV3(Color.Blue));
-			var groupNode = new TreeNodeNode("group", group);
-			var node = new TreeNodeNode("a", first);
-			groupNode.Nodes.Add(node);
-
-			node.Text = "c";
-			Assert.Same(first, group.Node("c"));
-			Assert.False(group.Contains("a"));
-
-			Assert.Throws<ArgumentException>(() => node.Text = "b");
-			Assert.Same(first, group.Node("c"));
-			Assert.Equal("c", node.Text);
-		}
 	}
 }

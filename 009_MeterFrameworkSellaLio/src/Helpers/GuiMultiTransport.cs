@@ -26,10 +26,9 @@ namespace MeterFramework.SellaLio.Helpers
             // Settings are not copied: every property below reads and writes through to this
             // FusedCoreSettings object.
             _settings = settings;
-            // The network wrapper is built once here (none without TCP or UDP), so the NetworkSettings getter returns
+            // The network wrapper is built once here, so the NetworkSettings getter always returns
             // the same instance.
-            if (settings.NetworkSettings != null)
-                _NetworkSettings = new GuiNetworkSettings(settings.NetworkSettings);
+            _NetworkSettings = new GuiNetworkSettings(settings.NetworkSettings);
         }
 
 

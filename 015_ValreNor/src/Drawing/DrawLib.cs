@@ -15,7 +15,7 @@ namespace ValreNor.Drawing
             return LinearBlend(color1, color2, percent / 100.0);
         }
 
-        private static Color LinearBlend(Color color1, Color color2, double part)
+        public static Color LinearBlend(Color color1, Color color2, double part)
         {
             part = MathLib.Bound(part, 0.0, 1.0);
             return Color.FromArgb(
