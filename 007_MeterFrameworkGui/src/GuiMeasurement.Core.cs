@@ -948,7 +948,16 @@ namespace MeterFramework.Gui
             fm.StartInfo.FileName = destReportFile;
 
             Thread.Sleep(300);
-            fm.Start();
+            try
+            {
+                fm.Start();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(
+                    "Отчёт сохранён в файл " + destReportFile + ", но открыть его не удалось:\r\n --> " + ex.Message,
+                    "Ошибка открытия отчета", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
     }
 }

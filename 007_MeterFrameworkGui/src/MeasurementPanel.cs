@@ -147,6 +147,12 @@ namespace MeterFramework.Gui
 
         protected void Connector_OnGuiUnitChanged(object sender, GuiMessage msg)
         {
+            // The measurement thread reports its devices' changes too; the tree changes on its own thread.
+            if (InvokeRequired)
+            {
+                BeginInvoke(new MethodInvoker(() => Connector_OnGuiUnitChanged(sender, msg)));
+                return;
+            }
             if (msg.Value == EnumGuiUnitChangeType.Added)
             {
                 // The added unit is ignored when its parent is not shown in the tree.

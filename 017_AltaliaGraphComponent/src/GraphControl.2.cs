@@ -662,6 +662,8 @@ namespace Altalia.GraphComponent
         {
             if (_printDialog.ShowDialog() == DialogResult.OK)
             {
+                // A preview leaves its own controller on the document; printing needs the standard one.
+                _printDocument.PrintController = new System.Drawing.Printing.StandardPrintController();
                 _printDocument.Print();
             }
         }

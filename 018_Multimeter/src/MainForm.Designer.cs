@@ -353,6 +353,7 @@ namespace Multimeter
             // 
             this._deviceList.Name = "_deviceList";
             resources.ApplyResources(this._deviceList, "_deviceList");
+            this._deviceList.SelectedIndexChanged += new System.EventHandler(this._deviceList_SelectedIndexChanged);
             // 
             // _dockingContainer
             // 

@@ -1137,6 +1137,24 @@ namespace Multimeter
             }
             // если тип подключения USB, то запрещаем IP-меню
             _menuItemNetAddress.Enabled = (TypeProtocol)_menuItemConnectionType.SelectedItem != TypeProtocol.FTDI;
+            // USB is the FTDI virtual COM port: the list offers the machine's serial ports.
+            _deviceList.Visible = !_menuItemNetAddress.Enabled;
+            if (_deviceList.Visible)
+            {
+                _deviceList.Items.Clear();
+                _deviceList.Items.AddRange(System.IO.Ports.SerialPort.GetPortNames());
+                if (CurrentMeasurement.IsValid)
+                    _deviceList.SelectedItem = CurrentMeasurement.Instance.Multimeter.CoreDevice.FusedSettings.SerialPort;
+            }
+        }
+
+        /// <summary>
+        /// Событие выбора COM-порта
+        /// </summary>
+        private void _deviceList_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (CurrentMeasurement.IsValid && _deviceList.SelectedItem != null)
+                CurrentMeasurement.Instance.Multimeter.CoreDevice.FusedSettings.SerialPort = (string)_deviceList.SelectedItem;
         }
 
         #endregion

@@ -100,6 +100,9 @@ namespace MeterFramework.Tests.Gui
 			{
 				var device = (GuiVirtualDevice)meas.AddDevice<GuiVirtualDevice>();
 				device.GeneratedSignal = device.GeneratedSignalValues[2];
+				var core = (CoreVirtualDevice)device.CoreUnit;
+				core.AddNoise = false;
+				core.NoiseToSignal = 0.25;
 				AddAbsOf(device);
 				meas.SaveAsMeasurement(file);
 				Assert.False(meas.Changed);
@@ -110,6 +113,9 @@ namespace MeterFramework.Tests.Gui
 				meas.Open(file);
 				var device = Assert.Single(meas.Sources.Childs.OfType<GuiVirtualDevice>());
 				Assert.Same(device.GeneratedSignalValues[2], device.GeneratedSignal);
+				var core = (CoreVirtualDevice)device.CoreUnit;
+				Assert.False(core.AddNoise);
+				Assert.Equal(0.25, core.NoiseToSignal);
 				var abs = Assert.Single(meas.Mathematics.Childs.OfType<GuiMath1ArgOperation>());
 				Assert.Equal(GuiMath1ArgOperation.EnumMathOperation.Abs, abs.Operation);
 				Assert.Same(device, abs.Inputs.Single().Output);
@@ -157,6 +163,29 @@ namespace MeterFramework.Tests.Gui
 
 				panel.Connector.GuiUnit = null;
 				Assert.Empty(tree.Root.Children);
+			}
+		}
+
+		[Fact]
+		public void TreeRepaintsOnItsOwnThreadWhenAUnitChangesOnAnother()
+		{
+			using (var meas = new HostedMeasurement(_workSpace))
+			using (var panel = new MeasurementPanel())
+			{
+				panel.Show(HostedMeasurement.HostDockPanel, DockState.DockLeft);
+				panel.Connector.GuiUnit = meas;
+				var core = (CoreVirtualDevice)meas.AddDevice<GuiVirtualDevice>().CoreUnit;
+				Application.DoEvents();
+				var tree = panel.Controls.OfType<Aga.Controls.Tree.TreeViewAdv>().Single();
+				var threads = new System.Collections.Concurrent.ConcurrentQueue<int>();
+				tree.Invalidated += (s, e) => threads.Enqueue(System.Threading.Thread.CurrentThread.ManagedThreadId);
+
+				// The measurement thread reports a device's change the same way.
+				var worker = new System.Threading.Thread(() => core.AddNoise = !core.AddNoise);
+				worker.Start();
+				worker.Join();
+				WaitFor(() => threads.Count > 0);
+				Assert.All(threads, id => Assert.Equal(System.Threading.Thread.CurrentThread.ManagedThreadId, id));
 			}
 		}
 	}

@@ -246,9 +246,9 @@ namespace Meter.Tests
 			var meas = form.CurrentMeasurement.Instance;
 			string template = Directory.GetFiles(Path.Combine(Path.GetDirectoryName(new Uri(typeof(FormMain).Assembly.CodeBase).LocalPath), "ReportTemplates"), "*.doc").Single();
 
-			// The finished report is then handed to the desktop; a box without a .doc handler refuses.
-			var ex = Record.Exception(() => meas.GenerateMSWordReport(template, report, form.GetActiveGuiGraph(), form.PrintTheme));
-			Assert.True(ex == null || ex is Win32Exception);
+			// The finished report is then handed to the desktop; where that fails, a box names the saved file.
+			MeterHost.Answer(DialogResult.OK);
+			meas.GenerateMSWordReport(template, report, form.GetActiveGuiGraph(), form.PrintTheme);
 
 			using (var doc = WordprocessingDocument.Open(report, false))
 			{

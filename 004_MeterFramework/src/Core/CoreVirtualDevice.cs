@@ -458,6 +458,12 @@ namespace MeterFramework.Core
         public override void LoadFromXml(XmlNode sourceNode)
         {
             base.LoadFromXml(sourceNode);
+            XmlNode node = sourceNode.GetXmlNode("AddNoise");
+            if (node != null)
+                AddNoise = node.NodeToBool();
+            node = sourceNode.GetXmlNode("NoiseToSignal");
+            if (node != null)
+                NoiseToSignal = node.NodeToDouble();
         }
         #endregion
     }
