@@ -160,6 +160,8 @@ namespace GeneratorsLibrary.Interop
         private bool _clockOutEnabled;
         /// <summary>Clock time at which a delayed start begins, and seconds run before the current run began.</summary>
         private double _delayEnd, _runStart, _runBefore;
+        /// <summary>Set while GetStatus asks the other channels.</summary>
+        private bool _asking;
 
         public VirtualChannel(VirtualGenerator generator, uint number, bool full)
         {
@@ -210,13 +212,24 @@ namespace GeneratorsLibrary.Interop
         /// <summary>
         /// A delayed start begins when its delay is over, a waiting one when another channel of the board starts
         /// (start from another channel; the other sources come from outside and never come here), and a run of
-        /// N periods stops after N/f seconds.
+        /// N periods stops after N/f seconds. Two channels that start from each other ask each other: the channel
+        /// already asking answers with its stored status, so both keep waiting.
         /// </summary>
         public ChannelStatus GetStatus()
         {
-            if (_status == ChannelStatus.WaitStatus && _startSource == StartSource.AnotherChanStart &&
-                _generator.Channels.Any(c => c != this && c.GetStatus() == ChannelStatus.StartedStatus))
-                Begin();
+            if (_asking)
+                return _status;
+            _asking = true;
+            try
+            {
+                if (_status == ChannelStatus.WaitStatus && _startSource == StartSource.AnotherChanStart &&
+                    _generator.Channels.Any(c => c != this && c.GetStatus() == ChannelStatus.StartedStatus))
+                    Begin();
+            }
+            finally
+            {
+                _asking = false;
+            }
             if (_status == ChannelStatus.DelayedStatus && Now >= _delayEnd)
             {
                 _status = ChannelStatus.StartedStatus;
