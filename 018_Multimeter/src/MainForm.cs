@@ -1138,8 +1138,9 @@ namespace Multimeter
             // если тип подключения USB, то запрещаем IP-меню
             _menuItemNetAddress.Enabled = (TypeProtocol)_menuItemConnectionType.SelectedItem != TypeProtocol.FTDI;
             // USB is the FTDI virtual COM port: the list offers the machine's serial ports.
-            _deviceList.Visible = !_menuItemNetAddress.Enabled;
-            if (_deviceList.Visible)
+            bool usb = (TypeProtocol)_menuItemConnectionType.SelectedItem == TypeProtocol.FTDI;
+            _deviceList.Visible = usb;
+            if (usb)
             {
                 _deviceList.Items.Clear();
                 _deviceList.Items.AddRange(System.IO.Ports.SerialPort.GetPortNames());
