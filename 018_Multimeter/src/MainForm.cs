@@ -1135,10 +1135,10 @@ namespace Multimeter
             {
                 CurrentMeasurement.Instance.Multimeter.CoreDevice.FusedSettings.TypeProtocol = (TypeProtocol)_menuItemConnectionType.SelectedItem;
             }
-            // если тип подключения USB, то запрещаем IP-меню
-            _menuItemNetAddress.Enabled = (TypeProtocol)_menuItemConnectionType.SelectedItem != TypeProtocol.FTDI;
-            // USB is the FTDI virtual COM port: the list offers the machine's serial ports.
             bool usb = (TypeProtocol)_menuItemConnectionType.SelectedItem == TypeProtocol.FTDI;
+            // если тип подключения USB, то запрещаем IP-меню
+            _menuItemNetAddress.Enabled = !usb;
+            // USB is the FTDI virtual COM port: the list offers the machine's serial ports.
             _deviceList.Visible = usb;
             if (usb)
             {

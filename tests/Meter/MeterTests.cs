@@ -17,6 +17,12 @@ namespace Meter.Tests
 	[TestCaseOrderer("Meter.Tests.ByName", "MeterFramework.Tests")]
 	public class MeterTests
 	{
+		/// <summary>The values of the output's signal as it reads now.</summary>
+		static float[] Values(GuiOutput output)
+		{
+			return Enumerable.Range(0, (int)output.Signal.PointsCnt).Select(i => BaseSignal.GetSample(output.Signal, i).Value).ToArray();
+		}
+
 		[Fact]
 		public void StartShowsStartupWindowAndNewBuildsTheTree()
 		{
@@ -117,7 +123,7 @@ namespace Meter.Tests
 			MeterHost.Pump(() => math.Signal.PointsCnt > 0 && parameter.Value != "--", 5000);
 
 			Assert.Contains(math, form.GetActiveGuiGraph().Inputs.Select(i => i.Output));
-			var samples = Enumerable.Range(0, (int)math.Signal.PointsCnt).Select(i => BaseSignal.GetSample(math.Signal, i).Value);
+			var samples = Values(math);
 			Assert.True(samples.All(v => v >= 0));
 			Assert.NotEqual("--", parameter.Value);
 			MeterHost.Close(form);
@@ -166,7 +172,7 @@ namespace Meter.Tests
 			var form = MeterHost.StartNew();
 			var output = MeterHost.AddVirtualDevice(form);
 			MeterHost.Acquire(form, output);
-			var raw = Enumerable.Range(0, (int)output.Signal.PointsCnt).Select(i => BaseSignal.GetSample(output.Signal, i).Value).ToArray();
+			var raw = Values(output);
 			form.CurrentMeasurement.Instance.SelectedGuiUnit = output;
 			var button = (ToolStripButton)typeof(MeterFramework.App.FormMain).GetField("_toolBtnPostProc", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
 			MeterHost.Pump(() => button.Enabled);
@@ -175,7 +181,7 @@ namespace Meter.Tests
 
 			Assert.True(output.PostProcOn);
 			MeterHost.Pump(() => output.Signal.PointsCnt > 0, 5000);
-			var smoothed = Enumerable.Range(0, (int)output.Signal.PointsCnt).Select(i => BaseSignal.GetSample(output.Signal, i).Value).ToArray();
+			var smoothed = Values(output);
 			Assert.NotEmpty(smoothed);
 			Assert.NotEqual(raw.Take(smoothed.Length), smoothed);
 			MeterHost.Close(form);

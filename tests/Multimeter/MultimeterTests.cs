@@ -68,7 +68,12 @@ namespace MeterFramework.Tests.MultimeterApp
 				null, args.Select(a => a.GetType()).ToArray(), null).Invoke(_form, args);
 
 		private DisplayBox[] Boxes => new[] { "_boxV1", "_boxV2", "_boxA1", "_boxA2" }.Select(Field<DisplayBox>).ToArray();
-		private static double Reading(DisplayBox box) => double.Parse(DisplayBoxTests.Shown(box), System.Globalization.CultureInfo.InvariantCulture);
+		/// <summary>The box shows the value to its last digit (5 digits: within 1e-4 of 1 + |value|).</summary>
+		private static void AssertShows(DisplayBox box, double value)
+		{
+			double shown = double.Parse(DisplayBoxTests.Shown(box), System.Globalization.CultureInfo.InvariantCulture);
+			Assert.True(Math.Abs(shown - value) <= 1e-4 * (1 + Math.Abs(value)));
+		}
 
 		private Multimeter.MultimeterMeasurement Measurement => _form.CurrentMeasurement.Instance;
 
@@ -140,7 +145,7 @@ namespace MeterFramework.Tests.MultimeterApp
 				double quantum = _board.Calibration[ch, _board.Range(ch)].Gain;
 				Assert.True(_board.Signal.Match(ch, frame, 1.5 * quantum) >= 0, "input " + ch + " is not the stand-in's signal");
 				Assert.Equal(Filtered(frame, 1), boxes[ch].Value, 9);
-				Assert.True(Math.Abs(Reading(boxes[ch]) - boxes[ch].Value) <= 1e-4 * (1 + Math.Abs(boxes[ch].Value)));
+				AssertShows(boxes[ch], boxes[ch].Value);
 			}
 
 			// Set zero: the reading shows 0, and later readings are shown relative to it.
@@ -149,7 +154,7 @@ namespace MeterFramework.Tests.MultimeterApp
 			Assert.Equal("0.0000", DisplayBoxTests.Shown(boxes[1]));
 			boxes[1].Value = double.NaN;
 			Call("DisplayData", this, EventArgs.Empty);
-			Assert.True(Math.Abs(Reading(boxes[1]) - (boxes[1].Value - zero)) <= 1e-4 * (1 + Math.Abs(boxes[1].Value - zero)));
+			AssertShows(boxes[1], boxes[1].Value - zero);
 		}
 
 		[Fact]
