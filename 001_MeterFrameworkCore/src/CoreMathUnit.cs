@@ -57,11 +57,14 @@ namespace MeterFramework.Core
                     break;
 
                 case EnumCoreMessage.AddData:
-                    // AddData keeps the existing output and only appends, so NewData must be
-                    // cleared here or the output would be wiped.
+                    // AddData keeps the existing output and only appends, so NewData is cleared
+                    // here unless a full rebuild from an earlier NewData is still pending.
                     _DataReady = false;
-                    _NewData = false;
-                    _NewPostProcData = false;
+                    if (!_NewData)
+                    {
+                        _NewData = false;
+                        _NewPostProcData = false;
+                    }
                     SendCoreMessage(msg);
                     break;
 
