@@ -122,6 +122,12 @@ namespace MeterFramework.Core {
 
 
         private void Scheme_OnWorkingModeChanged() {
+            _doAveraging = _AveragingCountInOscMode.Value > 1 && !( WorkingMode == EnumWorkingMode.Continuous );
+
+            if( _doAveraging ) {
+                _lastValues.Size = _AveragingCountInOscMode.Value;
+            }
+
             EmitOnCoreUnitChangedEvent( EnumCoreUnitChangeType.SettingsChanged );
         }
 
