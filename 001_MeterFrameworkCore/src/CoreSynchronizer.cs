@@ -162,8 +162,14 @@ namespace MeterFramework.Core
             task.State = EnumSynchTaskState.Run;
             foreach(var operation in task.Operations)
             {
-                // An exception from an operation is not caught here and ends the worker thread.
-                operation();
+                // An exception from an operation is caught here so the worker thread keeps running.
+                try
+                {
+                    operation();
+                }
+                catch (Exception)
+                {
+                }
             }
             task.State = EnumSynchTaskState.Completed;
         }
