@@ -25,6 +25,7 @@ namespace MeterFramework.Core.Devices
         {
             // Restarting stops any previous thread first so only one loop touches the device.
             if(_Thread != null) { Finish(); }
+            _MainProcRun = true;
             _Thread = new Thread(MainProc);
             _Thread.Name = GetType().Name + " " + ID.ToString();
             _Thread.Start();
@@ -42,8 +43,8 @@ namespace MeterFramework.Core.Devices
 
         private Thread _Thread;
         /// <summary>
-        /// Never set back to true, so after Finish a later Run starts a thread that makes one pass
-        /// and then exits.
+        /// Set back to true by Run, so a thread started after Finish keeps looping until the next
+        /// Finish; a thread that outlived Finish's join stops because it is no longer _Thread.
         /// </summary>
         private volatile bool _MainProcRun = true;
         private bool NeedExit { get { return (!_MainProcRun); } }
@@ -77,7 +78,7 @@ namespace MeterFramework.Core.Devices
                     }
                 }
                 lock (_Lock) { Monitor.Wait(_Lock, 500); }
-            } while (_MainProcRun);
+            } while (_MainProcRun && _Thread == Thread.CurrentThread);
             // Releases only a held capture on exit.
             if (Device.IsCaptured)
             {
