@@ -28,6 +28,8 @@ namespace MeterFramework.Core.MathFunctions
         protected override float Calculate(Altalia.Signals.DataSample value)
         {
             // Math.Sign throws on NaN values.
+            if (double.IsNaN(value.Value))
+                return float.NaN;
             return Math.Sign(value.Value);
         }
     }
