@@ -14,6 +14,10 @@ namespace MeterFramework.Core.MathFunctions
         private double _fcut1 = 50, _fcut2 = 100;
         private int _order = 3;
         private double _lastdt;
+        private double _lastFcut1, _lastFcut2;
+        private int _lastOrder;
+        private EnumFilterType _lastType;
+        private static MF_ButterworthFilter _coeffOwner;
         /// <summary>
         /// Holds past filter outputs for the recursion. The capacity of 25 covers the 2*MaxOrder+1
         /// coefficients of band filters at order 10.
@@ -84,15 +88,21 @@ namespace MeterFramework.Core.MathFunctions
             // Duplicate or unordered timestamps give no usable rate. The sample is returned raw
             // and is not added to the output history.
             if (double.IsNaN(dt) || dt <= 0) return sample;
-            // Recalculating only when dt changes avoids redoing the pole expansion for every
-            // sample of a uniform stream.
-            if (!MathLib.AlmostEquals(dt, _lastdt, 8))
+            // Recalculating only when dt, the settings or the filter that last filled the shared
+            // coefficients change avoids redoing the pole expansion for every sample of a uniform stream.
+            if (_coeffOwner != this || Type != _lastType || _order != _lastOrder || _fcut1 != _lastFcut1 || _fcut2 != _lastFcut2
+                || !MathLib.AlmostEquals(dt, _lastdt, 8))
             {
                 var fs = 1 / dt;
                 // Cutoffs in Hz become fractions of the sampling rate. For example, 50 Hz at dt =
                 // 0.001 s gives 0.05.
                 ButterworthFilterCalculator.Calculate(_order, Type, _fcut1 / fs, _fcut2 / fs);
                 _lastdt = dt;
+                _lastType = Type;
+                _lastOrder = _order;
+                _lastFcut1 = _fcut1;
+                _lastFcut2 = _fcut2;
+                _coeffOwner = this;
             }
             // Until enough input history exists for all taps, the raw value is passed through and
             // also seeded into the output history.
