@@ -18,7 +18,7 @@ namespace MeterFramework.Core.MathFunctions
 
         /// <summary>
         /// Weight sums match the divisors: 68+2*(48+7)=178, 14+2*(12+6+1)=52,
-        /// 118+2*(108+78+28-1)=548.
+        /// 118+2*(108+78+28-1)=544.
         /// </summary>
         static private int[] C_5 = new int[] { 68, 48, 7 };
         static private int[] C_7 = new int[] { 14, 12, 6, 1 };
@@ -36,7 +36,7 @@ namespace MeterFramework.Core.MathFunctions
 
         private DataSample OMNK_9(long i)
         {
-            return MNK2(i, 4, C_9, 548);
+            return MNK2(i, 4, C_9, 544);
         }
     }
 }
