@@ -82,7 +82,7 @@ namespace MeterFramework.Core.MathFunctions
             {
                 // Every input must have at least one sample; if any input cannot deliver one, no
                 // front is produced.
-                if ((_Positions[i] == _Args[i].NextLastIndex - 1) && _Args[i].NextSamples(1) < 1)
+                if ((_Positions[i] == _Args[i].NextLastIndex) && _Args[i].NextSamples(1) < 1)
                     return false;
             }
 
