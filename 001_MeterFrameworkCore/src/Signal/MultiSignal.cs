@@ -92,12 +92,14 @@ namespace MeterFramework.Core.Signal
                     continue;
                 }
 
-                // An open failure is only reported; that channel stays as it was, possibly null,
-                // and later calls such as Save or UsedFiles will then fail on it.
+                // An open failure is reported, the channels already opened are released and the
+                // exception is passed on, so no channel is left half open.
                 try { OpenSignal(i); }
                 catch (Exception e)
                 {
                     ValreNor.MessageLib.OutputException(e);
+                    DisposeSignals();
+                    throw;
                 }
 
             }
