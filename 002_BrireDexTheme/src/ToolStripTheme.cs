@@ -834,7 +834,7 @@ namespace BrireDex.Theme
             get
             {
                 // The selected-item gradient is not mapped from the theme. Only MenuItemSelected's
-                // custom value exists for it, and ApplyTheme does not set that either.
+                // custom value exists for it, and ApplyTheme sets that one from the theme.
                 if (UseSystemColors)
                     return base.MenuItemSelectedGradientBegin;
                 else
@@ -1264,6 +1264,8 @@ namespace BrireDex.Theme
             colorTable.CustomMenuBorder = theme.NodeByPath<ThemeColorV3>("Menu/BorderColor").Color;
             //[Menu(Цвет границы пункта)]
             colorTable.CustomMenuItemBorder = theme.NodeByPath<ThemeColorV3>("Menu/ItemBorderColor").Color;
+            //[Menu(Цвет выделенного пункта)]
+            colorTable.CustomMenuItemSelected = theme.NodeByPath<ThemeColorV3>("Menu/SelectedItemColor").Color;
             //[Menu(Цвет выпадающего списка)]
             colorTable.CustomToolStripDropDownBackground = theme.NodeByPath<ThemeColorV3>("Menu/DropDownBackColor").Color;
             //[Menu(Цвет заливки нажатого пункта)]
