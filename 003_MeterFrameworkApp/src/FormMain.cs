@@ -1643,7 +1643,7 @@ namespace MeterFramework.App
             if (dr == DialogResult.Yes)
             {
                 SaveMeasurement(true);
-                return true;
+                return !CurrentMeasurement.Instance.Changed;
             }
 
             return dr == DialogResult.No;
