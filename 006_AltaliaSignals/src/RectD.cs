@@ -123,10 +123,10 @@ namespace Altalia.Signals
 		/// </summary>
 		public void Zoom(double zoomX, double zoomY)
 		{
-			// Each side moves by the full (zoom - 1) * size. A width of 10 with zoomX 2 moves each
-			// side out by 10, so the width becomes 30, not 20.
-			double dw = (zoomX - 1) * Width;
-			double dh = (zoomY - 1) * Height;
+			// Each side moves by half of (zoom - 1) * size. A width of 10 with zoomX 2 moves each
+			// side out by 5, so the width becomes 20.
+			double dw = (zoomX - 1) * Width / 2;
+			double dh = (zoomY - 1) * Height / 2;
 			_left -= dw;
 			_right += dw;
 			_bottom -= dh;
