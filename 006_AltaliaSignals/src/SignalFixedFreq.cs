@@ -310,6 +310,7 @@ namespace Altalia.Signals
                         if (xAxis.GetPixelWeight(xAxis.Length - 1) != weight)  //unlikely to be: non linear scale
                         {
                             to = false;
+                            FileMapperCache.Inst.UnlockPageUnload();
                             return true;
                         }
 
