@@ -128,6 +128,7 @@ namespace MeterFramework.Gui.Helpers
         /// </summary>
         protected override void OnSizeChanged(EventArgs e)
         {
+            base.OnSizeChanged(e);
             InitMinMaxPt();
         }
 
@@ -324,6 +325,10 @@ namespace MeterFramework.Gui.Helpers
                 _MinPt += 10;
                 _MaxPt -= 10;
             }
+
+            // The interval is pulled back inside [_MinPt, _MaxPt], at least 1 px wide where there is room.
+            _IntervalBeginPt = Math.Max(_MinPt, Math.Min(_IntervalBeginPt, _MaxPt - 1));
+            _IntervalEndPt = Math.Min(_MaxPt, Math.Max(_IntervalEndPt, _IntervalBeginPt + 1));
         }
 
         public double IntervalBegin
