@@ -167,10 +167,11 @@ namespace MeterFramework.Gui
 		public override object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destType)
 		{
 
-			// Enum.GetName returns null for a value that matches no member, so GetField then
-			// throws; flag combinations have no single member name.
-			FieldInfo fieldInfo = _enumType.GetField(System.Enum.GetName(_enumType, value));
-			string s = this.GetLocalizedFieldName(context, fieldInfo);
+			// Enum.GetName returns null for a value that matches no member, so no field is looked
+			// up; flag combinations have no single member name.
+			string name = System.Enum.GetName(_enumType, value);
+			FieldInfo fieldInfo = name == null ? null : _enumType.GetField(name);
+			string s = fieldInfo == null ? "" : this.GetLocalizedFieldName(context, fieldInfo);
 
 			if (!string.IsNullOrEmpty(s))
 			{
