@@ -209,6 +209,7 @@ namespace MeterFramework.Gui.Mathematics
 
             // Each setting is optional: a missing node leaves the current value in place, so older
             // files still load.
+            double oldFcut1 = _mathFunction.Fcut1, oldFcut2 = _mathFunction.Fcut2;
             XmlNode nd = XMLLib.GetXmlNode(src, "Fcut1");
             if (nd != null)
                 _mathFunction.Fcut1 = XMLLib.NodeToDouble(nd);
@@ -216,6 +217,9 @@ namespace MeterFramework.Gui.Mathematics
             nd = XMLLib.GetXmlNode(src, "Fcut2");
             if (nd != null)
                 _mathFunction.Fcut2 = XMLLib.NodeToDouble(nd);
+
+            if (_mathFunction.Fcut1 != oldFcut1 || _mathFunction.Fcut2 != oldFcut2)
+                CoreMath.ProcessCoreMessage(EnumCoreMessage.NewData);
 
             nd = XMLLib.GetXmlNode(src, "Order");
             // Order and FilterType go through the properties, which notify the core unit when the
