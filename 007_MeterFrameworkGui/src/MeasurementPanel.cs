@@ -50,7 +50,7 @@ namespace MeterFramework.Gui
             VisibleOfToolbar = GuiView.View == EnumGuiView.Standart;
 
             // The tree is filled before the connector events are hooked. With no valid connector
-            // it stays empty and the buttons keep their designer state.
+            // it stays empty and the buttons are disabled.
             DisplayMeasurement();
             _Connector.AfterConnectionChanged += Connector_OnConnectionChanged;
             _Connector.OnGuiUnitChanged += Connector_OnGuiUnitChanged;
@@ -84,6 +84,17 @@ namespace MeterFramework.Gui
                 _BtnAddMath.Enabled = true;
                 _BtnAddSource.Enabled = true;
                 _BtnImportSignal.Enabled = true;
+            }
+            else
+            {
+                _BtnAddSource.DropDownItems.Clear();
+                _BtnAddMath.DropDownItems.Clear();
+                _BtnImportSignal.DropDownItems.Clear();
+
+                _BtnAddGraph.Enabled = false;
+                _BtnAddMath.Enabled = false;
+                _BtnAddSource.Enabled = false;
+                _BtnImportSignal.Enabled = false;
             }
 
             _TreeView.ExpandAll();
@@ -165,6 +176,8 @@ namespace MeterFramework.Gui
             else if (msg.Value == EnumGuiUnitChangeType.BeforeRemove)
             {
                 var tree = GuiUnitToNode(msg.SourceUnit);
+                if (tree == null)
+                    return;
                 TreeNodeAdv selectedNode = null;
 
                 if (_TreeView.SelectedNode != null)
