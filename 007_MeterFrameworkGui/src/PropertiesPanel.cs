@@ -48,7 +48,7 @@ namespace MeterFramework.Gui
         {
             // A SettingsChanged message from the shown object also updates the caption, because
             // the name may have changed. A CoreChanged message only repaints the grid.
-            if (_PropertyGrid.SelectedObject != null && msg.Source == _PropertyGrid.SelectedObject)
+            if (_PropertyGrid.SelectedObject != null && msg.Source == _PropertyGrid.SelectedObject && msg.ChangeType != EnumGuiUnitChangeType.Unselected)
             {
                 if (msg.ChangeType == EnumGuiUnitChangeType.SettingsChanged)
                 {
