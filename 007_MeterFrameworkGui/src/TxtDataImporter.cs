@@ -38,8 +38,8 @@ namespace MeterFramework.Gui
             // Reads the entire file into memory, using the encoding chosen in the settings.
             _Lines = File.ReadAllLines(_Settings.File, _Settings.GetEncoding());
 
-            // Clamps StartLine to the last line index. For an empty file this gives -1.
-            _Settings.StartLine = Math.Min(_Settings.StartLine, _Lines.Length - 1);
+            // Clamps StartLine to the last line index. For an empty file this gives 0.
+            _Settings.StartLine = Math.Max(0, Math.Min(_Settings.StartLine, _Lines.Length - 1));
 
             // EndLine 0 is treated as "not set", so a range ending at the first line cannot be
             // stored as 0.
