@@ -410,7 +410,7 @@ namespace Altalia.Menu
 		{
 			if (menu == null || menu.IsDisposed) { return; }
 			menu.Visible = false;
-			for (int i = 0; i < menu.Items.Count; i++)
+			for (int i = menu.Items.Count - 1; i >= 0; i--)
 			{
 				RecursiveDispose(menu.Items[i]);
 			}
@@ -423,7 +423,7 @@ namespace Altalia.Menu
 			ToolStripDropDownItem contextMenu = menu2 as ToolStripDropDownItem;
 			if (contextMenu != null)
 			{
-				for (int i = 0; i < contextMenu.DropDownItems.Count; i++)
+				for (int i = contextMenu.DropDownItems.Count - 1; i >= 0; i--)
 				{
 					RecursiveDispose(contextMenu.DropDownItems[i]);
 				}
