@@ -215,11 +215,14 @@ namespace MeterFramework.SellaLio.ControlProtocols
             }
             else
             {
-                AddHeaderRead(register.Number, register.Size);
-                SendRequest();
-                int read = _transport.CurrentTransport.Read(buffer, 0, register.Size * 4);
+                lock (_transport.CurrentTransport)
+                {
+                    AddHeaderRead(register.Number, register.Size);
+                    SendRequest();
+                    int read = _transport.CurrentTransport.Read(buffer, 0, register.Size * 4);
 
-                return read;
+                    return read;
+                }
             }
         }
 
@@ -340,12 +343,15 @@ namespace MeterFramework.SellaLio.ControlProtocols
             }
             else
             {
-                SendAndPrepare(pointer);
-                AddHeaderRead(register.Number, register.Size);
-                SendRequest();
-                int read = _transport.CurrentTransport.Read(buffer, 0, register.Size * 4);
+                lock (_transport.CurrentTransport)
+                {
+                    SendAndPrepare(pointer);
+                    AddHeaderRead(register.Number, register.Size);
+                    SendRequest();
+                    int read = _transport.CurrentTransport.Read(buffer, 0, register.Size * 4);
 
-                return read;
+                    return read;
+                }
             }
         }
         /// <summary>
@@ -404,12 +410,13 @@ namespace MeterFramework.SellaLio.ControlProtocols
         {
             try
             {
-                // Send errors are swallowed here. The finally block still resets _WritePos, so the
+                // Send errors are passed on to the caller. The finally block still resets _WritePos, so the
                 // next request starts at the beginning of the buffer.
                 _transport.CurrentTransport.Send(_WriteBuffer, 0, _WritePos);
             }
             catch
             {
+                throw;
             }
             finally
             {
