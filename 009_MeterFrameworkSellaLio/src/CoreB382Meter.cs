@@ -797,7 +797,7 @@ namespace MeterFramework.SellaLio
 
             if (_ChRangesBuffered.SynchronizeAll() || forceAll)
             {
-                // Range 0.002 selects P400mV and any other value P2000mV, for current channels 2
+                // Range 0.002 selects I_2mA and any other value I_2A, for current channels 2
                 // and 3 only.
                 _Device.SetChRange(_ChRangesBuffered[2].Protected == _ChRangesList[0] ? EnumB382ChRange.I_2mA : EnumB382ChRange.I_2A, _ChRangesBuffered[3].Protected == _ChRangesList[0] ? EnumB382ChRange.I_2mA : EnumB382ChRange.I_2A);
             }
@@ -810,6 +810,7 @@ namespace MeterFramework.SellaLio
                 || _DataSizeOscBuffered.Changed
                 || _PrePostHistOscBuffered.Changed
                 || _EnabledChannels.AnyChanged
+                || _ChRangesBuffered.AnyChanged
                 || _SynchSourceBuffered.Changed || _SynchLevelBuffered.Changed || _SynchNormalMode.Changed || _SynchByPositiveEdge.Changed;
         }
         void IOscDevice.Start()
@@ -979,6 +980,8 @@ namespace MeterFramework.SellaLio
                 }
                 _Device.SetSynchSettings(_SynchNormalMode.Protected, _SynchByPositiveEdge.Protected, synchStarted, source, 1, _SynchLevelBuffered.Protected);
             }
+            _ChRangesBuffered.SynchronizeAll();
+            _Device.SetChRange(_ChRangesBuffered[2].Protected == _ChRangesList[0] ? EnumB382ChRange.I_2mA : EnumB382ChRange.I_2A, _ChRangesBuffered[3].Protected == _ChRangesList[0] ? EnumB382ChRange.I_2mA : EnumB382ChRange.I_2A);
         }
 
         void ILogerDevice.Start()
