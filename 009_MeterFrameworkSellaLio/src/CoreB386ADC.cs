@@ -852,7 +852,7 @@ namespace MeterFramework.SellaLio
                 // After maxPackegeCount failed attempts, the remaining count is written as a
                 // zero-filled block of the expected size. This keeps the file length and
                 // WrotedDataLenght in step with the device counter, and the loop still terminates.
-                if (retryCount == maxPackegeCount)
+                if (trye && retryCount == maxPackegeCount)
                 {
                     receiveBytes = (int)countData * 4;
                     data = new byte[receiveBytes];
