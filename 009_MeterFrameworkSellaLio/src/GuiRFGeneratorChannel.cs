@@ -21,6 +21,7 @@ namespace MeterFramework.SellaLio
             : base(adc, outputIndex, name, id)
         {
             _GuiDevice = adc;
+            AddGuiCommands();
             // Subscribes to the core's changes and unsubscribes in Dispose, so the core keeps no
             // reference after disposal.
             CoreUnit.OnCoreUnitChanged += CoreUnit_OnSettingsChanged;
