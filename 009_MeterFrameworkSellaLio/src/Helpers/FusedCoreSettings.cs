@@ -44,10 +44,9 @@ namespace MeterFramework.SellaLio.Helpers
                 _usbSettings = new Usb3CoreSettings(transport,_device);
             }
 
-            if (_transport.IsSupportType(TypeProtocol.FTDI))
+            if (_transport.IsSupportType(TypeProtocol.FTDI) || _transport.IsSupportType(TypeProtocol.SerialPort))
             {
-                // SerialPort is backed only when FTDI is registered. A plain SerialPort protocol
-                // leaves SerialTransport null, and then the SerialPort property throws.
+                // SerialPort is backed when either FTDI or a plain SerialPort protocol is registered.
                 SerialTransport = _transport.GetProtocol<SerialPortTransport>();
             }                                  
         }
