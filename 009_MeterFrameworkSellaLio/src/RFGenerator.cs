@@ -76,11 +76,11 @@ namespace MeterFramework.SellaLio
                 }
 
 
-                UpdateDeviceState();
+                bool updated = UpdateDeviceState();
 
                 lock (_Cache)
                 {
-                    _Cache.Enqueue(GetDeviceState());
+                    _Cache.Enqueue(updated ? GetDeviceState() : DeviceState.Null);
                 }
 
                 // The next slot is one sampling period later. With SamplingTime 1, samples are due
@@ -960,6 +960,8 @@ namespace MeterFramework.SellaLio
                 // ...и заливаем в общий контекст
                 lock (this)
                 {
+                    rf.WorkMode = workMode;
+                    rf.Flags = stateStruct;
                     _deviceState = rf;
                 }
                 return true;
@@ -976,8 +978,6 @@ namespace MeterFramework.SellaLio
                 // unchanged unit costs one query per reconnect.
                 if (String.IsNullOrEmpty(_deviceInfo.Serial) || String.CompareOrdinal(_deviceInfo.Serial, serial) != 0)
                 {
-
-                    _deviceInfo.Serial = serial;
 
                     byte family;
                     byte hardwareVersion;
@@ -1007,6 +1007,7 @@ namespace MeterFramework.SellaLio
                         return false;
                     }
                     _deviceInfo.NominalPower = nominalPower;
+                    _deviceInfo.Serial = serial;
                 }
 
                 return true;
