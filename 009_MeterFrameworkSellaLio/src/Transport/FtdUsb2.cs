@@ -156,18 +156,19 @@ namespace MeterFramework.SellaLio.Transport
                 uint bytesReturned = 0;
 
                 // Busy-waits with no timeout until at least one byte is queued, then reads at most
-                // size bytes. The offset argument is not used, so data is always written from
-                // index 0.
+                // size bytes. Data is written into buffer starting at offset.
                 while (bytesReturned == 0)
                 {
                     _devices.GetRxBytesAvailable(ref bytesReturned);
                 }
 
-                FTDI.FT_STATUS status = _devices.Read(buffer, (uint)size, ref BytesToRead);
+                byte[] input = new byte[size];
+                FTDI.FT_STATUS status = _devices.Read(input, (uint)size, ref BytesToRead);
                 if (status != FTDI.FT_STATUS.FT_OK)
                 {
                     throw new IOException(string.Format("Ошибка передачи данных: {0}", status));
                 }
+                Array.Copy(input, 0, buffer, offset, (int)BytesToRead);
                 return (int)BytesToRead;
             }
         }
