@@ -136,13 +136,15 @@ namespace MeterFramework.SellaLio.Transport
                 }
 
                 UInt32 n = 0;
-                 // Unlike the USB 2 transport this read does not wait for queued data first, and
-                 // offset is likewise ignored.
-                 FtdiD3xxNet.FTDI.FT_STATUS status = _devices.Read(buffer, (UInt32) size, ref n);
+                 // Unlike the USB 2 transport this read does not wait for queued data first; the
+                 // data is placed at offset.
+                 byte[] data = new byte[size];
+                 FtdiD3xxNet.FTDI.FT_STATUS status = _devices.Read(data, (UInt32) size, ref n);
                 if (status != FtdiD3xxNet.FTDI.FT_STATUS.FT_OK)
                 {
                     throw new IOException(string.Format("Ошибка передачи данных: {0}", status));
                 }
+                Array.Copy(data, 0, buffer, offset, (int)n);
                 return (int)n;
             }
         }
@@ -162,7 +164,8 @@ namespace MeterFramework.SellaLio.Transport
                 {
                     throw new IOException(string.Format("Ошибка передачи данных: {0}", status));
                 }
-                // Returns the full buffer regardless of how many bytes n reports were read.
+                // Returns only the bytes n reports were read.
+                Array.Resize(ref inputOutputBuffer, (int)n);
                 return inputOutputBuffer;
             }
         }
