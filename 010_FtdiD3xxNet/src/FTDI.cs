@@ -113,7 +113,7 @@ namespace FtdiD3xxNet
 
 
         [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-        private delegate FT_STATUS tFT_SetPipeTimeout(IntPtr ftHandle, byte ucPipeId, long timeMs);
+        private delegate FT_STATUS tFT_SetPipeTimeout(IntPtr ftHandle, byte ucPipeId, uint timeMs);
 
         [UnmanagedFunctionPointer(CallingConvention.StdCall)]
         private delegate FT_STATUS tFT_ReadPipe(
@@ -411,8 +411,7 @@ namespace FtdiD3xxNet
                             IntPtr.Zero);
 
                         // FT_OK and FT_IO_PENDING are returned unchanged. Any other status aborts
-                        // pipe 0x02, and the abort's result replaces the write error, so FT_OK
-                        // here can mean that the abort succeeded.
+                        // pipe 0x02, and the write error is returned.
                         switch (status)
                         {
                             case FT_STATUS.FT_OK:
@@ -424,7 +423,7 @@ namespace FtdiD3xxNet
                                     var FT_AbortPipe = (tFT_AbortPipe)Marshal.GetDelegateForFunctionPointer(
                                         pFT_FT_AbortPipe, typeof(tFT_AbortPipe));
 
-                                    status = FT_AbortPipe (ftHandle, 0x02);
+                                    FT_AbortPipe (ftHandle, 0x02);
 
                                      break;
 
@@ -473,7 +472,7 @@ namespace FtdiD3xxNet
                         IntPtr.Zero);
 
                     // Same handling as Write: a failed read aborts pipe 0x82 and returns the
-                    // abort's status instead of the read error.
+                    // read error.
                     switch (status)
                     {
                         case FT_STATUS.FT_OK:
@@ -485,7 +484,7 @@ namespace FtdiD3xxNet
                                 var FT_AbortPipe = (tFT_AbortPipe)Marshal.GetDelegateForFunctionPointer(
                                     pFT_FT_AbortPipe, typeof(tFT_AbortPipe));
 
-                                status = FT_AbortPipe(ftHandle, 0x82);
+                                FT_AbortPipe(ftHandle, 0x82);
                                 break;
                             } 
                     }
