@@ -90,7 +90,7 @@ namespace Meter
 
                 try
                 {
-                    using (var fStream = File.Open(dlg.FileName, FileMode.Open))
+                    using (var fStream = File.Open(dlg.FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
                         var header = BaseHeader.Get(fStream);
 
