@@ -45,7 +45,7 @@ namespace Altalia.Generator.Configuration
                 }
                 catch (Exception e)
                 {
-                    ApplicationLog.Warning($"Bundle: unpacking object failed: ({typeof(T).Name}){ret.GetType()}", e);
+                    ApplicationLog.Warning($"Bundle: unpacking object failed: ({typeof(T).Name}){ret?.GetType()}", e);
                 }
             }
             return defaultValue;
