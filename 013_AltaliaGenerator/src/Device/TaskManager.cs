@@ -69,13 +69,15 @@ namespace Altalia.Generator.Device
 					}
 					// Moves update and graph-update tasks toward the end so other commands run
 					// first.
-					for(int i = 0; i < tasks.Count-1; i++)
+					for(int i = 0, n = tasks.Count-1; i < n; i++)
 					{
 						if(tasks[i].Type == CommandType.UpdCommand || tasks[i].Type == CommandType.GraphUpdCommand)
 						{
 							ViewChangeTask t = tasks[i];
 							tasks.RemoveAt(i);
 							tasks.Add(t);
+							i--;
+							n--;
 						}
 					}
 					_task.Clear();
