@@ -136,17 +136,37 @@ namespace Altalia.Generator.Views
         }
 
         /// <summary>
-        /// When the channel is disabled, the frame stops listening and clears both traces. Nothing
-        /// re-subscribes if the channel is enabled again.
+        /// When the channel is disabled, the frame stops listening and clears both traces. When it
+        /// is enabled again, the frame listens again and refreshes.
         /// </summary>
         private void ChannelOnEnabledChanged(object sender, EventArgs eventArgs)
         {
             if (!Channel.Enabled)
             {
                 UnsubscribeFromEvents();
+                Channel.EnabledChanged += ChannelOnEnabledChanged;
                 _fixedSignal1.Ys = null;
                 _fixedSignal2.Ys = null;
             }
+            else
+            {
+                UnsubscribeFromEvents();
+                Channel.EnabledChanged += ChannelOnEnabledChanged;
+                Channel.StatusChanged += ChannelOnStatusChanged;
+                Channel.SignalChanged += ChannelOnSignalChanged;
+                Channel.Calibration.CalibrationChanged += ChannelOnSignalChanged;
+                UpdateStatus();
+                UpdateSignal();
+            }
+        }
+
+        /// <summary>
+        /// Called when the frame is closed: it stops listening to the channel for good.
+        /// </summary>
+        public void Release()
+        {
+            UnsubscribeFromEvents();
+            Channel.VoltageChange -= ChannelVoltageChange;
         }
 
         private void UnsubscribeFromEvents()

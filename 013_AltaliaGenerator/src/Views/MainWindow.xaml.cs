@@ -183,6 +183,7 @@ namespace Altalia.Generator.Views {
                 } else {
                     var frame = _frames.FirstOrDefault(fr => fr.Channel == channel);
                     if (frame != null) {
+                        frame.Release();
                         _frames.Remove(frame);
                     }
                 }
@@ -194,6 +195,7 @@ namespace Altalia.Generator.Views {
             // Disabled before removal so a later UpdateDocumentsList does not create the frame
             // again.
             frame.Channel.Enabled = false;
+            frame.Release();
             _frames.Remove(frame);
             UpdateActiveFrame();
         }
