@@ -105,7 +105,7 @@ namespace Altalia.Generator.Views {
         }
 
         private void UpdateData() {
-            // Tau mode writes no result here; the previous texts stay on screen.
+            // Tau mode writes no result here; the previous texts are cleared.
             if (_mode != FreqCounterMode.Tau) {
                 double period, periodError, periodRms;
                 _freqCounter.GetMeasuredPulsePeriod(out period, out periodError, out periodRms);
@@ -119,6 +119,9 @@ namespace Altalia.Generator.Views {
                     ResultUnits.Text = Properties.Resources.FreqCounterFrame_S;
                     ResultValue.Text = period.ToString("F3");
                 }
+            } else {
+                ResultUnits.Text = null;
+                ResultValue.Text = null;
             }
 
             // The counter is restarted on every update, so a stop from a mode change resumes at
