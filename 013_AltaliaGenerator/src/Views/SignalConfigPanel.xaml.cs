@@ -147,6 +147,8 @@ namespace Altalia.Generator.Views
         /// </summary>
         public void LoadSettings(Bundle bundle)
         {
+            if (_panels == null || !_panels.Any())
+                return;
             foreach (var panel in _panels)
             {
                 panel.Value.LoadSettings(bundle.GetBundle(panel.Value.GetType().ToString()));
@@ -241,8 +243,11 @@ namespace Altalia.Generator.Views
             this.ValueUpDownPeriod.Minimum = 1/this.ValueUpDownFrequency.Maximum;
             this.ValueUpDownPeriod.Maximum = 1/this.ValueUpDownFrequency.Minimum;
             this.ValueUpDownPeriod.Value = 1 / this.ValueUpDownFrequency.Value;
-            this.ValueUpDownPeriod.ValueChanged += ValueUpDownPeriod_OnValueChanged;
-            this.ValueUpDownFrequency.ValueChanged += ValueUpDownFrequency_OnValueChanged;
+            if (_channel.ChannlInfo.IsFrequencySupport)
+            {
+                this.ValueUpDownPeriod.ValueChanged += ValueUpDownPeriod_OnValueChanged;
+                this.ValueUpDownFrequency.ValueChanged += ValueUpDownFrequency_OnValueChanged;
+            }
 
             var cal = _channel.Calibration.CalibrationData;
             this.ValueUpDownOffset.ValueChanged -= ValueUpDownOffset_OnValueChanged;
@@ -250,7 +255,8 @@ namespace Altalia.Generator.Views
             this.ValueUpDownOffset.Minimum = Math.Max(cal.minV, _channel.ChannlInfo.MinOffset);
             this.ValueUpDownOffset.Maximum = Math.Min(cal.maxV, _channel.ChannlInfo.MaxOffset);
             this.ValueUpDownOffset.Value = _channel.Offset;
-            this.ValueUpDownOffset.ValueChanged += ValueUpDownOffset_OnValueChanged;
+            if (_channel.ChannlInfo.IsOffsetSupport)
+                this.ValueUpDownOffset.ValueChanged += ValueUpDownOffset_OnValueChanged;
 
             this.ValueUpDownPeakToPeak.ValueChanged -= ValueUpDownPeakToPeak_OnValueChanged;
             // The peak-to-peak range is the amplitude span scaled by the gain limits. Example: a
@@ -258,7 +264,8 @@ namespace Altalia.Generator.Views
             this.ValueUpDownPeakToPeak.Maximum = _channel.ChannlInfo.MaxGain * (_channel.ChannlInfo.MaxAmplitude - _channel.ChannlInfo.MinAmplitude);
             this.ValueUpDownPeakToPeak.Minimum = _channel.ChannlInfo.MinGain * (_channel.ChannlInfo.MaxAmplitude - _channel.ChannlInfo.MinAmplitude);
             this.ValueUpDownPeakToPeak.Value = _channel.Amplitude;
-            this.ValueUpDownPeakToPeak.ValueChanged += ValueUpDownPeakToPeak_OnValueChanged;
+            if (_channel.ChannlInfo.IsAmplitudeSupport)
+                this.ValueUpDownPeakToPeak.ValueChanged += ValueUpDownPeakToPeak_OnValueChanged;
         }
 
         void UpdateMaxMin()
