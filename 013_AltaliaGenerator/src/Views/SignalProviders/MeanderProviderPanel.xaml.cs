@@ -30,9 +30,9 @@ namespace Altalia.Generator.Views.SignalProviders
 
         public IWaveform GetSignalProvider()
         {
-            // Unlike the other panels this returns the live waveform, so later edits here reach
+            // Like the other panels this returns a copy, so later edits here do not reach
             // whoever holds it.
-            return _waveform;
+            return _waveform.Copy();
         }
 
         public UIElement GetControl()
