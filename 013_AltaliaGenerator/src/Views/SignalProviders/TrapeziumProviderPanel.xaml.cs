@@ -148,6 +148,7 @@ namespace Altalia.Generator.Views.SignalProviders
             RaiseBox.Value = trapezium.Trapezium.raise*100;
             LengthBox.Value = trapezium.Trapezium.length * 100;
             FallBox.Value = trapezium.Trapezium.fall * 100;
+            _waveform.SetTrapezParams(GetTrapezium());
             // The lock is released before the checkbox and phase are set so their handlers still
             // update the waveform and notify listeners.
             _controlsLocked = false;
@@ -156,6 +157,8 @@ namespace Altalia.Generator.Views.SignalProviders
             // Assigning the phase runs its handler, which wraps it into 0..360 and pushes it into
             // the waveform.
             PhaseBox.Value = trapezium.Phase;
+            // The shares were pushed under the lock without notice, so listeners are told here.
+            OnValueChanged(EventArgs.Empty);
         }
 
         private void LengthBox_OnValueChanged(object sender, EventArgs e)
