@@ -63,6 +63,7 @@ namespace Altalia.Generator.Views
                     DeviceInfoControl.Text = value.Name;
                     MainPanel.Visibility = Visibility.Visible;
                     _device.ConfigChanged += DeviceOnConfigChanged;
+                    Update();
                 }
             }
         }
