@@ -14,6 +14,7 @@ namespace Altalia.Generator.Views
 		private TriggerInfo _info;
 		private ObservableCollection<TriggerSourceItem> _sourceItems;
 		private TriggerOut _trigger;
+		private bool _updatingSource;
 
 		public TrigOutFrame()
 		{
@@ -88,7 +89,15 @@ namespace Altalia.Generator.Views
 				// created with channel 0.
 				if (item.Source == config.source && (config.source != TriggerSource.ChannelTriggerSource || config.channel == item.Channel))
 				{
-					SourceComboBox.SelectedItem = item;
+					_updatingSource = true;
+					try
+					{
+						SourceComboBox.SelectedItem = item;
+					}
+					finally
+					{
+						_updatingSource = false;
+					}
 					break;
 				}
 			}
@@ -132,6 +141,11 @@ namespace Altalia.Generator.Views
 			// generator and for channel outputs.
 			PeriodPanel.Visibility = selected.Source == TriggerSource.PulseGenTriggerSource ? Visibility.Visible : Visibility.Collapsed;
 			SlopeSelect.Visibility = selected.Source == TriggerSource.PulseGenTriggerSource || selected.Source == TriggerSource.ChannelTriggerSource ? Visibility.Collapsed : Visibility.Visible;
+
+			if (_updatingSource)
+			{
+				return;
+			}
 
 			// Read-modify-write keeps the fields that are not edited here; the same pattern is
 			// used by the other handlers.
