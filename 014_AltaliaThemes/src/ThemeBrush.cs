@@ -158,8 +158,9 @@ namespace Altalia.Themes
 			int ver=s.ReadInt32();
 			if (ver>=1)
 			{
-				// Reads into the existing Info object, so Info must be set before this method is
-				// called.
+				// Reads into the existing Info object; a plain descriptor is created when none is set.
+				if (Info==null)
+					Info=new BrushDescr(Color.Empty);
 				Info.DeserializeProperties(s);
 			}
 		}
