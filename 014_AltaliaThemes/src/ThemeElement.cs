@@ -109,8 +109,8 @@ namespace Altalia.Themes
         /// </summary>
         public virtual int GetSize()
         {
-            // [4].Version + String [ID] + [String + Name]
-            return Serializer.GetSize(ThemeElement.Version) + Serializer.GetSize(_id) + Serializer.GetSize(_name);
+            // [4].Version + String [ID] + [String + Name] + [Boolean legacy flag]
+            return Serializer.GetSize(ThemeElement.Version) + Serializer.GetSize(_id) + Serializer.GetSize(_name) + Serializer.GetSize(false);
         }
 
         /// <summary>
@@ -122,11 +122,12 @@ namespace Altalia.Themes
             // be written through a serializer meant for another object.
             if (!object.ReferenceEquals(s.ParentObject, this)) throw new ArgumentException("Serializer must be created from this object!", "s");
 
-            // The write order is version, ID, name, and DeserializeProperties must read in that
+            // The write order is version, ID, name, legacy flag, and DeserializeProperties must read in that
             // same order.
             s.Write(ThemeElement.Version);
             s.Write(_id);
             s.Write(_name);
+            s.Write(false);
         }
 
         /// <summary>
