@@ -157,7 +157,9 @@ namespace Altalia.Themes
 			int ver=s.ReadInt32();
 			if (ver>=1)
 			{
-				// Fills in the existing Info, so it must already be set when this runs.
+				// Fills in the existing Info, creating one from the default font when it is not set.
+				if (Info==null)
+					Info=_defaultFont.Clone();
 				Info.DeserializeProperties(s);
 			}
 		}
