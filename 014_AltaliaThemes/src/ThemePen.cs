@@ -172,7 +172,9 @@ namespace Altalia.Themes
 			int ver=s.ReadInt32();
 			if (ver>=1)
 			{
-				// Reads into the existing Info in place, so Info must be set before this runs.
+				// Reads into the existing Info in place; a plain solid descriptor is used when none is set.
+				if (Info==null)
+					Info=new PenDescr(Color.Black, 1f, System.Drawing.Drawing2D.DashStyle.Solid);
 				Info.DeserializeProperties(s);
 			}
 		}
