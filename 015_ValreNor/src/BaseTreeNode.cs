@@ -340,6 +340,11 @@ namespace ValreNor
                         if (add)
                             tree.Add(id, (BaseTreeNode)snode.Clone());
                     }
+                    else if (tnode.GetType() != snode.GetType())
+                    {
+                        tree.Remove(id);
+                        tree.Add(id, (BaseTreeNode)snode.Clone());
+                    }
                     else
                     {
                         Validate(snode, tnode, add, delete);
