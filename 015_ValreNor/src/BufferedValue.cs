@@ -45,7 +45,7 @@ namespace ValreNor
                 {
                 old = _protected;
                 _protected = Public;
-                return !old.Equals(Public);
+                return !object.Equals(old, Public);
                 }
             }
 
@@ -54,7 +54,7 @@ namespace ValreNor
             get
                 {
                 lock (_lock)
-                    return !_protected.Equals(Public);
+                    return !object.Equals(_protected, Public);
                 }
             } // Changed
         }
