@@ -99,7 +99,7 @@ namespace ValreNor
 
             uint crcSsrc = data.ToUInt32(6);
             data.FromUInt32(6, 0);
-            uint crc = CRC32.Standard.Compute(data);
+            uint crc = CRC32.Standard.Compute(new ByteBuffer(data, 0, length));
             data.FromUInt32(6, crcSsrc);
 
             if (crc != crcSsrc)
