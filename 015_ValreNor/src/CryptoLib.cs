@@ -20,7 +20,7 @@ namespace ValreNor
 				return string.Empty;
 
 			string result;
-			byte[] inputByteArray = Encoding.ASCII.GetBytes(msg);
+			byte[] inputByteArray = Encoding.UTF8.GetBytes(msg);
 			using(TripleDESCryptoServiceProvider tdes = new TripleDESCryptoServiceProvider())
 				{
 				using(MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider())
