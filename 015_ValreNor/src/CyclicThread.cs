@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Threading;
 
 namespace ValreNor
@@ -152,7 +153,8 @@ namespace ValreNor
                 while (run && !_Suspended.Protected)
                 {
                     // A non-null proc is called back to back with no wait in between, so it must
-                    // block or pace itself. Its exceptions are swallowed and the loop continues.
+                    // block or pace itself. Its exceptions are traced, then the loop waits WaitTimeOut
+                    // and continues.
                     if (proc == null)
                         lock (_Lock)
                             Monitor.Wait(_Lock, WaitTimeOut);
@@ -161,8 +163,12 @@ namespace ValreNor
                         {
                             proc();
                         }
-                        catch (Exception)
-                        { }
+                        catch (Exception ex)
+                        {
+                            Trace.TraceError(ex.ToString());
+                            lock (_Lock)
+                                Monitor.Wait(_Lock, WaitTimeOut);
+                        }
                     lock (_Lock)
                         run = _Run;
                     _Suspended.Synchronize();
