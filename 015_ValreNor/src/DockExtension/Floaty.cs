@@ -94,7 +94,7 @@ namespace ValreNor.DockExtension {
     /// </summary>
     public Int32 ZOrder {
       get {
-        if (IsFloating) {
+        if (IsFloating || DockingControl == null) {
           return -1;
         }
         return DockingControl.Control.Controls.GetChildIndex(Control);
@@ -277,6 +277,7 @@ namespace ValreNor.DockExtension {
       }
       if (Manager != null) {
         base.Show(Manager.MainForm);
+        Control.Show();
         return;
       } else {
         if (this.Owner == null && DockingControl != null) {
@@ -435,6 +436,7 @@ namespace ValreNor.DockExtension {
       dockingControl.Control.Controls.SetChildIndex(Control, index);
       Control.Visible = true;
       IsFloating = false;
+      DockingControl = dockingControl;
 
       // Raised only when docking through the overlay.
       if (Docking != null) {
