@@ -170,7 +170,7 @@ namespace ValreNor
                 return gStr;
             }
 
-            string delim = NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator; // culture dependent
+            string delim = NumberFormatInfo.CurrentInfo.NumberDecimalSeparator; // culture dependent
             if (gStr.Contains(delim))
             {
                 return gStr.PadRight(digits + 1, '0');
