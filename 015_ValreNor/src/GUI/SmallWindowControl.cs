@@ -125,6 +125,8 @@ namespace ValreNor.GUI
             this._TextBoxCaption.Size = new System.Drawing.Size(403, 16);
             this._TextBoxCaption.TabIndex = 2;
             this._TextBoxCaption.VerticalAlign = ValreNor.GUI.EnumVerticalAlignment.Middle;
+            this._TextBoxCaption.Leave += new System.EventHandler(this._TextBoxCaption_Leave);
+            this._TextBoxCaption.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this._TextBoxCaption_KeyPress);
             // 
             // _IconBox
             // 
@@ -457,6 +459,9 @@ namespace ValreNor.GUI
 
         private void EndCaptionEdit(bool apply)
         {
+            // Disabling the box below raises Leave, which must not end the edit a second time.
+            if (!_TextBoxCaption.Enabled)
+                return;
             _TextBoxCaption.Enabled = false;
             if (apply == false)
                 _TextBoxCaption.Text = _UndoText;
