@@ -224,7 +224,7 @@ namespace ValreNor
         {
             get
             {
-                if (DataCount == 0) return -1;
+                if (DataCount == 0 || !HistIsValid) return -1;
 
                 long dataCount = DataCount / 2;
                 int index1 = 0;
