@@ -408,7 +408,7 @@ namespace ValreNor.Math
         {
             get
             {
-                if (DataCount == 0)
+                if (DataCount == 0 || !HistIsValid)
                 {
                     return -1;
                 }
