@@ -177,7 +177,11 @@ namespace ValreNor.Network
             context.Response.Headers.Set("Pragma-directive", "no-cache");
             context.Response.Headers.Set("Cache-directive", "no-cache");
             context.Response.Headers.Set(HttpResponseHeader.Expires, "0");
-            image.Save(context.Response.OutputStream, ImageFormat.Png);
+            using (var buffer = new MemoryStream())
+            {
+                image.Save(buffer, ImageFormat.Png);
+                buffer.WriteTo(context.Response.OutputStream);
+            }
             return true;
         }
 
