@@ -179,7 +179,11 @@ namespace ValreNor
             context.Response.Headers.Set(HttpResponseHeader.Expires, "0");
 
             // The image is not disposed here; the delegate's caller keeps ownership.
-            image.Save(context.Response.OutputStream, ImageFormat.Png);
+            using (MemoryStream buffer = new MemoryStream())
+            {
+                image.Save(buffer, ImageFormat.Png);
+                buffer.WriteTo(context.Response.OutputStream);
+            }
             return true;
         }
 
