@@ -74,7 +74,7 @@ namespace ValreNor
 
                 for (int i = 0; i < iSampleCount; ++i)
                 {
-                    bw.Write((byte)((byte)(iAmplitude * System.Math.Sin(dArg)) + 128));
+                    bw.Write((byte)((int)(iAmplitude * System.Math.Sin(dArg)) + 128));
                     dArg += dArgStep;
                 }
             }
