@@ -215,7 +215,7 @@ namespace ValreNor
             if( String.IsNullOrEmpty( data ) )
                 throw new ArgumentNullException( "data" );
 
-            var items = data.Split( new string[] { "\r\n", "\n" }, StringSplitOptions.None );
+            var items = data.TrimEnd( '\r', '\n' ).Split( new string[] { "\r\n", "\n" }, StringSplitOptions.None );
             double[] result = new double[items.Length];
             for( int i = 0; i < result.Length; i++ )
                 result[i] = Convert.ToDouble( items[i].Trim(), System.Globalization.CultureInfo.InvariantCulture );
