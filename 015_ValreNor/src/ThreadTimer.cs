@@ -169,7 +169,7 @@ namespace ValreNor
         {
             // The first tick comes one full interval after start.
             Reset();
-            while (_mainProcRun)
+            while (_mainProcRun && _thread == Thread.CurrentThread)
             {
                 bool tickEvent = false;
                 DateTime now=DateTime.Now;
