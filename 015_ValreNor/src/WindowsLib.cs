@@ -275,8 +275,8 @@ namespace ValreNor
                 if (_TotalCpuUsage == null)
                     _TotalCpuUsage = new PerformanceCounter("Process", "% Processor Time", "Idle");
                 // CPU load is taken as 100 minus the idle process's share. On a multi-core machine
-                // that share can go above 100, so the result can be negative.
-                return 100.0 - _TotalCpuUsage.NextValue();
+                // that share is summed over all cores, so it is divided by the processor count.
+                return 100.0 - _TotalCpuUsage.NextValue() / Environment.ProcessorCount;
             }
         }
 
