@@ -68,7 +68,7 @@ namespace ValreNor.Xml
         public static XmlDocument LoadXmlFromFile(string strFileName, EnumFileCompression compression)
         {
             var xmlDoc = new XmlDocument();
-            using (FileStream fs = File.Open(strFileName, FileMode.Open))
+            using (FileStream fs = File.Open(strFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 if (compression == EnumFileCompression.Auto)
                 {
