@@ -53,9 +53,11 @@ public class DrawBufferGdiPlus : DrawBufferGraphicsBased {
 
 	public override DrawBuffer Clone() {
 		DrawBufferGdiPlus result = new DrawBufferGdiPlus(this.Size);
-		// Reads _bitmap directly, so this buffer must already have been drawn into; a null bitmap
-		// reaches DrawImage.
-		result.Graphics.DrawImage(_bitmap, new Rectangle(0, 0, this.Size.Width, this.Size.Height));
+		// Reads _bitmap directly; when it is null there is nothing to copy and the clone stays
+		// empty.
+		if(_bitmap != null) {
+			result.Graphics.DrawImage(_bitmap, new Rectangle(0, 0, this.Size.Width, this.Size.Height));
+		}
 		return result;
 	}
 
