@@ -649,8 +649,13 @@ namespace Altalia.GraphComponent.Editor
                 
                 List<string> headerContents = new List<string>();
                 
-                string[] HeaderValidateSplittedLine = lines[0].Split(" \t;".ToCharArray(), 
+                // A header that uses tab or ';' separators is split on those alone, so signal names
+                // containing spaces stay whole.
+                string headerSeparators = lines[0].IndexOfAny("\t;".ToCharArray()) >= 0 ? "\t;" : " \t;";
+                string[] HeaderValidateSplittedLine = lines[0].Split(headerSeparators.ToCharArray(), 
                                                                      StringSplitOptions.RemoveEmptyEntries);
+                for(int i=0; i<HeaderValidateSplittedLine.Length; i++)
+                    HeaderValidateSplittedLine[i] = HeaderValidateSplittedLine[i].Trim();
                 if(HeaderValidateSplittedLine.Length<2)
                     throw new Exception(TableViewerControl.localiz_OpenDlgErr_InvalidFileFormat.GetTranslation());
                 
