@@ -338,7 +338,7 @@ namespace Altalia.GraphComponent.Graph.Axes
 		internal void RemoveGraph(GraphWrapper graph)
 		{
 			if (_disposed) return;
-			int res = _graphs.BinarySearch(graph);
+			int res = _graphs.FindIndex(delegate(GraphWrapper g) { return ReferenceEquals(g, graph); });
 			if (res < 0)
 				return;
 			if (graph.Visible)
@@ -1373,16 +1373,18 @@ namespace Altalia.GraphComponent.Graph.Axes
 		{
 			double baseMul = 1.0;
 			text = text.Trim(" \t".ToCharArray());
+			int found = -1;
 			for (int i = 0; i < _prefix.Length; i++)
 				if (_prefix[i].Length > 0 &&
-					text.EndsWith(_prefix[i], StringComparison.Ordinal))
-				{
-					// The multiplier is taken from aj, not from _weight. For Kilo and larger the
-					// two are equal; for Unit and smaller prefixes aj is a tenth of the weight.
-					baseMul = aj[i];
-					text = text.Substring(0, text.Length - _prefix[i].Length);
-					break;
-				}
+					text.EndsWith(_prefix[i], StringComparison.Ordinal) &&
+					(found < 0 || _prefix[i].Length > _prefix[found].Length))
+					found = i;
+			if (found >= 0)
+			{
+				// The longest matching prefix wins, and the multiplier is taken from _weight.
+				baseMul = _weight[found];
+				text = text.Substring(0, text.Length - _prefix[found].Length);
+			}
 			text = text.Replace(',', '.');
 			if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
 			{
@@ -1536,7 +1538,7 @@ namespace Altalia.GraphComponent.Graph.Axes
 		/// </summary>
 		private static readonly int TypeID = "GraphComponent.Graph.Axes.Axis".GetHashCode();
 
-		protected Axis() { }
+		protected Axis() { _InitializeLocalizations(); }
 
 		public virtual int GetVersion()
 		{
