@@ -15,7 +15,9 @@ namespace Altalia.GraphComponent.Graph.Axes
 
 		public AxisAngle(AxisAngle template, bool cloneGraphs)
 			: base(template, cloneGraphs)
-		{}
+		{
+			_showRadians = template._showRadians;
+		}
 
 		public override object Clone(bool cloneGraphs)
 		{
