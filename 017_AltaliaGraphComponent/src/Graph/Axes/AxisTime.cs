@@ -536,7 +536,7 @@ public class AxisTime : Axis
             return false;
         // The last field must lie inside its unit's range, e.g. 75 s is rejected once minutes are
         // given.
-        if (timePart < 0 || timePart >= _unitMax[lastUnitIndex]) return false;
+        if (timePart < 0 || (sep.Length > 1 && timePart >= _unitMax[lastUnitIndex])) return false;
         timePart *= _mult[lastUnitIndex];
 
         sumSecs += timePart;
