@@ -1102,10 +1102,13 @@ namespace Altalia.GraphComponent.Graph.Axes.MeasTools
                 _cursors.RemoveAt(index);
                 _modified = true;
 
-                // If re-adding fails, the cursor has already been removed and is lost, and no
-                // update event is raised.
+                // If re-adding fails, the cursor is put back at its old place, and no update
+                // event is raised.
                 if (!_AddCursor(newValue))
+                {
+                    _cursors.Insert(index, curValue);
                     return false;
+                }
             }
 
             if (CursorsUpdated != null)
