@@ -389,6 +389,7 @@ namespace Altalia.GraphComponent.Graph.Axes.MeasTools
                 // The event is static, so without this unsubscription it would keep the disposed
                 // form reachable.
                 LocalizationMan.OnCultureChanged -= _UpdateResources;
+                _tool.CursorsUpdated -= _tool_CursorsUpdated;
 
                 if (components != null)
                 {
