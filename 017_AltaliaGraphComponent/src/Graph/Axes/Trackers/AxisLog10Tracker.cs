@@ -65,8 +65,7 @@ namespace Altalia.GraphComponent.Graph.Axes.Trackers
 
         public override int GetSize()
         {
-            return base.GetSize() +
-                Serializer.GetSize(Version);
+            return base.GetSize();
         }
 
         public override void SerializeProperties(Serializer s)
