@@ -26,6 +26,7 @@ namespace Altalia.GraphComponent.Graph.Axes.Trackers
             : base(axis, template)
         {
             _trackRange = template._trackRange;
+            _loggerMode = template._loggerMode;
         }
 
         public override AxisTracker Clone(Axis axis)
@@ -180,7 +181,8 @@ namespace Altalia.GraphComponent.Graph.Axes.Trackers
 
         public override int GetSize()
         {
-            return Serializer.GetSize(Version) +
+            return base.GetSize() +
+                Serializer.GetSize(Version) +
                 Serializer.GetSize(_trackRange) +
                 Serializer.GetSize(_loggerMode);
         }
