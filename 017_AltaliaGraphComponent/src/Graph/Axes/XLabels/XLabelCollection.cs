@@ -15,7 +15,11 @@ public class XLabelCollection : ICollection<XLabel>, IXLabelSource, ICloneable
 
     public XLabelCollection(IEnumerable<XLabel> labels = null)
     {
-        if (labels != null) _items.AddRange(labels);
+        if (labels != null)
+        {
+            _items.AddRange(labels);
+            _items.Sort();
+        }
     }
 
     RangeD IXLabelSource.GetXAxisLabelsRange()
