@@ -40,6 +40,8 @@ namespace Altalia.GraphComponent.Graph
             {
                 List<GraphWrapper> added;
                 List<GraphWrapper> removed;
+                GraphWrapper oldActive;
+                GraphWrapper newActive;
                 lock (this)
                 {
                     if (_disposed)
@@ -63,6 +65,7 @@ namespace Altalia.GraphComponent.Graph
                     // indexes stay valid. Items missing from the new value are disposed. Items
                     // kept are only detached, which clears Owner so the Add below accepts them
                     // again.
+                    oldActive = _activeItem;
                     removed = new List<GraphWrapper>(_items.Count);
                     {
                         int i = _items.Count;
@@ -75,6 +78,8 @@ namespace Altalia.GraphComponent.Graph
                             _RemoveAt(i, !contained);
                         }
                     }
+                    if (_activeItem != null && !value.Contains(_activeItem))
+                        _activeItem = null;
 
                     try
                     {
@@ -90,6 +95,7 @@ namespace Altalia.GraphComponent.Graph
                         _disableEvents = false;
                     }
                     UpdateIndexes();
+                    newActive = _activeItem;
                 }
 
                 // Events are raised outside the lock, so handlers may call back into the
@@ -100,6 +106,8 @@ namespace Altalia.GraphComponent.Graph
                 if (ItemAdded != null)
                     foreach (var item in added)
                         ItemAdded.Invoke(this, new GraphChangedEventArgs(item));
+                if (ActiveItemChanged != null && oldActive != newActive)
+                    ActiveItemChanged.Invoke(this, new ActiveGraphChangedEventArgs(oldActive, newActive));
             }
         }
 
