@@ -303,8 +303,8 @@ namespace Altalia.GraphComponent.Graph
                 SightPoint = useRange.Min;
                 return;
               }
-            } else
-              _UpdateSightPointData();
+            }
+            _UpdateSightPointData();
           }
         }
       }
@@ -1970,7 +1970,7 @@ namespace Altalia.GraphComponent.Graph
     {
       if (!Check.Valid(centerY))
         return;
-      double delta = centerY + _graphSize.Height / 2.0;
+      double delta = centerY - _graphSize.Height / 2.0;
       if (delta != 0) {
         foreach (Axis axis in _axes.VisibleItems) {
           axis.ScrollView(delta);
