@@ -318,9 +318,12 @@ namespace Altalia.GraphComponent.Graph.Plotter
 						double py = Math.Floor(xAxis.ValueToScreenSaturated(prevSample.Time));
 						if (py != wpx)
 						{
-							double wpy1 = px;
-							if (ClipLine(drawBounds, ref py, ref wpy1, ref wpx, ref wpy))
-								gg.DrawLine(pen, (float)py, (float)wpy1, (float)wpx, (float)wpy);
+							double wpy1 = px, hx = wpx, hy = px;
+							if (ClipLine(drawBounds, ref py, ref px, ref hx, ref hy))
+								gg.DrawLine(pen, (float)py, (float)px, (float)hx, (float)hy);
+							double vx = wpx;
+							if (ClipLine(drawBounds, ref vx, ref wpy1, ref wpx, ref wpy))
+								gg.DrawLine(pen, (float)vx, (float)wpy1, (float)wpx, (float)wpy);
 						}
 						else if (ClipLine(drawBounds, ref py, ref px, ref wpx, ref wpy))
 							gg.DrawLine(pen, (float)py, (float)px, (float)wpx, (float)wpy);
