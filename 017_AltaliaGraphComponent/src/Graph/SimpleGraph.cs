@@ -146,7 +146,8 @@ namespace Altalia.GraphComponent.Graph
 
 		public void Dispose()
 		{
-			_plotter?.Dispose();
+			if (_plotter != null && _plotter != global::Altalia.GraphComponent.Graph.Plotter.Plotter.Empty)
+				_plotter.Dispose();
 			_plotter = null;
 
 			ClearMarkers();
