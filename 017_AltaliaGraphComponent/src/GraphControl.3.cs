@@ -179,8 +179,14 @@ namespace Altalia.GraphComponent
                 if (gw.Visible)
                     visibleGraphsCount++;
                 gws.Add(gw);
-                // Every paired axis is added, one per graph, in the same order as the graphs.
-                gwAxes.Add(gw.Axis);
+                // Every paired axis with no owner is added once, in the same order as the graphs;
+                // an axis already in this control's collection is shared as is.
+                if (gw.Axis.Owner == null)
+                {
+                    if (!gwAxes.Contains(gw.Axis))
+                        gwAxes.Add(gw.Axis);
+                }
+                else if (gw.Axis.Owner != _impl.Axes) throw new InvalidOperationException("Can't add graph registered in other GraphControl");
             }
             _impl.Graphs.AddRange(gws);
 
