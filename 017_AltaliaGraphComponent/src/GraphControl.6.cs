@@ -120,8 +120,7 @@ public partial class GraphControl : UserControl {
             {
                 _allowUserManipulateFilters = value;
 
-                if (_toolStripButtonFilters.Visible)
-                    _toolStripButtonFilters.Visible = false;
+                _toolStripButtonFilters.Visible = value && _filters.Count > 0;
             }
         }
 
