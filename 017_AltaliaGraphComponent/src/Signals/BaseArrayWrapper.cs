@@ -142,11 +142,11 @@ namespace Altalia.GraphComponent.Signals
                 }
 
                 _dataRect.Left = _dataRect.Right = GetPointTime(0);
-                _dataRect.Top = _dataRect.Bottom = GetPointValue(0);
+                _dataRect.Top = _dataRect.Bottom = GetY(0);
 
                 for (int i = 1; i < PointsCnt; i++)
                 {
-                    _dataRect.Union(GetPointTime(i), GetPointValue(i));
+                    _dataRect.Union(GetPointTime(i), GetY(i));
                 }
             }
         }
@@ -331,12 +331,15 @@ namespace Altalia.GraphComponent.Signals
                 if (indexEnd >= PointsCnt)
                     indexEnd = PointsCnt - 1;
                 if (indexStart > indexEnd)
+                {
+                    Array.Resize(ref data, 0);
                     return true;
+                }
                 if (indexStart == indexEnd)
                 {
                     var time = GetPointTime(indexStart);
                     int sc = (int)Math.Floor(xAxis.ValueToScreenSaturated(time));
-                    samples.Add(new GraphSample(sc, new PointD(time, GetPointValue(indexStart))));
+                    samples.Add(new GraphSample(sc, new PointD(time, GetY((int)indexStart))));
                     Array.Resize(ref data, samples.Count);
                     samples.CopyTo(data, 0);
                     Transform.ListTransform(data);
@@ -350,7 +353,7 @@ namespace Altalia.GraphComponent.Signals
                 for (long index = indexStart; index <= indexEnd; ++index)
                 {
                     var time = GetPointTime(index);
-                    point = new PointD(time, GetPointValue(index));
+                    point = new PointD(time, GetY((int)index));
                     // Points that fall in the same pixel column are merged into one sample that
                     // keeps its min and max. Points off screen are added one by one, after
                     // flushing the pending sample.
