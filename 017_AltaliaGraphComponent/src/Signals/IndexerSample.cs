@@ -133,9 +133,9 @@ namespace Altalia.GraphComponent.Signals
         {
             if (count <= 0) return null;
             IndexerSample sample = new IndexerSample();
-            // Count starts at 1 rather than array[start].Count, so the first entry always counts
-            // as one point.
-            sample.Count = 1;
+            // Count starts at array[start].Count, so the first entry contributes all of its
+            // points.
+            sample.Count = array[start].Count;
             sample.MinValue = array[start].MinValue;
             sample.MaxValue = array[start].MaxValue;
             sample.MinIdx = array[start].MinIdx;
