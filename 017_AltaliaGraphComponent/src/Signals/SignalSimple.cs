@@ -166,8 +166,8 @@ namespace Altalia.GraphComponent.Signals
                     if (Check.Valid(_sensRect.Bottom) && Check.Valid(_sensRect.Top))
                     {
                         sensorRange = new RectD(
-                        Check.Valid(_sensRect.Left) ? _sensRect.Left : dataRange.Left,
-                        Check.Valid(_sensRect.Right) ? _sensRect.Right : dataRange.Right,
+                        Check.Valid(_sensRect.Left) ? _sensRect.Left : double.NaN,
+                        Check.Valid(_sensRect.Right) ? _sensRect.Right : double.NaN,
                         Check.Valid(_sensRect.Bottom) ? _sensRect.Bottom : dataRange.Bottom,
                         Check.Valid(_sensRect.Top) ? _sensRect.Top : dataRange.Top
                         );
