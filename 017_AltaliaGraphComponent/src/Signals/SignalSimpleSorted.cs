@@ -66,6 +66,9 @@ public class SignalSimpleSorted : SignalSimple, IDataSource, IDataSourceGraph, I
         if (unsorted) {
             data.Sort(DataSample.TimeCompare);
         }
+        if (data.Count == 0) {
+            return;
+        }
 
         lock (this) {
             if (_data.Count == 0) {
@@ -209,7 +212,7 @@ public class SignalSimpleSorted : SignalSimple, IDataSource, IDataSourceGraph, I
                 if (pos1 == 0) {
                     _dataRect.Left = newTime;
                 }
-                if (pos2 >= _data.Count - 1) {
+                if (pos1 == _data.Count - 1) {
                     _dataRect.Right = newTime;
                 }
                 _DataChanged();
