@@ -61,8 +61,8 @@ namespace Altalia.GraphComponent.Table
             _units = template._units;
             _description = template._description;
             // The format is cloned so the copy can be reformatted independently. A template with a
-            // null format throws here.
-            _format = template._format.Clone();
+            // null format gives a copy with a null format.
+            _format = template._format == null ? null : template._format.Clone();
             _group = template._group;
             _isPersistent = template._isPersistent;
             _supportJumpInfo = template._supportJumpInfo;
