@@ -118,7 +118,7 @@ namespace Altalia.GraphComponent.Table
 					return 0;
 			}
 
-			if (signals.Count == 0 || double.IsPositiveInfinity(minTime) || double.IsNegativeInfinity(maxTime))
+			if (signals.Count == 0 || minTime == double.MaxValue || maxTime == double.MinValue)
 				return 0;
 
 			// The row count is at most pointsTotal, and often fewer, since points with the same
