@@ -269,7 +269,7 @@ namespace Altalia.GraphComponent.Table
                 cell.style = CellStyle.Default;
                 line.cells.Add(cell);
             }
-            _data.Insert(iPosition, line);
+            _data.Insert(Math.Min(iPosition, _data.Count), line);
             _rowsCount++;
 
             // Rows after the inserted line shift down by one so their lineIndex stays in step with
