@@ -627,6 +627,7 @@ namespace Altalia.GraphComponent
             _columns.Clear();
             _visibleColumns.Clear();
             _timeColumnConfig = null;
+            _timeColumn = null;
 
             // Toggling removes the row-number column, clears the rest and then creates a fresh
             // row-number column at index 0 with its header text.
@@ -768,9 +769,8 @@ namespace Altalia.GraphComponent
 
         private readonly List<string> _sortKeys = new List<string>();
         /// <summary>
-        /// Returns the insert position for the key and, for a new key, inserts it into _sortKeys. A
-        /// duplicate key is placed after all its equal keys without being added again, so _sortKeys
-        /// no longer parallels _columns.
+        /// Returns the insert position for the key and inserts it into _sortKeys. A duplicate key
+        /// is placed after all its equal keys, so _sortKeys keeps paralleling _columns.
         /// </summary>
         private int GetColumnSortIndex(string sortKey)
         {
@@ -790,6 +790,7 @@ namespace Altalia.GraphComponent
                         break;
                     }
                 }
+                _sortKeys.Insert(index, sortKey);
             }
             return index;
         }
@@ -1010,7 +1011,7 @@ namespace Altalia.GraphComponent
             var curRow = GetCurrentRow();
             if (!_dataChanged && _dataValid)
             {
-                if (curRow < 0 || curRow >= _data.CachedLinesCnt)
+                if (_data == null || curRow < 0 || curRow >= _data.CachedLinesCnt)
                 {
                     selection.Time = double.MinValue;
                 }
@@ -1546,7 +1547,7 @@ namespace Altalia.GraphComponent
                     GetJumpInfoRect(info.ColumnIndex, out upJumpRegion, out downJumpRegion);
 
                     var column = GetColumnConfig(_grid.Columns[info.ColumnIndex]);
-                    if (column != null && column.SupportJumpInfo)
+                    if (column != null && column.SupportJumpInfo && _data != null)
                     {
                         int colIndex = ShowRowNumbers ? info.ColumnIndex - 1 : info.ColumnIndex;
 
@@ -1950,7 +1951,7 @@ namespace Altalia.GraphComponent
                 return;
             }
 
-            string time = _data.GetLineInfo(e.RowIndex).cells[_timeColumn.Index].text;
+            string time = _data.GetLineInfo(e.RowIndex).cells[ShowRowNumbers ? _timeColumn.Index - 1 : _timeColumn.Index].text;
 
             if (String.IsNullOrEmpty(time))
             {
@@ -2026,6 +2027,7 @@ namespace Altalia.GraphComponent
                         else
                         {
                             SetActiveRowByTime(time);
+                            if (UndoStack != null) { UndoStack.EndStep(); }
                             return;
                         }
                     }
