@@ -191,7 +191,7 @@ namespace Altalia.GraphComponent.ViewStates
         public static GraphControlViewState DeserializeFromFile(string file)
         {
             XmlSerializer deserializer = new XmlSerializer(typeof(GraphControlViewState));
-            using (FileStream fsin = new FileStream(file, FileMode.Open))
+            using (FileStream fsin = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 using (var reader = System.Xml.XmlReader.Create(fsin))
                 {
