@@ -208,13 +208,10 @@ namespace MeterFramework.Core
 					_NewPostProcData = true;
 					SendCoreMessage ( msg );
 					break;
-				// AddData clears _NewData and _NewPostProcData, so appended data leaves the
-				// post-processing result in place and PreparePostProcData continues from the
-				// current output position instead of restarting.
+				// AddData leaves a pending NewData or NewPostProcData in place; otherwise both are
+				// already clear, so PreparePostProcData continues from the current output position.
 				case EnumCoreMessage.AddData:
 					_DataReady = false;
-					_NewData = false;
-					_NewPostProcData = false;
 					SendCoreMessage ( msg );
 					break;
 				// A post-processing change only affects this block's own output signal, so it
@@ -404,7 +401,6 @@ namespace MeterFramework.Core
 					break;
 				case EnumCoreMessage.AddData:
 					_DataReady = false;
-					_NewData = false;
 					Scheme.Synchronizer.EnqueueTask ( this, EnumSynchTaskType.SingleFirst, GetTaskOperations () );
 					break;
 				default:
