@@ -21,6 +21,7 @@ namespace MeterFramework.SellaLio
 		public GuiOptoConTermometerChannel(GuiOptoConTermometer adc, int outputIndex, string name, string id) : base(adc, outputIndex, name, id)
 		{
 			_GuiDevice = adc;
+			AddGuiCommands();
 			CoreUnit.OnCoreUnitChanged += this.CoreUnit_OnSettingsChanged;
 		}
 
