@@ -126,7 +126,7 @@ namespace MeterFramework.SellaLio.ControlProtocols
             AddHeader(request, (byte)(number | 0x80), count);
             transport.Send(request.ToArray(), 0, request.Count);
 
-            // The transports differ in how much one Read returns (FtdUsb2 also ignores the offset), so the answer is
+            // The transports differ in how much one Read returns, so the answer is
             // gathered part by part until it is whole or a read brings nothing.
             byte[] answer = new byte[count * 2];
             int received = 0;

@@ -192,13 +192,13 @@ namespace MeterFramework.SellaLio.Transport
                     _devices.GetRxBytesAvailable(ref bytesReturned);
                 }
 
-                // Returns the whole size-byte array even if fewer bytes arrived; the unfilled tail
-                // stays zero.
+                // Returns only the bytes that arrived.
                 FTDI.FT_STATUS status = _devices.Read(input, (uint)size, ref bytesRead);
                 if (status != FTDI.FT_STATUS.FT_OK)
                 {
                     throw new IOException(string.Format("Ошибка передачи данных: {0}", status));
                 }
+                Array.Resize(ref input, (int)bytesRead);
                 return input;
             }
         }
