@@ -108,7 +108,7 @@ namespace ValreNor
 
                 for (int i = 0; i < iSampleCount; ++i)
                 {
-                    bw.Write((byte)((byte)(iAmplitude * SinSet(dArg, dFreq)) + 128));
+                    bw.Write((byte)((int)(iAmplitude * SinSet(dArg, dFreq)) + 128));
                     dArg += dArgStepCoef;
                 }
             }
