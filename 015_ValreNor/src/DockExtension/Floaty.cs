@@ -100,7 +100,7 @@ namespace ValreNor.DockExtension {
         return DockingControl.Control.Controls.GetChildIndex(Control);
       }
       set {
-        if (value >= 0) {
+        if (value >= 0 && DockingControl != null) {
           DockingControl.Control.Controls.SetChildIndex(Control, value);
         }
       }
