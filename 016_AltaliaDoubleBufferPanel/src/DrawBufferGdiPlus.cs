@@ -65,7 +65,9 @@ public class DrawBufferGdiPlus : DrawBufferGraphicsBased {
 		DrawBufferGdiPlus result = new DrawBufferGdiPlus(rect.Size);
 		// Copies source rect (x,y,w,h) to (0,0) of the new buffer. For example, rect (10,20,50,30)
 		// yields a 50x30 buffer.
-		result.Graphics.DrawImage(_bitmap, 0, 0, rect, GraphicsUnit.Pixel);
+		if(_bitmap != null) {
+			result.Graphics.DrawImage(_bitmap, 0, 0, rect, GraphicsUnit.Pixel);
+		}
 		return result;
 	}
 
