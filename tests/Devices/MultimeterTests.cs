@@ -48,6 +48,29 @@ namespace MeterFramework.Tests.Devices
 		}
 
 		/// <summary>
+		/// A current range changed after a frame reaches the B382 when the logger starts.
+		/// </summary>
+		[Fact]
+		public void B382LoggerTakesTheRangeChangedAfterAFrame()
+		{
+			using (var standIn = StandIn.Start("b382"))
+			{
+				var board = (AmBoard)standIn.Device;
+				var core = new CoreB382Meter(Scheme, TypeProtocol.TCP, TypeProtocol.FTDI);
+				core.NetworkSettings.Port = (uint)standIn.Tcp.Port;
+				WaitFor(() => core.IsReady);
+
+				core.ChRange(2).Value = 0.002;
+				Acquire(core, EnumWorkingMode.OneFrame, 1, 2);
+				Assert.Equal(0, board.Range(2));
+
+				core.ChRange(2).Value = 2.0;
+				Acquire(core, EnumWorkingMode.Continuous, 1, 2);
+				Assert.Equal(1, board.Range(2));
+			}
+		}
+
+		/// <summary>
 		/// The same driver takes a B385 on its USB adapter.
 		/// </summary>
 		[Fact]

@@ -1,4 +1,6 @@
 using Altalia.Common;
+using Altalia.Globalization;
+using Altalia.GraphComponent.Graph.Axes;
 using Xunit;
 
 namespace MeterFramework.Tests.Graph
@@ -23,6 +25,28 @@ namespace MeterFramework.Tests.Graph
 			Assert.Equal(3723.5, value);
 			Assert.False(interval.StringToValue("1:x", out value));
 			Assert.True(double.IsNaN(value));
+		}
+
+		[Fact]
+		public void AxisReadsValuesWithAUnitPrefix()
+		{
+			LocalizationMan.Init("en");
+			using (var axis = new Axis(true))
+			{
+				Assert.True(axis.TryParse("5m", out double value));
+				Assert.Equal(0.005, value, 15);
+
+				LocalizationMan.ChangeCurrentCulture("ru-RU");
+				try
+				{
+					Assert.True(axis.TryParse("5мк", out value));
+					Assert.Equal(5e-6, value, 15);
+				}
+				finally
+				{
+					LocalizationMan.ChangeCurrentCulture("en");
+				}
+			}
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Altalia.Common;
 using Altalia.GraphComponent.Signals;
 using Altalia.Signals;
@@ -36,6 +37,32 @@ namespace MeterFramework.Tests.Graph
 			Assert.Equal(0, column.ScreenPosX);
 			Assert.Equal(new[] { 0.04, -1 }, new[] { column.MinPoint.X, column.MinPoint.Y });
 			Assert.Equal(new[] { 0.00, 3 }, new[] { column.MaxPoint.X, column.MaxPoint.Y });
+		}
+
+		[Fact]
+		public void ArrayWrapperRangeAndGraphDataAreMultipliedOnce()
+		{
+			var source = new Array1DWrapper { Array = new float[] { 1, 2, 3 } };
+			source.Transform.Multiplier = 2;
+
+			source.GetDataRange(out RectD dataRange, out RectD sensorRange);
+			Assert.Equal(new double[] { 2, 6 }, new[] { dataRange.Bottom, dataRange.Top });
+
+			GraphSample[] data = null;
+			Assert.True(source.GetGraphData(new TenPixelsPerUnit(), ref data, null));
+			Assert.Equal(new double[] { 2, 4, 6 }, data.Select(sample => sample.MaxPoint.Y));
+		}
+
+		[Fact]
+		public void EmptySignalAndEmptyAdditionDoNotThrow()
+		{
+			var signal = new SignalSimpleSorted { SensorRange = new RectD(double.NaN, double.NaN, -1, 5) };
+			signal.GetDataRange(out RectD dataRange, out RectD sensorRange);
+			Assert.Equal(new double[] { -1, 5 }, new[] { sensorRange.Bottom, sensorRange.Top });
+
+			signal.AddSamples(new List<DataSample> { new DataSample(0, 1), new DataSample(1, 2) });
+			signal.AddSamples(new List<DataSample>());
+			Assert.Equal(2, signal.PointsCnt);
 		}
 
 		[Fact]

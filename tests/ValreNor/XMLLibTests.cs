@@ -29,5 +29,27 @@ namespace MeterFramework.Tests.Utilities
 				File.Delete(file);
 			}
 		}
+
+		[Fact]
+		public void DocumentOpenForReadingElsewhereLoads()
+		{
+			string file = Path.GetTempFileName();
+			try
+			{
+				var doc = XMLLib.CreateEmptyXml("Measurement");
+				doc.DocumentElement.AddXmlNode("Name", "Опыт 1");
+				doc.SaveXmlToFile(file, false);
+
+				using (File.OpenRead(file))
+				{
+					var loaded = XMLLib.LoadXmlFromFile(file);
+					Assert.Equal("Опыт 1", loaded.DocumentElement.GetXmlNode("Name").InnerText);
+				}
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
 	}
 }
