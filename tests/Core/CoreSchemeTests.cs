@@ -137,5 +137,105 @@ namespace MeterFramework.Tests.Core
 				Assert.Equal(EnumParameterType.Period, scheme.Units.OfType<CoreParameter>().Single().Type);
 			}
 		}
+
+		[Fact]
+		public void AddDataRightAfterNewDataStillRebuildsFromTheNewSamples()
+		{
+			using (var scheme = NewScheme("store"))
+			{
+				var sine = Sine(scheme);
+				double[] times = Rows(sine).Select(s => s.Time).ToArray();
+				sine.Outputs[0].PostProcOn = true;
+				var abs = MathOn(sine, f => new MF_1ArgMath(f, Math.Abs));
+				var max = ParameterOn(abs, EnumParameterType.MaxPeak);
+				Settle(scheme);
+
+				// A new run starts and its first samples are appended before anything is prepared;
+				// the views are held until both messages are in.
+				var gate = new ManualResetEventSlim();
+				scheme.Synchronizer.EnqueueTask(() => gate.Wait());
+				sine.SetData(times, times.Select(t => -1.5f).ToArray());
+				sine.ProcessCoreMessage(EnumCoreMessage.AddData);
+				abs.UpdateData();
+				gate.Set();
+				Settle(scheme);
+
+				Assert.All(Rows(abs), s => Assert.Equal(1.5f, s.Value));
+				Assert.Equal(1.5f, max.Value);
+			}
+		}
+
+		[Fact]
+		public void AThrowingTaskDoesNotStopTheSynchronizer()
+		{
+			using (var scheme = NewScheme("store"))
+			{
+				scheme.Synchronizer.EnqueueTask(() => throw new InvalidOperationException());
+				Settle(scheme);
+			}
+		}
+
+		[Fact]
+		public void SignKeepsNaNAndNinePointSmoothingKeepsAConstant()
+		{
+			using (var scheme = NewScheme("store"))
+			{
+				var times = Enumerable.Range(0, 20).Select(i => i * 0.001).ToArray();
+				var mixed = new CoreStaticSignal(scheme);
+				mixed.SetData(times.Take(4).ToArray(), new[] { 3f, float.NaN, -0.5f, 0f });
+				var level = new CoreStaticSignal(scheme);
+				level.SetData(times, times.Select(t => 2.5f).ToArray());
+
+				var sign = MathOn(mixed, f => new MF_Sign(f));
+				var smooth = MathOn(level, f => new MF_OMNK2Smoothing(f, MF_BaseMNK2Smoothing.EnumSize.S9));
+
+				Assert.Equal(new[] { 1f, float.NaN, -1f, 0f }, Rows(sign).Select(s => s.Value));
+				// The last 4 samples wait for the neighbours after them.
+				Assert.Equal(Enumerable.Repeat(2.5f, 16), Rows(smooth).Select(s => s.Value));
+			}
+		}
+
+		[Fact]
+		public void TwoButterworthFiltersKeepTheirOwnSettingsOnAppendedData()
+		{
+			using (var scheme = NewScheme("store"))
+			{
+				// Exactly uniform spacing, so the sample interval alone never tells the filters apart.
+				var samples = Enumerable.Range(0, 2048).Select(i => new DataSample(i / 1024.0, (float)Math.Sin(W * i / 1024.0))).ToList();
+				var source = new CoreStaticSignal(scheme);
+				source.SetData(samples.Take(1024).Select(s => s.Time).ToArray(), samples.Take(1024).Select(s => s.Value).ToArray());
+				Func<ICoreMathFunction, ICoreMathFunction> lowPass = f => new MF_ButterworthFilter(f) { Fcut1 = 1, Order = 3 };
+				var first = MathOn(source, lowPass);
+				MathOn(source, f => new MF_ButterworthFilter(f) { Fcut1 = 20, Order = 2 });
+
+				source.Outputs[0].Signal.Signal(0).AddSamples(samples.Skip(1024).ToList());
+				source.ProcessCoreMessage(EnumCoreMessage.AddData);
+				first.UpdateData();
+
+				Assert.Equal(Rows(MathOn(source, lowPass)).Select(s => s.Value), Rows(first).Select(s => s.Value));
+			}
+		}
+
+		[Fact]
+		public void AveragingStopsWhenTheSchemeTurnsContinuous()
+		{
+			using (var scheme = NewScheme("store"))
+			{
+				var sine = Sine(scheme);
+				var mean = ParameterOn(sine, EnumParameterType.Average);
+				Settle(scheme);
+				mean.AveragingCountInOscMode.Value = 2;
+				scheme.WorkingMode = EnumWorkingMode.Continuous;
+
+				double[] times = Rows(sine).Select(s => s.Time).ToArray();
+				foreach (float level in new[] { 1f, 3f })
+				{
+					sine.SetData(times, times.Select(t => level).ToArray());
+					Settle(scheme);
+				}
+
+				Assert.Equal(3, mean.Value, 3);
+			}
+		}
 	}
 }

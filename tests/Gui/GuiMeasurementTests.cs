@@ -124,6 +124,38 @@ namespace MeterFramework.Tests.Gui
 		}
 
 		[Fact]
+		public void ButterworthCutoffReadFromXmlRecomputesTheOutput()
+		{
+			using (var meas = new HostedMeasurement(_workSpace))
+			{
+				var device = (GuiVirtualDevice)meas.AddDevice<GuiVirtualDevice>();
+				new GuiCmdAddButterworthFilter(device).Execute();
+				new GuiCmdAddButterworthFilter(device).Execute();
+				var filters = meas.Mathematics.Childs.OfType<MeterFramework.Gui.Mathematics.GuiMathButterworthFilter>().ToArray();
+				filters[1].Fcut1 = "5";
+				meas.ShowSignalsOnNewGraphPanel(new GuiOutput[] { device, filters[0], filters[1] });
+				meas.Start();
+				WaitFor(() => filters.All(f => f.Signal.PointsCnt >= 500));
+				meas.Stop();
+				WaitFor(() => meas.State == EnumMeasurementState.Ready);
+
+				// The first filter, already computed with the default cutoff, loads the second's cutoff from a
+				// file without the output transform (whose loading alone would refresh the output).
+				var node = ValreNor.Xml.XMLLib.CreateEmptyXml().DocumentElement;
+				filters[0].WriteToXml(node);
+				node["Fcut1"].InnerText = "5";
+				node.RemoveChild(node["LinearTransform"]);
+				filters[0].ReadFromXml(node, null);
+				Func<GuiOutput, float[]> rows = o =>
+				{
+					Altalia.Signals.DataSample[] data = null;
+					return o.Signal.GetTableData(0, 500, ref data) ? data.Select(d => d.Value).ToArray() : null;
+				};
+				WaitFor(() => rows(filters[0]).SequenceEqual(rows(filters[1])));
+			}
+		}
+
+		[Fact]
 		public void ArchiveEntryOutsideTheWorkDirStopsTheOpenBeforeAnythingIsWritten()
 		{
 			string file = Path.Combine(_workSpace, "evil.m3m");

@@ -100,6 +100,12 @@ namespace Meter.Tests
 			});
 		}
 
+		/// <summary>Cancels the next file dialog (Mono's own).</summary>
+		public static void CancelFile()
+		{
+			WhenShown<Form>(f => f.GetType().Name == "DialogForm", f => f.Controls.OfType<Button>().Single(b => b.Text == "Cancel").PerformClick());
+		}
+
 		static void WhenShown<T>(Func<T, bool> match, Action<T> action) where T : Form
 		{
 			var timer = new System.Windows.Forms.Timer { Interval = 100 };

@@ -92,6 +92,28 @@ namespace Meter.Tests
 		}
 
 		[Fact]
+		public void CancelledSaveAsKeepsTheChangedMeasurement()
+		{
+			var form = MeterHost.StartNew();
+			MeterHost.AddVirtualDevice(form);
+			var meas = form.CurrentMeasurement.Instance;
+			Assert.True(meas.Changed);
+
+			// Yes to the save prompt, then Cancel in the file dialog: neither New nor closing goes on.
+			MeterHost.Answer(DialogResult.Yes);
+			MeterHost.CancelFile();
+			MeterHost.Click(form, "_MenuItemNewMeasurement");
+			Assert.Same(meas, form.CurrentMeasurement.Instance);
+
+			MeterHost.Answer(DialogResult.Yes);
+			MeterHost.CancelFile();
+			form.Close();
+			Assert.False(form.IsDisposed);
+			Assert.True(form.CurrentMeasurement.IsValid && meas.Changed);
+			MeterHost.Close(form);
+		}
+
+		[Fact]
 		public void FreezeCopiesTheSelectedSignalOntoTheSheet()
 		{
 			var form = MeterHost.StartNew();
