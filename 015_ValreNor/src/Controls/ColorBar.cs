@@ -7,7 +7,7 @@ using System.ComponentModel;
 using ValreNor;
 using ValreNor.Drawing;
 
-namespace WindowsFormsApplication2
+namespace ValreNor.Controls
 	{
 	public class ColorBar : System.Windows.Forms.UserControl
 		{		
