@@ -193,18 +193,18 @@ namespace Altalia.GraphComponent.Table
 			if (asyncAbort.Aborted)
 				return false;
 
-			// The names are swapped on purpose: helperBefore walks forward (direction 1) over the
-			// After arrays, and helperAfter walks backward over the Before arrays.
-			var helperBefore = new HolderRelationList(1, _noDataString);
-			var helperAfter = new HolderRelationList(-1, _noDataString);
+			// forwardHelper walks forward (direction 1) over the After arrays, and backwardHelper
+			// walks backward over the Before arrays.
+			var forwardHelper = new HolderRelationList(1, _noDataString);
+			var backwardHelper = new HolderRelationList(-1, _noDataString);
 
 			long signalItemCnt = 0;
 			for (var j = 0; j < columns.Count; j++)
 			{
 				if (helpers[j] == null)
 				{
-					helperBefore.AddTimeColumn(columns[j].Format);
-					helperAfter.AddTimeColumn(columns[j].Format);
+					forwardHelper.AddTimeColumn(columns[j].Format);
+					backwardHelper.AddTimeColumn(columns[j].Format);
 					continue;
 				}
 
@@ -272,14 +272,14 @@ namespace Altalia.GraphComponent.Table
 				if (!helpers[j].UpdateErrFlagArray(columns[j].SubDataSource))
 					return false;
 
-				helperBefore.AddColumn(helpers[j].After, helpers[j].AfterDataErrFlag, columns[j].Format,
+				forwardHelper.AddColumn(helpers[j].After, helpers[j].AfterDataErrFlag, columns[j].Format,
 					columns[j].InterpolationType == ColumnConfig.Interpolation.None);
-				helperAfter.AddColumn(helpers[j].Before, helpers[j].BeforeDataErrFlag, columns[j].Format,
+				backwardHelper.AddColumn(helpers[j].Before, helpers[j].BeforeDataErrFlag, columns[j].Format,
 					columns[j].InterpolationType == ColumnConfig.Interpolation.None);
 			}
 
-			helperAfter.FinalizeInit();
-			helperBefore.FinalizeInit();
+			backwardHelper.FinalizeInit();
+			forwardHelper.FinalizeInit();
 			var linesAfter = new List<TableScreenData.TextLine>(itemsAfter);
 			var linesBefore = new List<TableScreenData.TextLine>(itemsBefore);
 
@@ -290,7 +290,7 @@ namespace Altalia.GraphComponent.Table
 			// every row's index is its own first point.
 			for (var j2 = 0; j2 < itemsBefore; j2++)
 			{
-				if (!helperAfter.StoreNextPoint(totalCnt, out var li))
+				if (!backwardHelper.StoreNextPoint(totalCnt, out var li))
 				{
 					beforeOk = true;
 					break;
@@ -336,7 +336,7 @@ namespace Altalia.GraphComponent.Table
 			var afterOk = false;
 			for (var k = 0; k < itemsAfter; k++)
 			{
-				if (!helperBefore.StoreNextPoint(totalCnt2, out var lj))
+				if (!forwardHelper.StoreNextPoint(totalCnt2, out var lj))
 				{
 					afterOk = true;
 					break;
@@ -380,7 +380,7 @@ namespace Altalia.GraphComponent.Table
 
 				for (var m = itemsBefore; m < itemsBefore + count; m++)
 				{
-					if (!helperAfter.StoreNextPoint(totalCnt, out var lk))
+					if (!backwardHelper.StoreNextPoint(totalCnt, out var lk))
 					{
 						beforeOk = true;
 						break;
@@ -396,9 +396,9 @@ namespace Altalia.GraphComponent.Table
 			startTimeItemIndex = linesBefore.Count;
 			// Jump info is kept only for a side that did not reach the end of its data.
 			if (!beforeOk)
-				data.AddJumpInfo(helperAfter.StoreJumpInfo(), -1);
+				data.AddJumpInfo(backwardHelper.StoreJumpInfo(), -1);
 			if (!afterOk)
-				data.AddJumpInfo(helperBefore.StoreJumpInfo(), 1);
+				data.AddJumpInfo(forwardHelper.StoreJumpInfo(), 1);
 			linesBefore.Reverse();
 			linesBefore.AddRange(linesAfter);
 			data.AddData(linesBefore);
