@@ -214,13 +214,13 @@ namespace MeterFramework.SellaLio
                 size2 = countData - size + startBias;
             }
             var readForwardMemoryRegister = new RMemReadRegister(mem1, size); 
-            int dataSizeSend1 = _protocol.SendData(readForwardMemoryRegister, (int) size);
+            int dataSizeSend1 = _protocol.ReadData(readForwardMemoryRegister, (int) size);
 
             RMemReadRegister readReverseMemoryRegister = null;
             if (size2 != 0)
             {
                 readReverseMemoryRegister = new RMemReadRegister(mem2, size2);
-                dataSizeSend1 += _protocol.SendData(readReverseMemoryRegister, (int)size2);
+                dataSizeSend1 += _protocol.ReadData(readReverseMemoryRegister, (int)size2);
             }
 
             // The count is in bytes and the offset in 32-bit words, so the offset is multiplied by

@@ -716,13 +716,13 @@ namespace MeterFramework.SellaLio
             }
 
             var rmemRegister = new RMemReadRegister(setMem1, countData1);
-            int srtSendSize1 = _protocol.SendData(rmemRegister, (int)countData1);
+            int srtSendSize1 = _protocol.ReadData(rmemRegister, (int)countData1);
 
             RMemReadRegister rmemRegister1 = null;
             if (sendsize != 0)
             {
                 rmemRegister1 = new RMemReadRegister(setMem2, sendsize);
-                srtSendSize1 += _protocol.SendData(rmemRegister1, (int)sendsize);
+                srtSendSize1 += _protocol.ReadData(rmemRegister1, (int)sendsize);
             }
 
             // Byte count returned by the transport, minus the skipped leading words at 4 bytes
@@ -743,11 +743,11 @@ namespace MeterFramework.SellaLio
 
         public byte[] ReadLoggerData2(uint countData, bool isFirstMemory, uint offset, out int dataSizeSend)
         {
-            // The pointer write and the memory read are handed to SendData3 together.
+            // The pointer write and the memory read are handed to ReadDataFromPointer together.
             var writePointer = new WWritePointerRegister(isFirstMemory ? WWritePointerRegister.Mem12 : WWritePointerRegister.Mem34, offset);
             var memDataRegister = new RMemReadRegister(isFirstMemory ? RMemReadRegister.MemData.MemData12 : RMemReadRegister.MemData.MemData34, countData);
             byte[] data;
-            dataSizeSend = _protocol.SendData3(memDataRegister, (int)countData, writePointer, out data);
+            dataSizeSend = _protocol.ReadDataFromPointer(memDataRegister, (int)countData, writePointer, out data);
             return data;
         }
 

@@ -55,7 +55,7 @@ namespace MeterFramework.SellaLio.ControlProtocols
                     // little-endian. For example, index 0x0102 gives answer[1]=0x02 and
                     // answer[2]=0x01.
                     byte[] answer = _transport.CurrentTransport.Read(1472);
-                    if (answer.Length < 4 || answer[0] != 192 || (answer[1] | (answer[2] << 8)) != IndegPacket)
+                    if (answer.Length < 4 || answer[0] != 192 || (answer[1] | (answer[2] << 8)) != PacketIndex)
                     {
                         throw new IOException("Ошибка записи/чтения данных");
                     }
@@ -146,15 +146,15 @@ namespace MeterFramework.SellaLio.ControlProtocols
         /// Количество возвращается скорректированным в соответствии с накладными расходами протокола
         /// </summary>
         /// <param name="register"></param>
-        /// <param name="countToSend"></param>
+        /// <param name="countToRead"></param>
         /// <returns></returns>
-        public int SendData(Register<UInt32> register, int countToSend)
+        public int ReadData(Register<UInt32> register, int countToRead)
         {
             // Returns a byte count, not a word count. The non-FTD3XX path reads in chunks under
             // the transport locker.
             if (_transport.CurrentTypeProtocol != TypeProtocol.USB3)
             {
-                return ReciveData(register, countToSend);
+                return ReciveData(register, countToRead);
             }
             else
             {
@@ -171,12 +171,12 @@ namespace MeterFramework.SellaLio.ControlProtocols
         }
         #endregion
         /// <summary>
-        /// Same as SendData, but the data goes into a new countToSend*4 byte buffer. Returns the
+        /// Same as ReadData, but the data goes into a new countToRead*4 byte buffer. Returns the
         /// number of bytes actually filled.
         /// </summary>
-        public int SendData2(Register<UInt32> register, int countToSend, out byte[] buffer)
+        public int ReadDataToBuffer(Register<UInt32> register, int countToRead, out byte[] buffer)
         {
-            buffer = new byte[countToSend * 4];
+            buffer = new byte[countToRead * 4];
             if (_transport.CurrentTypeProtocol != TypeProtocol.USB3)
             {
                 int pos = 0;
@@ -186,13 +186,13 @@ namespace MeterFramework.SellaLio.ControlProtocols
                 {
 
                     int now = 0;
-                    while (now != countToSend)
+                    while (now != countToRead)
                     {
-                        int curentSize = countToSend - now;
+                        int curentSize = countToRead - now;
                         // The UDP read header carries only a 16-bit word count, so each chunk is
                         // capped at 54000 words. For example, 120000 words becomes 54000 + 54000 +
                         // 12000.
-                        if (countToSend - now > 54000)
+                        if (countToRead - now > 54000)
                             curentSize = 54000;
 
                         byte[] tmp;
@@ -200,13 +200,13 @@ namespace MeterFramework.SellaLio.ControlProtocols
                         Buffer.BlockCopy(tmp, 0, buffer, pos, tmpRead);
 
                         // now advances by the requested size, even when fewer bytes came back. The
-                        // loop therefore makes exactly ceil(countToSend/54000) requests, and any
+                        // loop therefore makes exactly ceil(countToRead/54000) requests, and any
                         // shortfall shows only in the returned byte count.
                         now += curentSize;
 
                         pos += tmpRead;
 
-                        if (now >= countToSend)
+                        if (now >= countToRead)
                             break;
                     }
 
@@ -226,7 +226,7 @@ namespace MeterFramework.SellaLio.ControlProtocols
             }
         }
 
-        private int ReciveData(Register<UInt32> register, int countToSend)
+        private int ReciveData(Register<UInt32> register, int countToRead)
         {
             int pos = 0;
 
@@ -235,10 +235,10 @@ namespace MeterFramework.SellaLio.ControlProtocols
             {
 
                 int now = 0;
-                while (now != countToSend)
+                while (now != countToRead)
                 {
-                    int curentSize = countToSend - now;
-                    if (countToSend - now > 54000)
+                    int curentSize = countToRead - now;
+                    if (countToRead - now > 54000)
                         curentSize = 54000;
 
                     byte[] tmp;
@@ -249,7 +249,7 @@ namespace MeterFramework.SellaLio.ControlProtocols
 
                     pos += tmpRead;
 
-                    if (now >= countToSend)
+                    if (now >= countToRead)
                         break;
                 }
 
@@ -263,10 +263,10 @@ namespace MeterFramework.SellaLio.ControlProtocols
         /// Sends one indexed read request and gathers the datagrams that answer it. It gives up
         /// after four read exceptions in total, not four in a row, and returns the bytes collected.
         /// </summary>
-        private int recivedSome(byte regNumber, int countToSend, out byte[] answer)
+        private int recivedSome(byte regNumber, int countToRead, out byte[] answer)
         {
-            AddHeaderRead2(regNumber, countToSend);
-            long recived = countToSend * 4;
+            AddHeaderRead2(regNumber, countToRead);
+            long recived = countToRead * 4;
             int pos = 0;
             answer = new byte[recived];
             SendRequest();
@@ -300,12 +300,12 @@ namespace MeterFramework.SellaLio.ControlProtocols
             return pos;
         }
         /// <summary>
-        /// Writes the pointer register first, then reads in chunks. Unlike SendData2, it stops
+        /// Writes the pointer register first, then reads in chunks. Unlike ReadDataToBuffer, it stops
         /// early as soon as a chunk comes back short.
         /// </summary>
-        public int SendData3(Register<UInt32> register, int countToSend, Register<UInt32> pointer, out byte[] buffer)
+        public int ReadDataFromPointer(Register<UInt32> register, int countToRead, Register<UInt32> pointer, out byte[] buffer)
         {
-            buffer = new byte[countToSend * 4];
+            buffer = new byte[countToRead * 4];
             if (_transport.CurrentTypeProtocol != TypeProtocol.USB3)
             {
                 int pos = 0;
@@ -317,9 +317,9 @@ namespace MeterFramework.SellaLio.ControlProtocols
                     SendAndPrepare(pointer);
 
                     int now = 0;
-                    while (now != countToSend)
+                    while (now != countToRead)
                     {
-                        int curentSize = countToSend - now;
+                        int curentSize = countToRead - now;
                         if (curentSize > 54000)
                             curentSize = 54000;
                         AddHeaderRead2(register.Number, curentSize);
@@ -334,7 +334,7 @@ namespace MeterFramework.SellaLio.ControlProtocols
                         if (curentSize != tmpRead >> 2)
                             break;
 
-                        if (now >= countToSend)
+                        if (now >= countToRead)
                             break;
                     }
 
@@ -360,9 +360,9 @@ namespace MeterFramework.SellaLio.ControlProtocols
         /// number, expected to run 0, 1, 2 and so on. After a gap, later payloads are counted but
         /// not copied, so the result holds only the in-order prefix.
         /// </summary>
-        private int recivedSome2(int countToSend, out byte[] answer)
+        private int recivedSome2(int countToRead, out byte[] answer)
         {
-            long recived = countToSend * 4;
+            long recived = countToRead * 4;
             int pos = 0;
             answer = new byte[recived];
             int counter = 0;
@@ -381,7 +381,7 @@ namespace MeterFramework.SellaLio.ControlProtocols
                 {
                     return pos;
                 }
-                if (tmp >= 8 && _answer[0] == 192 && _answer[1] == (byte)IndegPacket && _answer[2] == (byte)(IndegPacket >> 8))
+                if (tmp >= 8 && _answer[0] == 192 && _answer[1] == (byte)PacketIndex && _answer[2] == (byte)(PacketIndex >> 8))
                 {
                     if (counter != _answer[3])
                         few = true;
@@ -502,9 +502,9 @@ namespace MeterFramework.SellaLio.ControlProtocols
         {
             // The index runs from 1 to 65519 and then wraps to 1, so 0 is never sent. Because the
             // counter starts at 1, the first request carries index 2.
-            IndegPacket++;
-            if (IndegPacket >= 65520) //не более 16 бит в заголовке под индекс
-                IndegPacket = 1;
+            PacketIndex++;
+            if (PacketIndex >= 65520) //не более 16 бит в заголовке под индекс
+                PacketIndex = 1;
         }
         /// <summary>
         /// Заголовок для пакета записи с индексом пакета
@@ -520,8 +520,8 @@ namespace MeterFramework.SellaLio.ControlProtocols
             // Only this leading 0xC0 is left unescaped. Every later byte goes through
             // PrepareRequest2, so 0xC0 appears only at the start of a packet.
             _WriteBuffer[_WritePos++] = 0xc0; //запись 0xC0 -запрос, 0xC1 - приём
-            PrepareRequest2((byte)IndegPacket);//Идентификатор пакета младший
-            PrepareRequest2((byte)(IndegPacket >> 8));//Идентификатор пакета старший
+            PrepareRequest2((byte)PacketIndex);//Идентификатор пакета младший
+            PrepareRequest2((byte)(PacketIndex >> 8));//Идентификатор пакета старший
             PrepareRequest2(reqNumber);//номер запроса
         }
 
@@ -535,8 +535,8 @@ namespace MeterFramework.SellaLio.ControlProtocols
             IncrementPackage();
 
             _WriteBuffer[_WritePos++] = 0xc0; //запись 0xC0 -запрос, 0xC1 - приём
-            PrepareRequest2((byte)IndegPacket);//Идентификатор пакета младший
-            PrepareRequest2((byte)(IndegPacket >> 8));//Идентификатор пакета старший
+            PrepareRequest2((byte)PacketIndex);//Идентификатор пакета младший
+            PrepareRequest2((byte)(PacketIndex >> 8));//Идентификатор пакета старший
             PrepareRequest2((byte)(0x80 | reqNumber));//номер запроса с взводом старшего бита - чтение
             // Only 16 bits of the count are sent, which is why callers keep chunks at 54000 words
             // or fewer.
@@ -587,7 +587,7 @@ namespace MeterFramework.SellaLio.ControlProtocols
         /// <summary>
         /// Each instance keeps its own packet index.
         /// </summary>
-        UInt32 IndegPacket = 0x0001;
+        UInt32 PacketIndex = 0x0001;
 
         #endregion
     }
