@@ -12,27 +12,27 @@ namespace Altalia.Generator.Device
 	/// </summary>
 	public class TaskManager
 	{		
-		private Queue<ViewChangeTask> _task;
-		private bool _isNull;
+		private Queue<ViewChangeTask> _queue;
+		private bool _workerIdle;
 		
 		public TaskManager()
 		{
-			_task = new Queue<ViewChangeTask>();
-			_isNull = true;
+			_queue = new Queue<ViewChangeTask>();
+			_workerIdle = true;
 		}
 		
 		public void AddTask(ViewChangeTask task)
 		{
-			lock(_task)
+			lock(_queue)
 			{								
 				Console.WriteLine($"Add: {task.Type}");
-				_task.Enqueue(task);
+				_queue.Enqueue(task);
 			}
 			// Only the first task after the queue drains starts a worker; later tasks join the
 			// running loop.
-			if(_isNull)
+			if(_workerIdle)
 			{
-				_isNull = false;
+				_workerIdle = false;
 				ThreadPool.QueueUserWorkItem(Work);
 			}
 		}
@@ -41,18 +41,18 @@ namespace Altalia.Generator.Device
 			while(true)
 			{
 				bool isNotNull = false;
-				lock(_task)
+				lock(_queue)
 				{
-					isNotNull = _task != null;
+					isNotNull = _queue != null;
 				}
 				if(!isNotNull)
 					break;
 					
 				ViewChangeTask viewTask = null;
 				
-				lock(_task)
+				lock(_queue)
 				{
-					List<ViewChangeTask> tasks = _task.ToArray().ToList();
+					List<ViewChangeTask> tasks = _queue.ToArray().ToList();
 					// When a type appears again later in the queue, the earlier entry is dropped,
 					// keeping the last one.
 					for(int i = 0; i < tasks.Count; i++)
@@ -80,10 +80,10 @@ namespace Altalia.Generator.Device
 							n--;
 						}
 					}
-					_task.Clear();
+					_queue.Clear();
 					foreach(ViewChangeTask t in tasks)
-						_task.Enqueue(t);
-					viewTask = _task.Dequeue();
+						_queue.Enqueue(t);
+					viewTask = _queue.Dequeue();
 				}
 				
 				if(viewTask!= null)
@@ -104,14 +104,14 @@ namespace Altalia.Generator.Device
 				
 				// The idle flag is set under the lock so that a task added just now is not
 				// stranded.
-				lock(_task)
+				lock(_queue)
 				{
-					_isNull = _task.Count == 0;
-					if(_isNull)
+					_workerIdle = _queue.Count == 0;
+					if(_workerIdle)
 						return;
 				}
 			}			
-			_isNull = true;
+			_workerIdle = true;
 		}
 	}
 }
