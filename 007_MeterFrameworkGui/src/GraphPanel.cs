@@ -97,7 +97,7 @@ namespace MeterFramework.Gui
             // Only replaces a marker the control already created; a null marker stays null, so
             // markers suppressed upstream stay suppressed.
             if (newMarker != null)
-                newMarker = new MyMarker(
+                newMarker = new LeaderLineMarker(
                     markerPosInfo.Position,
                     markerPosInfo.Text,
                     markerPosInfo.Anchor,
@@ -175,7 +175,7 @@ namespace MeterFramework.Gui
                 return;
             // Marker text override only applies in the Velrelor view; the plotter is rebuilt on
             // every call, so earlier plotter settings are not carried over.
-            wraper.Plotter = new MyPlotter(input.Signal, input.Output.Color) { OverrideMarkers = (GuiView.View == EnumGuiView.Velrelor) };
+            wraper.Plotter = new ValueMarkerPlotter(input.Signal, input.Output.Color) { OverrideMarkers = (GuiView.View == EnumGuiView.Velrelor) };
 
             UpdateData();
         }
@@ -649,7 +649,7 @@ namespace MeterFramework.Gui
             if (xnodeAnchor == null)
                 return null;
 
-            return new MyMarker(
+            return new LeaderLineMarker(
                 ValreNor.Xml.XMLLib.NodeToDouble(xnodeX), ValreNor.Xml.XMLLib.NodeToDouble(xnodeY),
                 ValreNor.Xml.XMLLib.NodeToString(xnodeCaption),
                 (Altalia.Themes.AnchorXY)ValreNor.Xml.XMLLib.NodeToEnum(xnodeAnchor, Altalia.Themes.AnchorXY.LeftTop),
@@ -852,7 +852,7 @@ namespace MeterFramework.Gui
                 return res;
             }
         }
-        private class MyMarker : Marker
+        private class LeaderLineMarker : Marker
         {
             private static readonly IDictionary<Altalia.Themes.AnchorX, int> AnchorOffsetX =
                 new SortedList<Altalia.Themes.AnchorX, int>()
@@ -870,12 +870,12 @@ namespace MeterFramework.Gui
             };
             private readonly Altalia.Themes.BrushDescrModif _forePenToBrush;
 
-            public MyMarker(Altalia.Common.PointD point, string caption, Altalia.Themes.AnchorXY anchor,
+            public LeaderLineMarker(Altalia.Common.PointD point, string caption, Altalia.Themes.AnchorXY anchor,
                 int group, Altalia.Themes.Theme theme) : base(point, caption, anchor, group, theme)
             {
                 _forePenToBrush = Altalia.Themes.BrushDescrModif.CreateBrushFromPenModif();
             }
-            public MyMarker(double x, double y, string caption, Altalia.Themes.AnchorXY anchor,
+            public LeaderLineMarker(double x, double y, string caption, Altalia.Themes.AnchorXY anchor,
                 int group, Altalia.Themes.Theme theme) : base(x, y, caption, anchor, group, theme)
             {
                 _forePenToBrush = Altalia.Themes.BrushDescrModif.CreateBrushFromPenModif();
@@ -919,9 +919,9 @@ namespace MeterFramework.Gui
                 return new Point(xo * mult + xo * offs, yo * mult + yo * offs);
             }
         }
-        private class MyPlotter : PlotterY_t
+        private class ValueMarkerPlotter : PlotterY_t
         {
-            public MyPlotter(Altalia.Signals.IDataSource dataSource, Color color) : base(dataSource, color)
+            public ValueMarkerPlotter(Altalia.Signals.IDataSource dataSource, Color color) : base(dataSource, color)
             {
                 OverrideMarkers = false;
             }
