@@ -401,7 +401,7 @@ namespace MeterFramework.SellaLio
         }
         #endregion
 
-        #region Capten/Release.
+        #region Capture/Release.
 
         private UInt32 _CaptureID_Const;
         private UInt32 _CaptureID;
@@ -833,7 +833,7 @@ namespace MeterFramework.SellaLio
                 {
                     Console.WriteLine(String.Format("Times: {0}", pCount));
                 }
-                var trye = false;
+                var readFailed = false;
                 // A read that throws is handled the same way as a read that returns zero bytes.
                 // The one-byte placeholder is never written, because this attempt either retries
                 // or is replaced by the zero block.
@@ -841,25 +841,25 @@ namespace MeterFramework.SellaLio
                 {
                     data = _SpecDevice.ReadLoggerData2(cDtCt, _MeterDataDesc.isFirstMemoryBanck, offset, out receiveBytes);
                     if (receiveBytes == 0)
-                        trye = true;
+                        readFailed = true;
                 }
                 catch (Exception)
                 {
-                    trye = true;
+                    readFailed = true;
                     receiveBytes = 0;
                     data = new byte[1];
                 }
                 // After maxPackegeCount failed attempts, the remaining count is written as a
                 // zero-filled block of the expected size. This keeps the file length and
                 // WrotedDataLenght in step with the device counter, and the loop still terminates.
-                if (trye && retryCount == maxPackegeCount)
+                if (readFailed && retryCount == maxPackegeCount)
                 {
                     receiveBytes = (int)countData * 4;
                     data = new byte[receiveBytes];
                 }
                 // A failed or empty read is retried after 25 ms without advancing offset. The
                 // retry counter is cleared only after a block has been written.
-                if (trye && retryCount != maxPackegeCount)
+                if (readFailed && retryCount != maxPackegeCount)
                 {
                     retryCount++;
                     Thread.Sleep(25);

@@ -16,7 +16,7 @@ namespace Altalia.Generator.Views;
 public partial class AmPanel : UserControl
 {
     private Channel _channel;
-    private string _disenable = Properties.Resources.SignalFrame_off;
+    private string _offText = Properties.Resources.SignalFrame_off;
     public AmPanel(Channel channel)
     {
         _channel = channel;

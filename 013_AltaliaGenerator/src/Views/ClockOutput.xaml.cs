@@ -16,13 +16,13 @@ namespace Altalia.Generator.Views
         /// skipped.
         /// </summary>
         private readonly Device.Generator _generator;
-        private readonly string _disenable = Properties.Resources.SignalFrame_off;
+        private readonly string _offText = Properties.Resources.SignalFrame_off;
 
         public ClockOutput(Device.Generator generator)
         {
             this.InitializeComponent();
             // The off entry goes first so it sits at index 0, ahead of every channel.
-            ChannelSelector.Items.Add(_disenable);
+            ChannelSelector.Items.Add(_offText);
             this._generator = generator;
             if (generator != null)
             {

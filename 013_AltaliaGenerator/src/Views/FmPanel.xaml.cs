@@ -12,7 +12,7 @@ namespace Altalia.Generator.Views
     public partial class FmPanel : UserControl
     {
         private readonly Channel _channel;
-        private readonly string _disenable = Properties.Resources.SignalFrame_off;
+        private readonly string _offText = Properties.Resources.SignalFrame_off;
 
         public FmPanel(Channel channel)
         {

@@ -92,21 +92,21 @@ namespace Altalia.Generator.Views
         {
             // Tab 0 holds the user's formula, tabs 1 to 3 the examples; the help tab (4) falls
             // through to the user's text.
-            string chaos = TextEditor.Text;
+            string formulaText = TextEditor.Text;
             int index = this.TabControl.SelectedIndex;
 
             switch (index)
             {
-                case 1: chaos = Example1.Text; break;
-                case 2: chaos = Example2.Text; break;
-                case 3: chaos = Example3.Text; break;
+                case 1: formulaText = Example1.Text; break;
+                case 2: formulaText = Example2.Text; break;
+                case 3: formulaText = Example3.Text; break;
             }
             // The chosen text is copied into the formula tab, so any error line is shown in the
             // editor that can be changed.
             TabControl.SelectedIndex = 0;
 
-            TextEditor.Text = chaos;
-            waveform.SetFormula(chaos);
+            TextEditor.Text = formulaText;
+            waveform.SetFormula(formulaText);
 
             string error = null;
             // The formula is evaluated at ten points, 0.0 to 0.9 in steps of 0.1, and the first

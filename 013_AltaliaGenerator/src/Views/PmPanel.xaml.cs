@@ -11,7 +11,7 @@ namespace Altalia.Generator.Views
     /// </summary>
     public partial class PmPanel : UserControl
     {
-        string _disenable = Properties.Resources.SignalFrame_off;
+        string _offText = Properties.Resources.SignalFrame_off;
         private Channel _channel;
         /// <summary>
         /// The channel is kept but is only read by handlers that are still empty.

@@ -14,7 +14,7 @@ namespace Altalia.Generator.Views
         /// <summary>
         /// The string is read from resources but is not used in the code shown.
         /// </summary>
-        string _disenable = Properties.Resources.SignalFrame_off;
+        string _offText = Properties.Resources.SignalFrame_off;
         private Channel _channel;
         public SweepPanel(Channel channel)
         {
