@@ -831,7 +831,7 @@ namespace Altalia.GraphComponent
 #pragma warning restore 114
 
         #endregion
-#if false // duplicates of the nested types in GraphControl.7.cs, which is the copy that builds
+#if false // duplicates of the nested types in GraphControl.Types.cs, which is the copy that builds
         #region Private types
 
         enum EnmToolstripState
