@@ -57,14 +57,11 @@ namespace MeterFramework.Core
                     break;
 
                 case EnumCoreMessage.AddData:
-                    // AddData keeps the existing output and only appends, so NewData is cleared
-                    // here unless a full rebuild from an earlier NewData is still pending.
+                    // AddData keeps the existing output and only appends, so the post-processing
+                    // flag is cleared here unless a full rebuild from an earlier NewData is pending.
                     _DataReady = false;
                     if (!_NewData)
-                    {
-                        _NewData = false;
                         _NewPostProcData = false;
-                    }
                     SendCoreMessage(msg);
                     break;
 

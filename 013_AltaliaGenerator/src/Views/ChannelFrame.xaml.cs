@@ -150,11 +150,8 @@ namespace Altalia.Generator.Views
             }
             else
             {
-                UnsubscribeFromEvents();
-                Channel.EnabledChanged += ChannelOnEnabledChanged;
-                Channel.StatusChanged += ChannelOnStatusChanged;
-                Channel.SignalChanged += ChannelOnSignalChanged;
-                Channel.Calibration.CalibrationChanged += ChannelOnSignalChanged;
+                Release();
+                SubscribeToEvents();
                 UpdateStatus();
                 UpdateSignal();
             }
