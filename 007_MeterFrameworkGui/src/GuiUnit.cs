@@ -251,11 +251,12 @@ namespace MeterFramework.Gui
                     return guiUnit;
 
             if (recurcive)
-                foreach (var guiUnit in _Childs)
+                for (var level = _Childs; level.Count > 0; )
                 {
-                    var f = guiUnit.Find(delegateFind, false, recurcive);
-                    if (f != null)
-                        return f;
+                    level = level.SelectMany(guiUnit => guiUnit._Childs).ToList();
+                    foreach (var guiUnit in level)
+                        if (delegateFind(guiUnit))
+                            return guiUnit;
                 }
 
             return null;
@@ -326,8 +327,13 @@ namespace MeterFramework.Gui
             }
 
             if (recurcive)
-                foreach (var guiUnit in _Childs)
-                    guiUnit.Get(acumList, delegateFind, false, recurcive);
+                for (var level = _Childs; level.Count > 0; )
+                {
+                    level = level.SelectMany(guiUnit => guiUnit._Childs).ToList();
+                    foreach (var guiUnit in level)
+                        if (delegateFind(guiUnit))
+                            acumList.Add(guiUnit);
+                }
         }
 
         /// <summary>

@@ -48,8 +48,8 @@ namespace Altalia.Themes
 		/// <returns></returns>
 		public Brush Get(BrushDescr dsc)
 		{
-			// A descriptor that has already been resolved carries its brush in Tag, so the
-			// dictionary lookup is skipped.
+			// A descriptor whose brush was created here carries it in Tag, so the dictionary
+			// lookup is skipped.
 			if (dsc.Tag!=null)
 				return dsc.Tag;
 
@@ -63,11 +63,10 @@ namespace Altalia.Themes
 				// longer change and its hash stays valid.
 				o=dsc.CreateBrush();
 				_cache.Add(dsc, o);
+				// Only the locked descriptor remembers its brush; an equal one can still change.
+				dsc.Tag=o;
 			}
 
-			// Remembers the result on the descriptor, including when it came from an equal key
-			// that was cached earlier.
-			dsc.Tag=o;
 			return o;
 		}
 

@@ -49,8 +49,7 @@ namespace Altalia.Themes
 		/// <returns></returns>
 		public Font Get(FontDescr dsc)
 		{
-			// A descriptor that has already been resolved returns its font from Tag without a
-			// lookup.
+			// A descriptor whose font was created here returns it from Tag without a lookup.
 			if (dsc.Tag!=null)
 				return dsc.Tag;
 
@@ -64,9 +63,10 @@ namespace Altalia.Themes
 				// change afterwards.
 				o=dsc.CreateFont();
 				_cache.Add(dsc, o);
+				// Only the locked descriptor remembers its font; an equal one can still change.
+				dsc.Tag=o;
 			}
 
-			dsc.Tag=o;
 			return o;
 		}
 

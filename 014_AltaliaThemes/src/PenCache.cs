@@ -47,7 +47,7 @@ namespace Altalia.Themes
 		/// <returns></returns>
 		public Pen Get(PenDescr dsc)
 		{
-			// Returns the pen remembered on the descriptor, without a lookup.
+			// Returns the pen remembered on the descriptor that created it, without a lookup.
 			if (dsc.Tag!=null)
 				return dsc.Tag;
 
@@ -56,12 +56,13 @@ namespace Altalia.Themes
 			// Equal descriptors, including DashPenDescr ones, share one cached pen.
 			if (!_cache.TryGetValue(dsc, out o))
 			{	
-				// CreatePen locks the descriptor, so the stored key keeps its hash.
+				// CreatePen locks the descriptor, so the stored key keeps its hash. Only a locked
+				// descriptor remembers its pen: an equal one can still change and be looked up again.
 				o=dsc.CreatePen();
 				_cache.Add(dsc, o);
+				dsc.Tag=o;
 			}
 
-			dsc.Tag=o;
 			return o;
 		}
 

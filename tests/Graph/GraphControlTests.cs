@@ -4,6 +4,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Altalia.GraphComponent;
 using Altalia.GraphComponent.Graph;
+using Altalia.GraphComponent.Graph.Marker;
 using Altalia.GraphComponent.Graph.Plotter;
 using Altalia.GraphComponent.Signals;
 using Altalia.Themes;
@@ -92,6 +93,37 @@ namespace MeterFramework.Tests.Graph
 				Assert.Equal(0, graph.VisibleGraphsCount);
 				Application.DoEvents();
 				Assert.Equal(1, graph.VisibleGraphsCount);
+			}
+		}
+
+		[Fact]
+		public void MarkerBeyondTheLastGroupTakesItsStyleAndACopyKeepsFollowingTheTheme()
+		{
+			var marker = new Marker(1, 2, "m", AnchorXY.CenterTop, 5, GraphControlTheme.CreateDefaultLightTheme());
+			Assert.Equal(Marker.GroupsCount - 1, marker.Group);
+			Assert.NotNull(marker.BackBrush);
+			Assert.NotNull(marker.ForePen);
+			Assert.NotNull(marker.ThemeFont);
+
+			Assert.Same(marker.ThemeFont, ((Marker)marker.Clone()).ThemeFont);
+		}
+
+		[Fact]
+		public void CopiedPlotterGetsItsOwnSubPlotter()
+		{
+			var source = new Array1DWrapper { Array = new float[10] };
+			var adaptors = new SubPlotterIntf[]
+			{
+				new SubPlotterMarkersAsParent(new PlotterY_t(source, new ThemePen(Color.Beige))),
+				new SubPlotterMarkersIgnore(new PlotterY_t(source, new ThemePen(Color.Beige)))
+			};
+			foreach (var adaptor in adaptors)
+			{
+				var plotter = new PlotterY_t(source, new ThemePen(Color.Red)) { SubPlotterAdaptor = adaptor };
+				var copy = (Plotter)plotter.Clone();
+
+				copy.SubPlotterAdaptor.Plotter.Color = Color.Green;
+				Assert.Equal(Color.Beige.ToArgb(), plotter.SubPlotterAdaptor.Plotter.Color.ToArgb());
 			}
 		}
 	}

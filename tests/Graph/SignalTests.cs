@@ -71,5 +71,29 @@ namespace MeterFramework.Tests.Graph
 			var rect = new RectD(double.NaN, double.NaN, double.NaN, double.NaN).Union(3, -1).Union(5, 2);
 			Assert.Equal(new double[] { 3, 5, -1, 2 }, new[] { rect.Left, rect.Right, rect.Bottom, rect.Top });
 		}
+
+		/// <summary>The values 0..99, one per index.</summary>
+		class Ramp : IYXdx
+		{
+			public float[] Yarray { get; } = Enumerable.Range(0, 100).Select(i => (float)i).ToArray();
+			public float this[int idx] { get { return Yarray[idx]; } }
+			public int Length { get { return Yarray.Length; } }
+			public double XFactor { get; set; } = 1;
+			public double XOrigin { get; set; }
+			public void Clear() { }
+			public double GetX(int idx) { return XOrigin + idx * XFactor; }
+			public int IndexOfX(double x) { return (int)((x - XOrigin) / XFactor); }
+			public object SyncObj { get; } = new object();
+		}
+
+		[Fact]
+		public void IndexedRangeSpanningSeveralBinsLeavesTheStoredBinsAsTheyWere()
+		{
+			var indexer = new ArrayIndexerF(new Ramp(), 10);
+
+			var range = indexer.GetIndexerSample(0, 30);
+			Assert.Equal(new[] { 30, 0, 29 }, new[] { range.Count, (int)range.MinValue, (int)range.MaxValue });
+			Assert.Equal(new[] { 10, 0, 9 }, new[] { indexer[0].Count, (int)indexer[0].MinValue, (int)indexer[0].MaxValue });
+		}
 	}
 }

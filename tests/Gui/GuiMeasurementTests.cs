@@ -220,5 +220,26 @@ namespace MeterFramework.Tests.Gui
 				Assert.All(threads, id => Assert.Equal(System.Threading.Thread.CurrentThread.ManagedThreadId, id));
 			}
 		}
+
+		private class Node : GuiUnit
+		{
+			public Node(params GuiUnit[] childs) : base(null)
+			{
+				foreach (var child in childs)
+					AddChild(child);
+			}
+		}
+
+		private class Leaf : Node { }
+
+		[Fact]
+		public void RecursiveSearchFindsTheShallowerMatchFirst()
+		{
+			Leaf deep = new Leaf(), shallow = new Leaf();
+			var root = new Node(new Node(new Node(deep)), new Node(shallow));
+
+			Assert.Same(shallow, root.FindByType<Leaf>(false, true));
+			Assert.Equal(new[] { shallow, deep }, root.Get<Leaf>(false, true));
+		}
 	}
 }

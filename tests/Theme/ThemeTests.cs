@@ -37,6 +37,18 @@ namespace MeterFramework.Tests.ColourTheme
 		}
 
 		[Fact]
+		public void CachedPenFollowsADescriptorChangedAfterAnEqualOneWasCached()
+		{
+			var cache = new Altalia.Themes.PenCache();
+			cache.Get(new Altalia.Themes.PenDescr(Color.Red));
+			var descr = new Altalia.Themes.PenDescr(Color.Red);
+			cache.Get(descr);
+
+			descr.Color = Color.Blue;
+			Assert.Equal(Color.Blue.ToArgb(), cache.Get(descr).Color.ToArgb());
+		}
+
+		[Fact]
 		public void AppliedThemeColoursTheMenuRenderer()
 		{
 			ThemeV3 theme = ToolStripTheme.CreateDefaultTheme();

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using ValreNor.Xml;
 using Xunit;
 
@@ -50,6 +52,16 @@ namespace MeterFramework.Tests.Utilities
 			{
 				File.Delete(file);
 			}
+		}
+
+		[Fact]
+		public void BinaryObjectLoadsBackOnlyAsTheTypeItWasSavedAs()
+		{
+			var doc = XMLLib.CreateEmptyXml("Measurement");
+			var node = doc.DocumentElement.AddXmlNode("Points", new List<double> { 1.5, 2.5 }, XMLLib.EnumSerializeType.Binary);
+
+			Assert.Equal(new List<double> { 1.5, 2.5 }, node.NodeToObject(typeof(List<double>), XMLLib.EnumSerializeType.Binary));
+			Assert.Throws<SerializationException>(() => node.NodeToObject(typeof(string[]), XMLLib.EnumSerializeType.Binary));
 		}
 	}
 }

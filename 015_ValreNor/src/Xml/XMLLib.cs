@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Net;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml;
@@ -404,7 +406,7 @@ namespace ValreNor.Xml
         {
             string strEncodeObj = node.NodeToString();
 
-            IFormatter bf = new BinaryFormatter();
+            IFormatter bf = new BinaryFormatter { Binder = new ExpectedTypeBinder(objType) };
             var ms = new MemoryStream(Convert.FromBase64String(strEncodeObj));
 
             object obj = bf.Deserialize(ms);
@@ -572,7 +574,7 @@ namespace ValreNor.Xml
         {
             string strEncodeObj = GetXmlNodeAsString(cParent, xPath);
 
-            IFormatter bf = new BinaryFormatter();
+            IFormatter bf = new BinaryFormatter { Binder = new ExpectedTypeBinder(objType) };
             var ms = new MemoryStream(Convert.FromBase64String(strEncodeObj));
 
             object obj = bf.Deserialize(ms);
@@ -619,6 +621,47 @@ namespace ValreNor.Xml
         public static IPAddress GetXmlNodeAsIPAddress(XmlNode cParent, string strName)
         {
             return IPAddress.Parse(GetXmlNodeAsString(cParent, strName));
+        }
+
+        /// <summary>
+        /// Lets the binary formatter create only the expected type and the types that its
+        /// serializable fields can hold, so the stored text cannot make it create any other type.
+        /// </summary>
+        private sealed class ExpectedTypeBinder : SerializationBinder
+        {
+            private readonly HashSet<Type> _allowed = new HashSet<Type>();
+
+            public ExpectedTypeBinder(Type objType)
+            {
+                Allow(objType);
+            }
+
+            private void Allow(Type type)
+            {
+                if (type == null || !_allowed.Add(type))
+                    return;
+                if (type.HasElementType)
+                    Allow(type.GetElementType());
+                if (type.IsGenericType)
+                    foreach (var argument in type.GetGenericArguments())
+                        Allow(argument);
+                for (var declaring = type; declaring != null; declaring = declaring.BaseType)
+                    foreach (var field in declaring.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!field.IsNotSerialized)
+                            Allow(field.FieldType);
+            }
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = Type.GetType(typeName + ", " + assemblyName);
+                // A stored type is taken when it is one of the allowed types or derives from one,
+                // as a field declared with a base class or an interface holds.
+                if (type != null)
+                    foreach (var allowed in _allowed)
+                        if (allowed != typeof(object) && allowed.IsAssignableFrom(type))
+                            return type;
+                throw new SerializationException("The stored object holds a type that is not expected here: " + typeName);
+            }
         }
     }
 }

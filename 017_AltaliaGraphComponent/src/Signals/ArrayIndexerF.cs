@@ -122,13 +122,14 @@ namespace Altalia.GraphComponent.Signals
             if (start % BinSizeGlobal != 0) return null;
             if (count < BinSizeGlobal) return null;
 
-            // A coarser level is tried first. The returned sample is merged into in place, so the
-            // first stored entry it points to is changed by the merge.
+            // A coarser level is tried first. The merge goes into a copy, so the stored entries
+            // stay as they are.
             IndexerSample? sample = NextIndexer?.GetIndexerSample(start, count) ?? GetCurrent(start);
 
             start += sample!.Count;
             count -= sample.Count;
-            var newSample = sample;
+            var newSample = new IndexerSample();
+            newSample.Init(sample);
 
             // The loop stops once fewer than BinSizeGlobal samples remain, so a tail shorter than
             // one entry is not counted in the result.

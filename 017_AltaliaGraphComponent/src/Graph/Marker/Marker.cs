@@ -142,7 +142,7 @@ public class Marker : ISerializer, ICloneable
     public int Group
     {
         get => _group;
-        set => _group = Math.Min(Math.Max(value, 0), GroupsCount);
+        set => _group = Math.Min(Math.Max(value, 0), GroupsCount - 1);
     }
 
     // ReSharper disable once MemberCanBePrivate.Global
@@ -380,9 +380,7 @@ public class Marker : ISerializer, ICloneable
         // Elements without an ID are cloned so the copy can change them on its own.
         BackBrush = (template.BackBrush.ID != null) ? template.BackBrush : (ThemeBrush)template.BackBrush.Clone();
         ForePen = (template.ForePen.ID != null) ? template.ForePen : (ThemePen)template.ForePen.Clone();
-        // The condition here is reversed compared with the brush and pen, so a font with an ID is
-        // cloned and a font without one is shared.
-        ThemeFont = (template.ThemeFont.ID == null) ? template.ThemeFont : (ThemeFont)template.ThemeFont.Clone();
+        ThemeFont = (template.ThemeFont.ID != null) ? template.ThemeFont : (ThemeFont)template.ThemeFont.Clone();
     }
 
     private static string[] InitThemeElements()

@@ -39,7 +39,7 @@ public class SubPlotterMarkersAsParent : SubPlotterIntf
 
     /// <inheritdoc />
     public override SubPlotterIntf Clone()
-        => new SubPlotterMarkersAsParent(Plotter, _ParentPrirityHigher, SignalNameOverride);
+        => new SubPlotterMarkersAsParent((Plotter)Plotter.Clone(), _ParentPrirityHigher, SignalNameOverride);
 
     /// <inheritdoc />
     public override bool FindNearestPoint

@@ -17,7 +17,7 @@ public class SubPlotterMarkersIgnore : SubPlotterIntf
 
     /// <inheritdoc />
     public override SubPlotterIntf Clone()
-        => new SubPlotterMarkersIgnore(Plotter);
+        => new SubPlotterMarkersIgnore((Plotter)Plotter.Clone());
     
     /// <inheritdoc />
     public override bool FindNearestPoint
